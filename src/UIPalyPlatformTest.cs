@@ -1,0 +1,9 @@
+using UnityEngine.UI;
+
+public class UIPalyPlatformTest : Window
+{
+    public UIPalyPlatformTest()
+    {
+
+    }
+}
