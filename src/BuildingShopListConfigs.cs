@@ -1,5 +1,4 @@
 using System;
-using Service;
 using SLua;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using Service;
 using UnityEngine;
 
 /// <summary>
@@ -27,7 +26,7 @@ public class BuildingWarehouseConfigs : Configs<BuildingWarehouseConfigs, Buildi
     }
 }
 
-public class BuildingWarehouseConfig : Config.Config
+public class BuildingWarehouseConfig : Config
 {
     public BuildingWarehouseConfig()
     {

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// One shop entry in a building; sc and st hold units sold and time of the last sale.
 /// </summary>
-public class BuildingWarehouseItem : Config.Config
+public class BuildingWarehouseItem : Config
 {
     public BuildingWarehouseItem()
     {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using SimpleJson;
 using SLua;
 /// <summary>
 /// 配置表的基类

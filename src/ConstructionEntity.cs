@@ -1,4 +1,4 @@
-using LuaInterface;using UnityEngine;using System.Collections.Generic;using System;using System.Linq;using System.Text;
+using UnityEngine;using System.Collections.Generic;using System;using System.Linq;using System.Text;
 
 /// <summary>
 /// Base for buildings and mines: durability drops each clock tick, and repairing or upgrading

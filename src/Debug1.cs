@@ -25,7 +25,7 @@ public class Debug1
     static Debug1()
     {
 
-        m_logErrorMethod = typeof(Debug).GetMethod("LogPlayerBuildError", BindingFlags.Static | BindingFlags.NonPublic);
+        m_logErrorMethod = typeof(UnityEngine.Debug).GetMethod("LogPlayerBuildError", BindingFlags.Static | BindingFlags.NonPublic);
     }
     public static int StackBack = 0;
     public static readonly int CacheSize = 1024;

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Base data for anything shown on the map: name, look and position.
 /// </summary>
-public class EntityConfig : Config.Config
+public class EntityConfig : Config
 {
     public EntityConfig()
     {

@@ -1,5 +1,4 @@
 using System;
-using Utilities;
 
 /// <summary>
 /// gift code manager

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using PeldaVio;
 
 //### 物品基类
 public class ItemBase : IItem

@@ -1,14 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Hero;
-using Effect;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;
 using System;
-using XLua;
-using Logger = CSLogger.Logger;
-using quaneRex;
 
 /// <summary>
 /// Floating experience label that shrinks and then hides. The pool holds one Text, so each new gain

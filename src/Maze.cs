@@ -1,4 +1,4 @@
-using LuaInterface;using UnityEngine;using System.Collections.Generic;using System;using System.Linq;using System.Text;
+using UnityEngine;using System.Collections.Generic;using System;using System.Linq;using System.Text;
 
 /// <summary>
 /// Staged battle entity: "index" is the current stage (1-based), and each stage holds up to five

@@ -11,7 +11,7 @@ public class MazeRewardConfig : Configs<MazeRewardConfig, GiftConfig>
     {
         return "maze_rewards";
     }
-    protected override Config.Config perser(string sid, LuaTable cfg)
+    protected override Config perser(string sid, LuaTable cfg)
     {
         // type 1 marks a fixed reward; any other value marks a weighted random reward.
         int type = (int)cfg.GetNum("type");
@@ -63,7 +63,7 @@ public class MazeIndexConfigs : Configs<MazeIndexConfigs, MazeIndexConfig>
 /// <summary>
 /// One maze floor: cost, reward and up to five monsters.
 /// </summary>
-public class MazeIndexConfig : Config.Config
+public class MazeIndexConfig : Config
 {
     public MazeIndexConfig()
     {

@@ -1,4 +1,4 @@
-using LuaInterface;using UnityEngine;
+using UnityEngine;
 using System;
 
 /// <summary>

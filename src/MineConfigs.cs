@@ -1,4 +1,3 @@
-using Config;
 
 /// <summary>
 /// Mines, loaded from "mine_class".

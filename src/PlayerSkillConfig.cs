@@ -3,7 +3,7 @@ using SLua;
 using UnityEngine;
 
 [Serializable]
-public class PlayerSkillConfig : Config.Config
+public class PlayerSkillConfig : Config
 {
     public PlayerSkillConfig()
     {

@@ -13,7 +13,7 @@ public class RaceTypeConfigs : Configs<RaceTypeConfigs, RaceTypeConfig>
 }
 
 
-public class RaceTypeConfig : Config.Config
+public class RaceTypeConfig : Config
 {
     public RaceTypeConfig()
     {

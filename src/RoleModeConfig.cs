@@ -37,7 +37,7 @@ public class RoleModeConfigs : Configs<RoleModeConfigs, RoleModeConfig>
 }
 
 
-public class RoleModeConfig : Config.Config
+public class RoleModeConfig : Config
 {
     public RoleModeConfig()
     {

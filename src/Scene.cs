@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Globals;
 using UnityEngine;
-using DashFire;
 
 public class SimpleRect
 {

@@ -5,7 +5,7 @@ using SLua;
 /// One shop entry: the goods sold, its price and count.
 /// </summary>
 [Serializable]
-public class ShopItemConfig : Config.Config
+public class ShopItemConfig : Config
 {
     public ShopItemConfig()
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Config;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -24,7 +23,7 @@ public class TaskConfigs : Configs<TaskConfigs, TaskConfig>
     /// <summary>
     /// Flattens groups in list order so saved or listed data follows the chain order.
     /// </summary>
-    protected override Config.Config[] GetConfigDatas()
+    protected override Config[] GetConfigDatas()
     {
         List<TaskConfig> list = new List<TaskConfig>();
         for (int i = 0; i < m_taskGroup.Count; i++)
@@ -63,7 +62,7 @@ public class TaskConfigs : Configs<TaskConfigs, TaskConfig>
     /// holds indexes 1 and 5; adding 3 sets 1→3 and 3→5. An equal index goes after the existing
     /// one.
     /// </summary>
-    public override void Add(Config.Config c)
+    public override void Add(Config c)
     {
         TaskConfig t = c as TaskConfig;
         if (t == null)
@@ -169,7 +168,7 @@ public class TaskConfigs : Configs<TaskConfigs, TaskConfig>
 
 
 [Serializable]
-public class TaskConfig : Config.Config
+public class TaskConfig : Config
 {
     public TaskConfig()
     {

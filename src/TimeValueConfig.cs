@@ -24,7 +24,7 @@ public class TimeValueConfigs : Configs<TimeValueConfigs, TimeValueConfig>
 
 
 [Serializable] 	
-public class TimeValueConfig : Config.Config
+public class TimeValueConfig : Config
 {
 	public TimeValueConfig()
 	{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using JALVONIA.Net;
 
 public class UIPlayer1 : Window
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using System;
-using JALVONIA.Net;
 
 public class UIPlayer_headsPanel : UIPlayer_PanelBase
 {

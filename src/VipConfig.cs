@@ -13,7 +13,7 @@ public class VipConfigs : Configs<VipConfigs, VipConfig>
 }
 
 
-public class VipConfig : Config.Config
+public class VipConfig : Config
 {
     public VipConfig()
     {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using PeldaVio;
 
 public class WarehouseItem : IItem 
 {

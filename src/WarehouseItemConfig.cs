@@ -5,7 +5,7 @@ using UnityEngine;
 /// One stack of goods held in storage; all fields are saved player state.
 /// </summary>
 [Serializable]
-public class WarehouseItemConfig : Config.Config
+public class WarehouseItemConfig : Config
 {
     public WarehouseItemConfig()
     {

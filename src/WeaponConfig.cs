@@ -1,5 +1,4 @@
 using System;
-using Config;
 
 public class WeaponConfigs : Configs<WeaponConfigs, WeaponConfig>
 {
@@ -14,7 +13,7 @@ public class WeaponConfigs : Configs<WeaponConfigs, WeaponConfig>
 /// Weapon levels and up to four effect slots; level and state are saved player state.
 /// </summary>
 [Serializable]
-public class WeaponConfig : Config.Config
+public class WeaponConfig : Config
 {
     public WeaponConfig()
     {

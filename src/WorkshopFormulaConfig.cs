@@ -10,7 +10,7 @@ public class WorkshopFormulaConfigs : Configs<WorkshopFormulaConfigs, WorkshopFo
 /// <summary>
 /// Crafting recipe: target goods made from up to five source goods, each with its own count.
 /// </summary>
-public class WorkshopFormulaConfig: Config.Config
+public class WorkshopFormulaConfig: Config
 {
     public WorkshopFormulaConfig()
     {

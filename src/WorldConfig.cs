@@ -1,5 +1,4 @@
 using System;
-using Config;
 
 public class WorldConfigs : Configs<WorldConfigs, WorldConfig>
 {
@@ -16,7 +15,7 @@ public class WorldConfigs : Configs<WorldConfigs, WorldConfig>
 /// One world level; process, visit_count and last_visit_time are saved player state.
 /// </summary>
 [Serializable]
-public class WorldConfig : Config.Config
+public class WorldConfig : Config
 {
     public WorldConfig()
     {
@@ -26,7 +25,7 @@ public class WorldConfig : Config.Config
         this.Define<int>("level");          //修复进度
         this.Define<int>("level_step");     //前面每一级的修复进度累加值
         this.Define<int>("count");
-        this.Define<int>("process", Config.ConfigValue.KeyFlag);    //世界进度
+        this.Define<int>("process", ConfigValue.KeyFlag);    //世界进度
         this.Define<float>("power_inc");    //兑换战斗力属性值
         this.Define<int>("reward");         //随机奖励1
         this.Define<int>("reward_count");
@@ -38,7 +37,7 @@ public class WorldConfig : Config.Config
         this.Define<int>("unlimited");      //不限制最大次数，单独产出一只怪物
         this.Define<int>("finish_reward");  //首次通关奖励
         this.Define<int>("finish_reward_count");
-        this.Define<int>("visit_count", Config.ConfigValue.KeyFlag);    //已探索次数
-        this.Define<Int64>("last_visit_time", Config.ConfigValue.KeyFlag);  //上次探索时间
+        this.Define<int>("visit_count", ConfigValue.KeyFlag);    //已探索次数
+        this.Define<Int64>("last_visit_time", ConfigValue.KeyFlag);  //上次探索时间
     }
 }

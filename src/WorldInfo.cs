@@ -1,4 +1,3 @@
-using RogueCommon.Data;
 
 /// <summary>
 /// Setters are protected, so instances are filled by a derived type; RewardRates is not exposed

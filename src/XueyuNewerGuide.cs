@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Com.Test.Proto;
 
 /// <summary>
 /// 故事指引的一个例子
