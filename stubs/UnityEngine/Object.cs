@@ -46,8 +46,7 @@ namespace UnityEngine
             GameObject src = original is Component c ? c.gameObject : original as GameObject;
             if (src == null)
             {
-                var o = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, o, new Dictionary<Object, Object>(), null);
+                var o = (Object)original.MemberwiseClone();
                 o.m_Name = original.m_Name + "(Clone)";
                 return o;
             }

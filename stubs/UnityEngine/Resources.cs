@@ -96,6 +96,8 @@ namespace UnityEngine
                         foreach (var a in args)
                         {
                             int eq = a.IndexOf('=');
+                            if (a.Trim().Length == 0) continue;
+                            if (eq < 0) throw new InvalidDataException(file + ":" + (n + 1) + ": expected Field=value in " + token);
                             values.Add(Tuple.Create(c, a.Substring(0, eq).Trim(), a.Substring(eq + 1).Trim(), n + 1));
                         }
                     }
