@@ -12,7 +12,7 @@ namespace UnityEngine
         public int pixelHeight { get { return Screen.height; } }
 
         static bool Usable(Camera c) { return c.enabled && c.gameObject.activeInHierarchy && c.gameObject.m_InScene && !c.m_Destroyed; }
-        // The first enabled camera tagged (or named) MainCamera.
+        // The first enabled camera tagged (or named) MainCamera, else the first enabled camera.
         public static Camera main
         {
             get
@@ -20,7 +20,7 @@ namespace UnityEngine
                 foreach (var root in Engine.Roots)
                     foreach (var c in root.GetComponentsInChildren<Camera>())
                         if (Usable(c) && (c.tag == "MainCamera" || c.name == "MainCamera")) return c;
-                return null;
+                return current;
             }
         }
         // Nothing renders here, so the camera "being rendered" is the first enabled one.
