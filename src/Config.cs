@@ -7,6 +7,11 @@ using System.Collections.Generic;
 public class Config : TValueCellMap<ConfigValue>
 {
 	public System.Action<Config, ConfigValue> OnConfigValueChange;
+	/// <summary>
+	/// Field flags: Normal is read from the script only; GetOnly fields are set at run time and saved.
+	/// </summary>
+	protected const int Normal = ConfigValueFlag.Normal;
+	protected const int GetOnly = ConfigValueFlag.CanSave;
     //配置需要检测有效性向导策划
 	public bool IsValid = true;
 	

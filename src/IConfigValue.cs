@@ -43,6 +43,11 @@ public class ConfigValue : ValueCell
 {
 	public delegate object PerserValueHandle(object value);
 	public delegate string FormatStringHandle(object value);
+
+	/// <summary>
+	/// Flag of the fields that make up an object's saved state.
+	/// </summary>
+	public const int KeyFlag = ConfigValueFlag.CanSave;
 	
 
 	

@@ -152,6 +152,11 @@ public class Lua : Singleton<Lua>
         }
     }
 
+    public static T[] ToArray<T>(LuaTable tb)
+    {
+        return ToArray<T>(tb, default(T));
+    }
+
     public static int[] ToIntArray(LuaTable tb)
     {
         return ToArray<int>(tb, 0);

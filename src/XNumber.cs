@@ -563,6 +563,25 @@ public partial struct XNumber
         return output;
     }
 
+    /// <summary>
+    /// Reads the text ToString writes: "num#exp" or a plain number.
+    /// </summary>
+    public static bool TryParse(string str, out XNumber num)
+    {
+        num = Zero;
+        if (string.IsNullOrEmpty(str)) return false;
+        var parts = str.Trim().Split('#');
+        float n; int e = 0; double d;
+        var inv = System.Globalization.CultureInfo.InvariantCulture;
+        if (parts.Length == 2 && float.TryParse(parts[0], System.Globalization.NumberStyles.Float, inv, out n) && int.TryParse(parts[1], out e))
+            num = new XNumber(n, e);
+        else if (parts.Length == 1 && double.TryParse(parts[0], System.Globalization.NumberStyles.Float, inv, out d))
+            num = new XNumber(d);
+        else
+            return false;
+        return true;
+    }
+
     public static XNumber Perse(string str)
     {
         XNumber num;

@@ -1,0 +1,7 @@
+/// <summary>
+/// Where a piece of equipment came from.
+/// </summary>
+public enum EquipFrom
+{
+    None = 0,
+}
