@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks what can take part in a battle.
+/// </summary>
+public interface IBattleEntity
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// What can be put into a battle: it gives its BattleRole.
+/// </summary>
+public interface IBattleRole
+{
+    BattleRole GetBattleRole();
+}
