@@ -1,10 +1,10 @@
 -- id is the TimeMeasurement name (Hour=1 ... KalpaYang=7); value is world seconds in one unit
 return {
-	{id="Hour"; desc="time_hour"; value=60},
-	{id="Day"; desc="time_day"; value=720},
-	{id="Month"; desc="time_month"; value=21600},
-	{id="Year"; desc="time_year"; value=259200},
-	{id="Century"; desc="time_century"; value=25920000},
-	{id="KalpaYin"; desc="time_kalpa_yin"; value=259200000},
-	{id="KalpaYang"; desc="time_kalpa_yang"; value=518400000},
+	{id="Hour"; desc="时辰"; value=60},
+	{id="Day"; desc="日"; value=720},
+	{id="Month"; desc="月"; value=21600},
+	{id="Year"; desc="年"; value=259200},
+	{id="Century"; desc="百年"; value=25920000},
+	{id="KalpaYin"; desc="阴劫"; value=259200000},
+	{id="KalpaYang"; desc="阳劫"; value=518400000},
 }
