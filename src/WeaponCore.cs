@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// 法宝: the weapons of Config/weapon. Each WeaponAgent keeps its state (forged) and level in its
+/// config row, which is what is saved. Upgrading costs the weapon's grade goods.
+/// </summary>
+public class WeaponCore : Singleton<WeaponCore>, IArchive
+{
+    WeaponConfig[] m_configs = new WeaponConfig[0];
+    List<WeaponAgent> m_agents = new List<WeaponAgent>();
+    int m_saveVersion = -1;
+
+    public WeaponCore()
+    {
+        MessageCenter.Instance.RegisterMessage("Weapon_Unlock");
+        MessageCenter.Instance.RegisterMessage("Weapon_Level_Up");
+    }
+
+    //---------------------------------archive
+    public string getSaveFileName()
+    {
+        return "Weapon";
+    }
+
+    public string getSaveString()
+    {
+        return CoreArchive.ToString(m_configs);
+    }
+
+    public object getSaveData(bool noVersion = false)
+    {
+        int v = CoreArchive.Version(m_configs);
+        if (m_saveVersion < v || noVersion)
+        {
+            m_saveVersion = v;
+            return getSaveString();
+        }
+        return null;
+    }
+
+    public bool loadSaveString(string data)
+    {
+        m_configs = Configs<WeaponConfigs, WeaponConfig>.Instance.CloneAll() ?? new WeaponConfig[0];
+        CoreArchive.Load(m_configs, data);
+        m_agents.Clear();
+        for (int i = 0; i < m_configs.Length; i++)
+            m_agents.Add(new WeaponAgent(m_configs[i]));
+        m_saveVersion = CoreArchive.Version(m_configs);
+        return true;
+    }
+    //------------------------------------------
+
+    public WeaponInfo[] GetAllWeaponInfo()
+    {
+        return m_agents.ToArray();
+    }
+
+    public WeaponInfo Get(int id)
+    {
+        return m_agents.Find((a) => a.ID == id);
+    }
+
+    /// <summary>
+    /// Forges a weapon whose condition is met.
+    /// </summary>
+    public void Unlock(int id, Action cb)
+    {
+        WeaponAgent a = m_agents.Find((w) => w.ID == id);
+        if (a == null || !a.Unlock())
+            return;
+        MessageCenter.Instance.SendMessage(a, "Weapon_Unlock", a);
+        if (cb != null) cb();
+    }
+
+    public void LevelUp(int id, Action cb)
+    {
+        WeaponAgent a = m_agents.Find((w) => w.ID == id);
+        GoodsItem g = a == null ? null : a.GradeGoods as GoodsItem;
+        if (g == null || a.IsLock || a.Level >= a.MaxLevel || !Player.Current.Warehouse.Del(g.ID, a.GradeCost))
+            return;
+        a.LevelUp(1);
+        MessageCenter.Instance.SendMessage(a, "Weapon_Level_Up", a);
+        if (cb != null) cb();
+    }
+
+    /// <summary>
+    /// As many levels as the grade goods in the warehouse pay for.
+    /// </summary>
+    public void LevelUpAll(int id, Action cb)
+    {
+        WeaponAgent a = m_agents.Find((w) => w.ID == id);
+        GoodsItem g = a == null ? null : a.GradeGoods as GoodsItem;
+        if (g == null || a.IsLock || a.Level >= a.MaxLevel)
+            return;
+        XNumber cost;
+        int n = a.GetLevelCanUpByCost(Player.Current.Warehouse.Count(g.ID), out cost);
+        if (n < 1 || !Player.Current.Warehouse.Del(g.ID, cost))
+            return;
+        a.LevelUp(n);
+        MessageCenter.Instance.SendMessage(a, "Weapon_Level_Up", a);
+        if (cb != null) cb();
+    }
+}
