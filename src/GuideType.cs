@@ -1,5 +1,5 @@
 /// <summary>
-/// 指引: the guides, by their row id in Config/guide_config.
+/// The guides; the number is the row id in guide_config.
 /// </summary>
 public enum GuideType
 {
