@@ -19,8 +19,12 @@ public static class CoreArchive
     {
         if (cfgs == null || Config.IsEmptyStringTable(data))
             return;
-        LuaTable tb = Singleton<Lua>.Instance.DoString("return " + data) as LuaTable;
-        if (tb == null)
+        Load(cfgs, Singleton<Lua>.Instance.DoString("return " + data) as LuaTable);
+    }
+
+    public static void Load<T>(T[] cfgs, LuaTable tb) where T : Config
+    {
+        if (cfgs == null || tb == null)
             return;
         foreach (LuaTable.TablePair kv in tb)
         {

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using SLua;
+
+/// <summary>
+/// 工坊: the workshops of Config/workshop_list. Workers (仆役) are sent to the productions of the
+/// unlocked workshops; every production interval each working production makes its goods from
+/// its formula into the warehouse. Saved: the workers, the time of the last production and each
+/// production's workers and working state.
+/// </summary>
+public class WorkshopManager : Singleton<WorkshopManager>, IArchive
+{
+    WorkshopProductionConfig[] m_configs = new WorkshopProductionConfig[0];
+    List<WorkshopProductionAgent> m_agents = new List<WorkshopProductionAgent>();
+    long m_people = 0;
+    long m_ts = 0;
+    int m_version = 0;
+    int m_saveVersion = -1;
+
+    public Action OnProducting;
+
+    //---------------------------------archive
+    public string getSaveFileName()
+    {
+        return "Workshop";
+    }
+
+    List<WorkshopProductionItemConfig> m_items()
+    {
+        List<WorkshopProductionItemConfig> items = new List<WorkshopProductionItemConfig>();
+        for (int i = 0; i < m_configs.Length; i++)
+            items.AddRange(m_configs[i].AllProduction ?? new WorkshopProductionItemConfig[0]);
+        return items;
+    }
+
+    /// <summary>
+    /// {people=N;ts=T;items={{id=..;cur_people=..;work_state=..},...}}
+    /// </summary>
+    public string getSaveString()
+    {
+        return string.Format("{{people={0};ts={1};items={2}}}", m_people, m_ts, CoreArchive.ToString(m_items().ToArray()));
+    }
+
+    public object getSaveData(bool noVersion = false)
+    {
+        int v = Math.Max(m_version, CoreArchive.Version(m_items().ToArray()));
+        if (m_saveVersion < v || noVersion)
+        {
+            m_saveVersion = v;
+            return getSaveString();
+        }
+        return null;
+    }
+
+    public bool loadSaveString(string data)
+    {
+        m_configs = Configs<WorkshopProductionConfigs, WorkshopProductionConfig>.Instance.CloneAll() ?? new WorkshopProductionConfig[0];
+        LuaTable tb = Config.IsEmptyStringTable(data) ? null : Singleton<Lua>.Instance.DoString("return " + data) as LuaTable;
+        m_people = tb != null && tb["people"] != null ? Convert.ToInt64(tb["people"]) : 0;
+        m_ts = tb != null && tb["ts"] != null ? Convert.ToInt64(tb["ts"]) : DateTimeManager.Now;
+        if (tb != null)
+            CoreArchive.Load(m_items().ToArray(), tb["items"] as LuaTable);
+        m_agents.Clear();
+        for (int i = 0; i < m_configs.Length; i++)
+        {
+            WorkshopProductionItemConfig[] items = m_configs[i].AllProduction ?? new WorkshopProductionItemConfig[0];
+            for (int j = 0; j < items.Length; j++)
+            {
+                WorkshopProductionAgent a = new WorkshopProductionAgent();
+                if (a.Init((int)m_configs[i].ID, items[j], m_setPeople))
+                    m_agents.Add(a);
+            }
+        }
+        m_version = 0;
+        m_saveVersion = CoreArchive.Version(m_items().ToArray());
+        return true;
+    }
+    //------------------------------------------
+
+    /// <summary>
+    /// An agent asks for (add > 0) or gives back (add < 0) workers.
+    /// </summary>
+    bool m_setPeople(long add)
+    {
+        return add <= PeopleIdleCount;
+    }
+
+    public void AddNewPeople(int count)
+    {
+        if (count <= 0)
+            return;
+        m_people += count;
+        m_version = ConfigValue.LastVersion;
+    }
+
+    public long PeopleIdleCount
+    {
+        get
+        {
+            long busy = 0;
+            m_agents.ForEach((a) => busy += a.CurPeople);
+            return m_people - busy;
+        }
+    }
+
+    /// <summary>
+    /// Workshops open with the workers the player has.
+    /// </summary>
+    public int UnlockCount
+    {
+        get { return Array.FindAll(m_configs, (c) => c.Get<int>("unlock") <= m_people).Length; }
+    }
+
+    public WorkshopProductionConfig[] GetAll()
+    {
+        return m_configs;
+    }
+
+    /// <summary>
+    /// ms between two productions.
+    /// </summary>
+    public long ProductionDeltaTime
+    {
+        get { return 3600000L; }
+    }
+
+    public long ProductingTimeLeft
+    {
+        get { return Math.Max(0, m_ts + ProductionDeltaTime - DateTimeManager.Now); }
+    }
+
+    List<GoodsGroup> m_produce()
+    {
+        List<GoodsGroup> got = new List<GoodsGroup>();
+        for (int i = 0; i < m_agents.Count; i++)
+        {
+            WorkshopProductionAgent a = m_agents[i];
+            for (int n = 0; a.isWorking && n < a.NowProductionCount; n++)
+            {
+                if (a.Formula.Product(Player.Current.Warehouse) == null)
+                    break;
+                got.Add(new GoodsGroup(a.Formula.Target.id, a.Formula.Target.count));
+            }
+        }
+        m_ts += ProductionDeltaTime;
+        m_version = ConfigValue.LastVersion;
+        return got;
+    }
+
+    /// <summary>
+    /// Runs the production that is due.
+    /// </summary>
+    public void Update()
+    {
+        if (DateTimeManager.Now < m_ts + ProductionDeltaTime)
+            return;
+        m_produce();
+        if (OnProducting != null) OnProducting();
+    }
+
+    /// <summary>
+    /// Runs every production missed while away and hands over what was made.
+    /// </summary>
+    public void GetProductionOffline(Action<GoodsGroup[]> cb)
+    {
+        List<GoodsGroup> got = new List<GoodsGroup>();
+        while (DateTimeManager.Now >= m_ts + ProductionDeltaTime)
+            got.AddRange(m_produce());
+        if (cb != null) cb(GoodsGroup.Abs(got.ToArray()));
+    }
+}
