@@ -1,0 +1,186 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The idle screen: the player practises (taps) to fill the level's process bars. It owns the
+/// level (LevelCtrl, built from the saved level fields) and the practice (PracticeAgent), and
+/// passes their events to its MainSceneView.
+/// </summary>
+public class MainScene : IScene
+{
+    LevelCtrl m_level;
+    PracticeAgent m_practice;
+    bool m_pause;
+    int m_baGua = -1;
+    float m_baGuaRate;
+
+    public MainSceneView SceneView { get; private set; }
+
+    public LevelInfo LevelInfo
+    {
+        get { return m_level; }
+    }
+
+    public PracticeInfo PracticeInfo
+    {
+        get { return m_practice; }
+    }
+
+    protected override bool OnInit()
+    {
+        base.OnInit();
+        m_practice = new PracticeAgent();
+        SceneView = new MainSceneView();
+        m_practice.OnInfoUpdate = SceneView.OnUpdatePracticeInfo;
+        m_practice.OnRun = SceneView.OnPracticeRun;
+        return SceneView.Init(this, transform);
+    }
+
+    void m_newLevel(long level, int process, bool faild, int phase, XNumber exp)
+    {
+        m_level = new LevelCtrl(level, process, faild, phase, exp);
+        m_bindLevel();
+    }
+
+    void m_bindLevel()
+    {
+        m_level.OnLevelEnd = SceneView.OnLevelEnd;
+        m_level.OnProcessEnd = SceneView.OnLevelProcessEnd;
+        m_level.OnProcessCancel = SceneView.OnLevelCancel;
+        m_level.OnProcessStart = SceneView.OnLevelProcess;
+        m_level.OnProcessFaild = SceneView.OnLevelFaild;
+        m_level.OnAddExp = SceneView.OnAddExp;
+        m_level.OnThunder = SceneView.OnThunder;
+    }
+
+    public override void Open()
+    {
+        if (!Inited)
+            return;
+        // The level may have moved on while the scene was closed (another save, a GM level).
+        m_newLevel(Player.Current.Level, Player.Current.SavedLevelProcess, Player.Current.SavedLevelFaild,
+            Player.Current.SavedLevelPhase, Player.Current.SavedLevelExp);
+        m_pause = false;
+        MessageCenter.Instance.AddListener("Screen_SimpleTap", m_onTap);
+        SceneView.Show(true);
+    }
+
+    public override void Close()
+    {
+        if (!Inited)
+            return;
+        MessageCenter.Instance.RemoveListener("Screen_SimpleTap", m_onTap);
+        Player.Current.SaveMainSceneLevelInfo();
+        SceneView.Show(false);
+    }
+
+    public void Show(bool bshow)
+    {
+        gameObject.SetActive(bshow);
+    }
+
+    public void Pause()
+    {
+        m_pause = true;
+    }
+
+    public void Resume()
+    {
+        m_pause = false;
+    }
+
+    public LevelInfo NewLevel()
+    {
+        LevelInfo info = m_level.NewLevel();
+        if (info != null)
+        {
+            Player.Current.SaveMainSceneLevelInfo();
+            SceneView.OnNewLevel(info);
+        }
+        return info;
+    }
+
+    public LevelInfo NewProcess()
+    {
+        return m_level.NewProcess();
+    }
+
+    public void LevelRetry()
+    {
+        m_level.Retry();
+    }
+
+    public void LevelCancel()
+    {
+        m_level.Cancel();
+    }
+
+    /// <summary>
+    /// Rebuilds the level from the player's level, e.g. after a GM code set it.
+    /// </summary>
+    public void ReloadLevel()
+    {
+        m_newLevel(Player.Current.Level, 1, false, 0, 0);
+        SceneView.ResetPracticeView();
+        SceneView.OnNewLevel(m_level);
+    }
+
+    public void AddLevelExp(XNumber exp)
+    {
+        if (!m_pause)
+            m_level.AddExp(exp);
+    }
+
+    /// <summary>
+    /// Offline play finished its own copy of the level; it becomes the current one.
+    /// </summary>
+    public void AddOfflineLevel(LevelCtrl level, LevelReward reward)
+    {
+        m_level = level;
+        m_bindLevel();
+        Player.Current.SaveMainSceneLevelInfo();
+        SceneView.ResetPracticeView();
+        SceneView.OnNewLevel(m_level);
+    }
+
+    /// <summary>
+    /// Each bagua tier lit by a fast practice adds a tenth more experience to each tap; the callback
+    /// hears whether a new tier was reached and the bonus it gives.
+    /// </summary>
+    public void SetBaGuaByTap(int idx, Action<bool, float> cb)
+    {
+        bool badd = idx > m_baGua;
+        m_baGua = idx;
+        m_baGuaRate = (idx + 1) * 0.1f;
+        if (cb != null)
+            cb(badd, m_baGuaRate);
+    }
+
+    void m_onTap(GameMessage msg)
+    {
+        // Taps on a button belong to the UI, not to practice.
+        GameObject go = msg.Param[0] as GameObject;
+        if (m_pause || (go != null && go.GetComponentInParent<Button>() != null))
+            return;
+        XNumber exp = m_practice.Run() * (XNumber)(1 + m_baGuaRate);
+        Player.Current.PracticeCount += 1;
+        Player.Current.TotalPracticeCount += 1;
+        SceneView.OnTap((Vector2)msg.Sender, m_practice.CritType, false);
+        m_level.AddExp(exp);
+    }
+
+    void Update()
+    {
+        if (!Inited || m_pause)
+            return;
+        m_level.Update();
+        m_practice.UpdateRunRate();
+        if (m_practice.RunSpeed < 5)
+        {
+            m_baGua = -1;
+            m_baGuaRate = 0;
+        }
+        SceneView.OnUpdate(Time.deltaTime);
+    }
+}
