@@ -60,7 +60,7 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
 
     public XNumber Exp
     {
-        get { return m_config.Get<XNumber>("exp") ?? (XNumber)0; }
+        get { return m_config.Get<XNumber>("exp"); }
     }
 
     public XNumber MaxExp
