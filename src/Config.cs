@@ -147,6 +147,10 @@ public class Config : TValueCellMap<ConfigValue>
 		return Add(new ConfigValue(field, typeof(T),fromHandle,toHandle,ConfigValueFlag.Normal));
 	}
 	
+	protected ConfigValue Define<T>(string field,ConfigValue.PerserValueHandle fromHandle){
+		return Define<T>(field,fromHandle,null);
+	}
+	
 	/// <summary>
 	/// Define the specified field and flags.
 	/// </summary>

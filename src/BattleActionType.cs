@@ -1,0 +1,13 @@
+/// <summary>
+/// Kind of battle action.
+/// </summary>
+public enum BattleActionType
+{
+    Attack = 0,
+    CallImmortal,
+    Position,
+    Leave,
+    Callback,
+    BattleEnd,
+    Over,
+}

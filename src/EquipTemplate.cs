@@ -1,0 +1,7 @@
+/// <summary>
+/// Equipment template (class), the number from the equipment configs.
+/// </summary>
+public enum EquipTemplate
+{
+    None = 0,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Body states a role has.
+/// </summary>
+public enum RoleBodyState
+{
+    Death = 0,
+}
