@@ -11,6 +11,9 @@ public class GuideBase
     [StructLayout(LayoutKind.Sequential)]
     protected struct GuideStep
     {
+        // Steps of the main-screen guide in order; a saved state of 0 starts at the first.
+        public const int qigong = 0, skill = 1, skill_learn = 2, meridian = 3;
+
         public GuideStep(int id, Action act)
         {
             this.id = id;

@@ -294,7 +294,7 @@ public class View_MultyClone : PlayerSkillView
                 }
                 else
                 {
-                    view.FlyExp(false);
+                    view.FlyExp(false, null);
                 }
             }
         }

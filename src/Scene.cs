@@ -599,7 +599,7 @@ public class MoveAgentManager
             }
         }
     }
-    public void Stop(int id,Action<Vector3> callback)
+    public void Stop(int id,Action<Vector3> callback = null)
     {
         for (int i = _moveRoles.Count - 1; i >= 0; i--)
         {

@@ -29,7 +29,7 @@ class WindowAutoClose : MonoBehaviour
         {
             // The background tips are used only when there is no text field of its own and the
             // window closes on a background click.
-            if (MessageText == null && m_win.CloseBg != Window.ClickBgType.NONE)
+            if (MessageText == null && m_win.CloseBg != Window.CloseBgMode.None)
             {
                 m_useUICloseBG = true;
             }

@@ -757,6 +757,11 @@ public class XScrollView : UIBehaviour, IDragHandler, IEndDragHandler, IBeginDra
         return Add(data, m_items.Count, TempItem);
     }
 
+    public XScrollItem Add(object data, int at)
+    {
+        return Add(data, at, TempItem);
+    }
+
     public XScrollItem Add(object data, int at, RectTransform temp)
     {
         if(temp == null){
