@@ -1,14 +1,14 @@
 /// <summary>
-/// Building kinds of the XueYu world, read by name from building_class's "type".
+/// Kind of building (its Building* class); named in the configs.
 /// </summary>
 public enum BuildingType
 {
+    Home = 0,
     Blacksmith,
-    Home,
+    Workshop,
     Hospital,
     Post,
     Pub,
     Shop,
-    Workshop,
     Max,
 }

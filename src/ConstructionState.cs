@@ -1,9 +1,9 @@
 /// <summary>
-/// A building's or mine's state, saved as its number ("state"); NONE is a ruin never repaired.
+/// State of a building or mine; saved as its number.
 /// </summary>
 public enum ConstructionState
 {
-    NONE,
+    NONE = 0,
     Normal,
     Damage,
     Destroy,

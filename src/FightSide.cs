@@ -1,8 +1,8 @@
 /// <summary>
-/// The two sides of a tap fight.
+/// Side in a tap fight: A is the player's.
 /// </summary>
 public enum FightSide
 {
-    A,
-    B,
+    A = 0,
+    B = 1,
 }

@@ -1,12 +1,12 @@
 /// <summary>
-/// Mine kinds of the XueYu world, read from the mine table's "type".
+/// Kind of mine (its Mine* class); named in the configs.
 /// </summary>
 public enum MineType
 {
-    Water,
+    Water = 0,
     Herb,
     Iron,
-    Wood,
     Solid,
+    Wood,
     Max,
 }

@@ -1,11 +1,9 @@
 /// <summary>
-/// Which TaskAgent runs a task, read by name from the task table's "class": Normal is done by
-/// talking (TaskManager.Over), BodyLevel by the body level, ConstructionCount by repairs.
+/// What a task checks (its Task* class); named in the task table; Max is none.
 /// </summary>
 public enum TaskClass
 {
-    Normal,
-    BodyLevel,
-    ConstructionCount,
-    Max,
+    BodyLevel = 0,
+    ConstructionCount = 1,
+    Max = 2,
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// A task's state; the task table and the save hold it as its number (0 None ... 7 ERR).
+/// State of a task; saved as its number.
 /// </summary>
 public enum TaskState
 {
@@ -8,8 +8,8 @@ public enum TaskState
     Begin = 2,
     Waiting = 3,
     Finish = 4,
-    Failed = 5,
-    Over = 6,
+    Over = 5,
+    Failed = 6,
     ERR = 7,
     Max = 8,
 }

@@ -1,9 +1,9 @@
 /// <summary>
-/// Main-line or side task, read by name from the task table's "type".
+/// Main or branch task; named in the task table.
 /// </summary>
 public enum TaskType
 {
-    Main,
-    Branch,
-    Max,
+    Main = 0,
+    Branch = 1,
+    Max = 2,
 }

@@ -1,10 +1,10 @@
 /// <summary>
-/// How a think agent picks among its cells.
+/// How a think-tree node runs its children.
 /// </summary>
 public enum ThinkType
 {
+    Sequence = 0,
     Scelect,
-    Random,
-    Sequence,
     Parallel,
+    Random,
 }
