@@ -116,6 +116,19 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
         return m_configs;
     }
 
+    public WorkshopProductionConfig Get(long id)
+    {
+        return Array.Find(m_configs, (c) => c.ID == id);
+    }
+
+    /// <summary>
+    /// The productions of the workshop building with this config id.
+    /// </summary>
+    public WorkshopProductionAgent[] GetProductions(long buildingId)
+    {
+        return m_agents.FindAll((a) => a.BuildingID == buildingId).ToArray();
+    }
+
     /// <summary>
     /// ms between two productions.
     /// </summary>

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// 工坊: once repaired, its workshop_list row (same id) unlocks and its productions can be staffed
+/// through WorkshopManager.
+/// </summary>
+public class BuildingWorkshop : Building
+{
+    public BuildingWorkshop(int sceneid, BuildingConfig cfg) : base(sceneid, cfg)
+    {
+        CommandCell info = Commands.Clone(Singleton<GameCommands>.Instance._WorkshopInfo);
+        if (info != null)
+        {
+            info.SetParam(this);
+            baseFunction(info);
+        }
+    }
+
+    public bool BUnlock
+    {
+        get
+        {
+            WorkshopProductionConfig cfg = WorkshopManager.Instance.Get(ConfigId);
+            return cfg != null && cfg.BUnlock;
+        }
+    }
+
+    public IEnumerable<WorkshopProductionAgent> AllProdctionItem
+    {
+        get { return WorkshopManager.Instance.GetProductions(ConfigId); }
+    }
+
+    protected override bool OnPrepair()
+    {
+        if (!base.OnPrepair())
+            return false;
+        WorkshopProductionConfig cfg = WorkshopManager.Instance.Get(ConfigId);
+        if (cfg != null)
+            cfg.BUnlock = true;
+        return true;
+    }
+}
