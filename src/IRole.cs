@@ -1,4 +1,5 @@
 public interface IRole : IEntity{
+	RoleModeView Mode { get; }
 }
 
 /// <summary>

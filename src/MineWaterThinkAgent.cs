@@ -42,8 +42,8 @@ public class MineWaterThinkAgent : ThinkAgent<MineWater>
                     {
                         var dlg = WindowsRoot.Open<UIDialog>();
                         dlg.Clear();
-                        dlg.AddWord(Player.Current, "这就是铁匠说的<color=#00bb00ff>枯井</color>，似乎废弃久已！", "你观察了片刻，看到绳子", role_side: UIDialog.RoleSide.Left,
-                            commands: new CommandCell[] {
+                        dlg.AddWord(Player.Current, "这就是铁匠说的<color=#00bb00ff>枯井</color>，似乎废弃久已！", "你观察了片刻，看到绳子", side: UIDialog.RoleSide.Left,
+                            menu: new CommandCell[] {
                                             new CommandCell(null, "拉绳子上来", (p) => {
                                                 // Storing 1 before closing means a later visit
                                                 // resumes at the box. The box dialog is chained
@@ -54,7 +54,7 @@ public class MineWaterThinkAgent : ThinkAgent<MineWater>
                                                 dlg.Close();
                                             })
                             }
-                            ,roleDisabledMode: UIDialog.RoleDisableShowMode.Hide
+                            ,disableMode: UIDialog.RoleDisableShowMode.Hide
                             );
                         dlg.Say();
                     };

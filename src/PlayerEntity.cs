@@ -89,7 +89,7 @@ public class PlayerEntity : Role
 		}
 
 		int cost = xueyu.World.FoodCost * days;
-		long left = Warehouse.Count(GoodsManager.Instance.FoodID);
+		long left = (long)Warehouse.Count(GoodsManager.Instance.FoodID);
 		// When stock exactly equals the cost, the else branch runs: all food is removed and 0 is
 		// returned, so no shortage is counted.
 		if (left > cost)
@@ -110,7 +110,7 @@ public class PlayerEntity : Role
 	{
 		if (this.DeathBy == DeathBy.Hunger)
 		{
-			long foodLeft = Warehouse.Count(GoodsManager.Instance.FoodID);
+			long foodLeft = (long)Warehouse.Count(GoodsManager.Instance.FoodID);
 			if (foodLeft > 0)
 			{
 				// Starvation only counts while no food is left; otherwise the player stays Idle.

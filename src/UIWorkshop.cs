@@ -266,8 +266,8 @@ public class UIWorkshop : Window
                 {
                     white = "ff0000ff";
                 }
-                GoodsItem item = GoodsManager.Instance.Get(sgs.id);
-                txt = string.Format("{0} <color=#{1}>{2}X{3}</color>",  txt, white, item == null? "error" : item.Name, ShowNumber.ToString(needCount, true));
+                GoodsItem goods = GoodsManager.Instance.Get(sgs.id);
+                txt = string.Format("{0} <color=#{1}>{2}X{3}</color>",  txt, white, goods == null? "error" : goods.Name, ShowNumber.ToString(needCount, true));
             }
             sources.text = txt;
         }
