@@ -83,8 +83,9 @@ public class WorldCore : Singleton<WorldCore>, IArchive
     }
 
     /// <summary>
-    /// Visits a world: a world still being opened up moves one step on (bProcess), a cleared one
-    /// can be visited again once its cooldown is over. The reward goes to the warehouse.
+    /// Visits a world: a world still being opened up is fought for in the tap fight (FightScene),
+    /// and a win moves it one step on (bProcess); a cleared one can be visited again once its
+    /// cooldown is over, with no fight. The reward goes to the warehouse.
     /// </summary>
     public void Visit(int id, Action<bool, bool> cb)
     {
@@ -95,7 +96,45 @@ public class WorldCore : Singleton<WorldCore>, IArchive
             return;
         }
         CurVisit = a;
-        bool bProcess = a.Process < a.Count;
+        if (a.Process >= a.Count)
+        {
+            m_visitDone(a, false, cb);
+            return;
+        }
+        SceneMgr.Instance.Open<FightScene>((fs) =>
+        {
+            fs.AddFighter(FightSide.A, m_fighter(Player.Current.UID, Player.Current.Name, Player.Current.Level,
+                Player.Current.CurDao, Player.Current.AttributeSet.Get("practice_power"), Player.Current.Mode, PlayerSkillCore.Instance.GetAllSkillInfo()));
+            fs.AddFighter(FightSide.B, m_fighter(-a.ID, a.Name, a.Level, 0, 0, null, null));
+            fs.OnFightEnd = (win) =>
+            {
+                fs.OnFightEnd = null;
+                SceneMgr.Instance.Open<MainScene>();
+                if (win)
+                    m_visitDone(a, true, cb);
+                else if (cb != null)
+                    cb(false, false);
+            };
+            fs.StartFight();
+        });
+    }
+
+    /// <summary>
+    /// A fighter of the given level: 100 life, 10 attack (plus the tap power), 2 defence and 5
+    /// damage a second a level; so of two fighters of one level, the one who taps wins.
+    /// </summary>
+    static FightRoleData m_fighter(int uid, string name, long level, XNumber dao, XNumber tap, IModeView mode, PlayerSkillInfo[] skills)
+    {
+        return new FightRoleData
+        {
+            uid = uid, name = name, level = level, dao = dao, modeView = mode, skills = skills,
+            hp = 100 * level, at = 10 * level + tap, def = 2 * level, dps = 5 * level,
+            crit_rate = 0.05, crit_damage = 1,
+        };
+    }
+
+    void m_visitDone(WorldAgent a, bool bProcess, Action<bool, bool> cb)
+    {
         RewardConfigItem reward = a.VisitSuccess();
         if (reward == null)
         {

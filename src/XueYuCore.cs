@@ -2,7 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// 雪狱: the worlds of Config/SceneConfigs. Each world's visits, level and workshop time are kept
-/// in its config row, which is what is saved; a world is built the first time it is asked for.
+/// in its config row, which is what is saved; a world is built and initialised the first time it
+/// is asked for.
 /// </summary>
 public class XueYuCore : Singleton<XueYuCore>, IArchive
 {
@@ -74,6 +75,7 @@ public class XueYuCore : Singleton<XueYuCore>, IArchive
                 return null;
             world = new XueYuWorld(cfg);
             m_worlds[id] = world;
+            world.Init();
         }
         return world;
     }
