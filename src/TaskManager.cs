@@ -17,6 +17,7 @@ public class TaskManager : Singleton<TaskManager>, IArchive
 
     TaskConfig[] m_configs = new TaskConfig[0];
     List<TaskAgent> m_tasks = new List<TaskAgent>();
+    Dictionary<TaskInfo, TaskState> m_states = new Dictionary<TaskInfo, TaskState>();
     int m_saveVersion = -1;
 
     public TaskManager()
@@ -52,11 +53,13 @@ public class TaskManager : Singleton<TaskManager>, IArchive
         m_configs = Configs<TaskConfigs, TaskConfig>.Instance.CloneAll() ?? new TaskConfig[0];
         CoreArchive.Load(m_configs, data);
         m_tasks.Clear();
+        m_states.Clear();
         for (int i = 0; i < m_configs.Length; i++)
         {
             TaskAgent t = m_create(m_configs[i]);
             t.OnStateAction = m_onState;
             m_tasks.Add(t);
+            m_states[t] = t.State;
         }
         m_saveVersion = CoreArchive.Version(m_configs);
         return true;
@@ -71,8 +74,20 @@ public class TaskManager : Singleton<TaskManager>, IArchive
         return new TaskAgent(cfg);
     }
 
+    /// <summary>
+    /// A task that goes from Finish to Over gives its rewards (a failed one gives none); it is
+    /// over for good, so they are given once.
+    /// </summary>
     void m_onState(TaskInfo t)
     {
+        TaskState last;
+        m_states.TryGetValue(t, out last);
+        m_states[t] = t.State;
+        if (t.State == TaskState.Over && last == TaskState.Finish && t.Rewards != null)
+        {
+            for (int i = 0; i < t.Rewards.Length; i++)
+                Player.Current.Warehouse.Add(t.Rewards[i].id, t.Rewards[i].count, t.Rewards[i].param);
+        }
         if (t.State == TaskState.Over)
             Setup();
         if (OnTaskEvent != null) OnTaskEvent(t);

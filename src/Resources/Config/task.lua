@@ -1,0 +1,6 @@
+-- XueYu tasks: state is a TaskState number (0 None); class names a Task* class (ConstructionCount param "building or mine config id;count"); reward "goods;count|..."
+return {
+	M001={id="M001"; name="铁匠铺"; desc="修好铁匠铺 {process}"; info="雪域的铁匠铺已经荒废，修好它"; pre=""; param="1002;1"; process=1; group=1; index=1; auto_next=1; reward="900004;200|200001;10"; state=0; type="Main"; class="ConstructionCount"; begin_npc=0; finish_npc=0; begin_dlg="M001_begin"; process_dlg="M001_process"; finish_dlg="M001_finish"; begin_btn_text="接受"; process_btn_text="知道了"; finish_btn_text="完成"},
+	M002={id="M002"; name="枯井"; desc="修好枯井 {process}"; info="铁匠说枯井下藏着食物"; pre="M001"; param="2001;1"; process=1; group=1; index=2; auto_next=1; reward="900005;50"; state=0; type="Main"; class="ConstructionCount"; begin_npc=0; finish_npc=0; begin_dlg="M002_begin"; process_dlg="M002_process"; finish_dlg="M002_finish"; begin_btn_text="接受"; process_btn_text="知道了"; finish_btn_text="完成"},
+	M003={id="M003"; name="杂货铺"; desc="修好杂货铺 {process}"; info="把食物送到铁匠那里之前，先修好杂货铺"; pre="M002"; param="1003;1"; process=1; group=1; index=3; auto_next=1; reward="900004;500"; state=0; type="Main"; class="ConstructionCount"; begin_npc=0; finish_npc=0; begin_dlg="M003_begin"; process_dlg="M003_process"; finish_dlg="M003_finish"; begin_btn_text="接受"; process_btn_text="知道了"; finish_btn_text="完成"},
+}
