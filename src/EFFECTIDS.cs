@@ -1,0 +1,21 @@
+/// <summary>
+/// Effect ids; configs name them ("effect_id") and effect_configs rows are keyed by the number.
+/// </summary>
+public enum EFFECTIDS
+{
+    NON = 0,
+    EFFECT_ATTR_All_POWER,
+    EFFECT_ATTR_BODY_EXP_INC,
+    EFFECT_ATTR_DAO_REWARD_INC,
+    EFFECT_ATTR_EXP,
+    EFFECT_ATTR_INC_BASE_POWER,
+    EFFECT_ATTR_MAXLIFE_ADD,
+    EFFECT_ATTR_MERIDIAN_POWER_ADD,
+    EFFECT_ATTR_MERIDIAN_POWER_INC,
+    EFFECT_ATTR_SKILL_ALL_CD,
+    EFFECT_ATTR_TREASURE_TIME,
+    EFFECT_CHANGE_BATTLE_ATTR,
+    EFFECT_GOODS_DAHUANDAN,
+    EFFECT_GOODS_DAODAN,
+    EFFECT_GOODS_GIFT,
+}
