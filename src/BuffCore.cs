@@ -97,6 +97,26 @@ public class BuffCore : Singleton<BuffCore>, IArchive
         }
     }
 
+    /// <summary>
+    /// Starts buff id now (a running one of the same id starts over); refused with the goods
+    /// error text while another buff of the same effect runs, unless same_effect_add.
+    /// </summary>
+    public string Start(long id)
+    {
+        BuffConfig cfg = Array.Find(m_configs, (c) => c.ID == id);
+        if (cfg == null)
+            return GoodsErrCode.Instance.BuffFailed;
+        BuffInfo info = new BuffInfo(cfg);
+        BuffInfo old = m_buffs.Find((b) => b.ID == id);
+        if (old == null && ExistEffect(info.EFFECTID) && !cfg.Get<bool>("same_effect_add"))
+            return GoodsErrCode.Instance.BuffSame;
+        if (old != null)
+            m_stop(old, false);
+        cfg.Set<long>("use_ts", DateTimeManager.Now);
+        m_start(info);
+        return null;
+    }
+
     public BuffInfo[] GetAllBuffInfo()
     {
         return m_buffs.ToArray();

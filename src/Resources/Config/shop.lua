@@ -5,4 +5,7 @@ return {
 	[3]={id=3; goods_id=100003; price=500; count=1; buy_cost=900001; auto_use=0},
 	[4]={id=4; goods_id=900005; price=20; count=10; buy_cost=900001; auto_use=0},
 	[5]={id=5; goods_id=200001; price=20; count=10; buy_cost=900001; auto_use=0},
+	[6]={id=6; goods_id=100004; price=100; count=1; buy_cost=900001; auto_use=0},
+	[7]={id=7; goods_id=100005; price=100; count=1; buy_cost=900001; auto_use=0},
+	[8]={id=8; goods_id=100006; price=100; count=1; buy_cost=900001; auto_use=0},
 }
