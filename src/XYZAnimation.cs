@@ -36,7 +36,7 @@ public class XYZAnimation : MonoBehaviour
         {
             if (value > 0)
             {
-                FPS = Mathf.Max(1, Mathf.RoundToInt(GetFrameCount() / value));
+                FPS = Math.Max(1, (int)Math.Round(GetFrameCount() / value));
             }
         }
     }
@@ -142,7 +142,7 @@ public class XYZAnimation : MonoBehaviour
             return;
         }
         m_time += Time.deltaTime;
-        float frameTime = 1f / Mathf.Max(FPS, 1);
+        float frameTime = 1f / Math.Max(FPS, 1);
         while (m_playing && !m_paused && m_time >= frameTime)
         {
             m_time -= frameTime;
