@@ -11,7 +11,7 @@ public class UIButton : ToBehaviour
 {
     public Action<string> ClickAction;
     public Action<string> OnState;
-    string m_state = string.Empty;
+    [SerializeField] string m_state = string.Empty;
 
     public string CurState
     {
