@@ -1,5 +1,5 @@
--- rows are keyed by the EFFECTIDS number of effect_id (EffectConfigs.getID)
 return {
+	-- rows are keyed by the EFFECTIDS number of effect_id (EffectConfigs.getID)
 	{effect_id="EFFECT_ATTR_All_POWER"; name="eff_name_effect_attr_all_power"; desc="eff_desc_effect_attr_all_power"; is_percent=1},
 	{effect_id="EFFECT_ATTR_BODY_EXP_INC"; name="eff_name_effect_attr_body_exp_inc"; desc="eff_desc_effect_attr_body_exp_inc"; is_percent=1},
 	{effect_id="EFFECT_ATTR_DAO_REWARD_INC"; name="eff_name_effect_attr_dao_reward_inc"; desc="eff_desc_effect_attr_dao_reward_inc"; is_percent=1},

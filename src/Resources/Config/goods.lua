@@ -1,6 +1,6 @@
--- type is the GoodsType number: RMB=1 Gold=2 Dao=3 Immortal=4 Dan=5 Mat=6 Goods=7 Formula=8 Formula_Dan=9 Gift=10 Equip=11 Worker=12 BodyExp=13
--- quality is the GoodsQuality number: Gray=0 White=1 Green=2 Blue=3 Purple=4 Yellow=5 Red=6
 return {
+	-- type is the GoodsType number: RMB=1 Gold=2 Dao=3 Immortal=4 Dan=5 Mat=6 Goods=7 Formula=8 Formula_Dan=9 Gift=10 Equip=11 Worker=12 BodyExp=13
+	-- quality is the GoodsQuality number: Gray=0 White=1 Green=2 Blue=3 Purple=4 Yellow=5 Red=6
 	[1]={id=1; name="goods_name_1"; desc="goods_desc_1"; icon="Icon/Goods/select"; type=7; quality=1; price=0; buy_cost=0; max_stack=1},
 	[2]={id=2; name="goods_name_2"; desc="goods_desc_2"; icon="Icon/Goods/random"; type=7; quality=1; price=0; buy_cost=0; max_stack=1},
 	[3]={id=3; name="goods_name_3"; desc="goods_desc_3"; icon="Icon/Goods/lock"; type=7; quality=1; price=0; buy_cost=0; max_stack=1},

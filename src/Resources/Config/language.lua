@@ -1,5 +1,5 @@
--- UI and config texts: one row a key (the row id), one column a language
 return {
+	-- UI and config texts: one row a key (the row id), one column a language
 	UIActivity_Activity_VersionFixed_Version = { zh_CN = "当前版本：{0}  最新版本：{1}"; zh_TW = "當前版本：{0}  最新版本：{1}"; zh_HK = "當前版本：{0}  最新版本：{1}" },
 	UICharge_CantCharge = { zh_CN = "暂时无法充值"; zh_TW = "暫時無法充值"; zh_HK = "暫時無法充值" },
 	UIGiftCodeBox_SavedGames_List_Auto_Upload_Text = { zh_CN = "自动存档"; zh_TW = "自動存檔"; zh_HK = "自動存檔" },
