@@ -1,5 +1,5 @@
--- id = the BattleAttributeIDS number of effect_id (None/non = 0, then in this order)
 return {
+	-- id = the BattleAttributeIDS number of effect_id (None/non = 0, then in this order)
 	[1]={id=1; effect_id="hp_max"; name="attr_name_hp_max"; desc="attr_desc_hp_max"; is_percent=0},
 	[2]={id=2; effect_id="mp_max"; name="attr_name_mp_max"; desc="attr_desc_mp_max"; is_percent=0},
 	[3]={id=3; effect_id="hp_body"; name="attr_name_hp_body"; desc="attr_desc_hp_body"; is_percent=0},

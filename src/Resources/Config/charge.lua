@@ -1,5 +1,5 @@
--- store items; ids are the store product ids (item2 = month card, item7 = year card)
 return {
+	-- store items; ids are the store product ids (item2 = month card, item7 = year card)
 	item1={id="item1"; name="charge_name_item1"; desc="charge_desc_item1"; icon="Icon/Charge/1"; gold=60; immortal=0; rate=1},
 	item2={id="item2"; name="charge_name_item2"; desc="charge_desc_item2"; icon="Icon/Charge/moon"; gold=300; immortal=0; rate=1},
 	item3={id="item3"; name="charge_name_item3"; desc="charge_desc_item3"; icon="Icon/Charge/3"; gold=300; immortal=10; rate=1},

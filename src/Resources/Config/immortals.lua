@@ -1,5 +1,5 @@
--- immortals; mode = role_mode id; race_type = racetype_configs id; cost goods is 900003
 return {
+	-- immortals; mode = role_mode id; race_type = racetype_configs id; cost goods is 900003
 	[1]={id=1; name="imm_name_1"; desc="imm_desc_1"; mode=101; max_level=100; weight=100; race_type=1; cost_base=10; cost_factor=1.1; effect="EFFECT_ATTR_All_POWER"; effect_step=0.05; power_inc=10; change_immortal=10; color=1; level=0; count=0; global_attr=""; global_attr_value=0;
 		s_h=1; s_a=1; s_d=1; b_h=1; b_a=1; b_d=1; gs_h=0; gs_a=0; gs_d=0; gb_h=0; gb_a=0; gb_d=0; grow=0; max_grow=100; grow_ok_c=10; grow_c=10; grow_cost_id=200001; tiger=100; max_tiger=100; star=0; star_max=5; star_factor=0.1; star_grow_factor=10; star_cost_step=1; compos_goods=0; compose_count=999999},
 	[2]={id=2; name="imm_name_2"; desc="imm_desc_2"; mode=102; max_level=100; weight=60; race_type=2; cost_base=50; cost_factor=1.12; effect="EFFECT_ATTR_EXP"; effect_step=0.05; power_inc=30; change_immortal=10; color=2; level=0; count=0; global_attr=""; global_attr_value=0;

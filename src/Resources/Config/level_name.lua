@@ -1,5 +1,5 @@
--- realm stages by level range; title = realm, name = stage; the last level of each realm calls down thunder
 return {
+	-- realm stages by level range; title = realm, name = stage; the last level of each realm calls down thunder
 	[1]={id=1; min_level=1; max_level=3; thunder_count=0; phase_value=0; title="lv_title_1"; name="lv_name_early"; choke_desc="lv_choke"},
 	[2]={id=2; min_level=4; max_level=6; thunder_count=0; phase_value=0; title="lv_title_1"; name="lv_name_mid"; choke_desc="lv_choke"},
 	[3]={id=3; min_level=7; max_level=9; thunder_count=0; phase_value=0; title="lv_title_1"; name="lv_name_late"; choke_desc="lv_choke"},

@@ -1,5 +1,5 @@
--- active skills; ids 10001-10006 pick their scene views (PlayerSkillView.GetSkillView); cost_type is a goods id; state is a SkillState name
 return {
+	-- active skills; ids 10001-10006 pick their scene views (PlayerSkillView.GetSkillView); cost_type is a goods id; state is a SkillState name
 	[10001]={id=10001; name="skill_name_10001"; desc="skill_desc_10001"; icon="Icon/Skill/multy_power"; effect_id="EFFECT_ATTR_All_POWER"; effect_value=1; effect_upgrade=0.1; unlock_level=5; active_time=30; cool_down=600; cost_base=10; cost_factor=1; cost_type=900002; state="Lock"},
 	[10002]={id=10002; name="skill_name_10002"; desc="skill_desc_10002"; icon="Icon/Skill/multy_clone"; effect_id="EFFECT_ATTR_EXP"; effect_value=1; effect_upgrade=0.1; unlock_level=10; active_time=30; cool_down=900; cost_base=20; cost_factor=1; cost_type=900002; state="Lock"},
 	[10003]={id=10003; name="skill_name_10003"; desc="skill_desc_10003"; icon="Icon/Skill/crit"; effect_id="EFFECT_ATTR_INC_BASE_POWER"; effect_value=0.5; effect_upgrade=0.05; unlock_level=15; active_time=30; cool_down=900; cost_base=30; cost_factor=1; cost_type=900002; state="Lock"},

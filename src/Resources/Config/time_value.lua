@@ -1,5 +1,5 @@
--- id is the TimeMeasurement name (Hour=1 ... KalpaYang=7); value is world seconds in one unit
 return {
+	-- id is the TimeMeasurement name (Hour=1 ... KalpaYang=7); value is world seconds in one unit
 	{id="Hour"; desc="时辰"; value=60},
 	{id="Day"; desc="日"; value=720},
 	{id="Month"; desc="月"; value=21600},

@@ -1,5 +1,5 @@
--- gold: charge gold needed to reach the next level
 return {
+	-- gold: charge gold needed to reach the next level
 	[0]={id=0; gold=60; offline_dao=0; world_cd=0; meridian_recover=0; boss_exp=0; free_xunfang=0; shop_rate=1; auto_tap=0; xunfang_rate=0; desc="vip_desc_0"},
 	[1]={id=1; gold=300; offline_dao=0.1; world_cd=60000; meridian_recover=600000; boss_exp=0.05; free_xunfang=1; shop_rate=0.95; auto_tap=0; xunfang_rate=0.05; desc="vip_desc_1"},
 	[2]={id=2; gold=1000; offline_dao=0.2; world_cd=120000; meridian_recover=1200000; boss_exp=0.1; free_xunfang=2; shop_rate=0.9; auto_tap=1; xunfang_rate=0.1; desc="vip_desc_2"},

@@ -1,5 +1,5 @@
--- id = class*100 + type as EquipInfoTempConfigs.CalcID builds it: class = EquipType number + level/10, type = EquipTemplate number
 return {
+	-- id = class*100 + type as EquipInfoTempConfigs.CalcID builds it: class = EquipType number + level/10, type = EquipTemplate number
 	[0]={id=0; class=0; type=0; goods_id=600101},
 	[1]={id=1; class=0; type=1; goods_id=600102},
 	[2]={id=2; class=0; type=2; goods_id=600102},

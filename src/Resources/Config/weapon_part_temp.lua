@@ -1,5 +1,5 @@
--- id = class*100 + type: class = EquipType number, type = EquipTemplate number; attrN = BattleAttributeIDS name, rateN its base rate
 return {
+	-- id = class*100 + type: class = EquipType number, type = EquipTemplate number; attrN = BattleAttributeIDS name, rateN its base rate
 	[0]={id=0; class=0; type=0; attr1="at_body_add"; rate1=1; attr2="at_soul_add"; rate2=0.5; attr3="crit_add"; rate3=0.3},
 	[1]={id=1; class=0; type=1; attr1="at_body_add"; rate1=1; attr2="at_soul_add"; rate2=0.5; attr3="crit_add"; rate3=0.3},
 	[2]={id=2; class=0; type=2; attr1="at_body_add"; rate1=1; attr2="at_soul_add"; rate2=0.5; attr3="crit_add"; rate3=0.3},
