@@ -104,11 +104,11 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
     }
 
     /// <summary>
-    /// Workshops open with the workers the player has.
+    /// Workshops unlocked (their building repaired, BuildingWorkshop).
     /// </summary>
     public int UnlockCount
     {
-        get { return Array.FindAll(m_configs, (c) => c.Get<int>("unlock") <= m_people).Length; }
+        get { return Array.FindAll(m_configs, (c) => c.BUnlock).Length; }
     }
 
     public WorkshopProductionConfig[] GetAll()
