@@ -34,16 +34,17 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
     }
 
     /// <summary>
-    /// {people=N;ts=T;items={{id=..;cur_people=..;work_state=..},...}}
+    /// {people=N;ts=T;items={{id=..;cur_people=..;work_state=..},...};unlocked={workshop ids}}
     /// </summary>
     public string getSaveString()
     {
-        return string.Format("{{people={0};ts={1};items={2}}}", m_people, m_ts, CoreArchive.ToString(m_items().ToArray()));
+        string unlocked = string.Join(",", Array.ConvertAll(Array.FindAll(m_configs, (c) => c.BUnlock), (c) => c.ID.ToString()));
+        return string.Format("{{people={0};ts={1};items={2};unlocked={{{3}}}}}", m_people, m_ts, CoreArchive.ToString(m_items().ToArray()), unlocked);
     }
 
     public object getSaveData(bool noVersion = false)
     {
-        int v = Math.Max(m_version, CoreArchive.Version(m_items().ToArray()));
+        int v = Math.Max(Math.Max(m_version, CoreArchive.Version(m_items().ToArray())), CoreArchive.Version(m_configs));
         if (m_saveVersion < v || noVersion)
         {
             m_saveVersion = v;
@@ -60,6 +61,15 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
         m_ts = tb != null && tb["ts"] != null ? Convert.ToInt64(tb["ts"]) : DateTimeManager.Now;
         if (tb != null)
             CoreArchive.Load(m_items().ToArray(), tb["items"] as LuaTable);
+        LuaTable unlocked = tb != null ? tb["unlocked"] as LuaTable : null;
+        if (unlocked != null)
+        {
+            foreach (LuaTable.TablePair kv in unlocked)
+            {
+                WorkshopProductionConfig c = Get(Convert.ToInt64(kv.value));
+                if (c != null) c.BUnlock = true;
+            }
+        }
         m_agents.Clear();
         for (int i = 0; i < m_configs.Length; i++)
         {
@@ -72,7 +82,7 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
             }
         }
         m_version = 0;
-        m_saveVersion = CoreArchive.Version(m_items().ToArray());
+        m_saveVersion = Math.Max(CoreArchive.Version(m_items().ToArray()), CoreArchive.Version(m_configs));
         return true;
     }
     //------------------------------------------
