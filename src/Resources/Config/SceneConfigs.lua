@@ -1,5 +1,5 @@
--- XueYu worlds: size in tiles, the player's start, fog groups (events = entity ids of entityList, monsters = MonsterConfigs ids), entities (eventType + config_id of building_class/mine_class, param overrides)
 return {
+	-- XueYu worlds: size in tiles, the player's start, fog groups (events = entity ids of entityList, monsters = MonsterConfigs ids), entities (eventType + config_id of building_class/mine_class, param overrides)
 	XueYuScene={id="XueYuScene"; name="雪域"; map="Map/XueYu_1"; desc="冰封千里的雪域"; tileWidth=1; tileWidthMeter=20; levelLimit=1; width=12; height=12; moveTime=1; timeScale=2; foodCost=1; player_position_x=2; player_position_y=2; fog_info="";
 		eventsGroup={
 			{visible=true; min_monster_count=0; max_monster_count=0; areas={{x=0;y=0;width=6;height=6}}; events={{id=101;visible=true},{id=201;visible=true}}; monsters={}},

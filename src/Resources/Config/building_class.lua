@@ -1,5 +1,5 @@
--- XueYu buildings: type names a Building* class; upgrade_items "goods;count|..." (a repair costs up to a tenth of it); state 0 = a ruin never repaired, 1 = normal
 return {
+	-- XueYu buildings: type names a Building* class; upgrade_items "goods;count|..." (a repair costs up to a tenth of it); state 0 = a ruin never repaired, 1 = normal
 	[1001]={id=1001; name="洞府"; desc="你在雪域的落脚之处"; key_word="府"; type="Home"; level=1; max_level=5; durable=100; max_durable=100; state=1; power=10; warehouse_capacity=1000; upgrade_items="200001;20|900004;200"},
 	[1002]={id=1002; name="铁匠铺"; desc="炉火早已熄灭"; key_word="铁"; type="Blacksmith"; level=1; max_level=5; durable=0; max_durable=100; state=0; power=10; warehouse_capacity=100; upgrade_items="200001;10|900004;100"},
 	[1003]={id=1003; name="杂货铺"; desc="掌柜缩在柜台后面"; key_word="商"; type="Shop"; level=1; max_level=3; durable=60; max_durable=100; state=2; power=5; warehouse_capacity=100; upgrade_items="200001;10|900004;100";

@@ -1,5 +1,5 @@
--- task dialogs: each line's text (a language key or the text), its speaker (0 = the player, else none) and side
 return {
+	-- task dialogs: each line's text (a language key or the text), its speaker (0 = the player, else none) and side
 	M001_begin={id="M001_begin"; words={{text="这雪域荒无人烟，只有一座荒废的铁匠铺。"; role="0"; side="Left"}, {text="修好铁匠铺，或许能打听到些消息。"; tips="修好铁匠铺"}}},
 	M001_process={id="M001_process"; words={{text="铁匠铺还没修好。"; role="0"; side="Left"}}},
 	M001_finish={id="M001_finish"; words={{text="铁匠：多谢！枯井下面藏着些食物，钥匙给你。"; side="Right"}}},
