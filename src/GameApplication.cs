@@ -91,6 +91,7 @@ public class GameApplication : MonoBehaviour
         MessageCenter.Instance.SendMessage(pos, "Screen_SimpleTap", go);
         if (OnScreenTap != null)
             OnScreenTap(pos);
+        HedgehogTeam.EasyTouch.EasyTouch.RaiseTap(pos);
     }
 
     /// <summary>
@@ -108,6 +109,7 @@ public class GameApplication : MonoBehaviour
             Vector2 pos = Vector2.Lerp(from, to, (float)i / steps);
             MessageCenter.Instance.SendMessage(new Vector2(pos.x, Screen.height - pos.y), "Screen_SimpleDrag", go);
         }
+        HedgehogTeam.EasyTouch.EasyTouch.RaiseDrag(from, to);
     }
 
     /// <summary>
