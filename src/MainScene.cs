@@ -159,10 +159,15 @@ public class MainScene : IScene
 
     void m_onTap(GameMessage msg)
     {
+        if (m_pause)
+            return;
         // Taps on a button belong to the UI, not to practice.
         GameObject go = msg.Param[0] as GameObject;
-        if (m_pause || (go != null && go.GetComponentInParent<Button>() != null))
-            return;
+        for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
+        {
+            if (t.GetComponent<Button>() != null)
+                return;
+        }
         XNumber exp = m_practice.Run() * (XNumber)(1 + m_baGuaRate);
         Player.Current.PracticeCount += 1;
         Player.Current.TotalPracticeCount += 1;
