@@ -159,7 +159,8 @@ public class MainScene : IScene
 
     void m_onTap(GameMessage msg)
     {
-        if (m_pause)
+        // Hidden under a full window, the scene takes no taps.
+        if (m_pause || !gameObject.activeInHierarchy)
             return;
         // Taps on a button belong to the UI, not to practice.
         GameObject go = msg.Param[0] as GameObject;
