@@ -150,16 +150,27 @@ public static class Archive
     {
         Player player = Player.Current;
         player.SaveMainSceneLevelInfo();
-        IArchive[] all = {
-            player, player.AttributeSet as IArchive, EquipManager.Instance, PlayerBodyCore.Instance, player.Warehouse,
-            PlayerModeCore.Instance, BuffCore.Instance, WorldCore.Instance, WeaponCore.Instance, ImmortalCore.Instance,
-            MeridianCore.Instance, PlayerSkillCore.Instance, GuideCore.Instance, DuanZaoCore.Instance, LianJinCore.Instance,
-            DailySuanguaCore.Instance, GiftCode.Instance, TaskManager.Instance, XueYuCore.Instance, WorkshopManager.Instance,
+        // Each part saves on its own, so one that fails costs only its own data (as the load steps
+        // of Game.m_startGame do).
+        Func<IArchive>[] all = {
+            () => player, () => player.AttributeSet as IArchive, () => EquipManager.Instance, () => PlayerBodyCore.Instance,
+            () => player.Warehouse, () => PlayerModeCore.Instance, () => BuffCore.Instance, () => WorldCore.Instance,
+            () => WeaponCore.Instance, () => ImmortalCore.Instance, () => MeridianCore.Instance, () => PlayerSkillCore.Instance,
+            () => GuideCore.Instance, () => DuanZaoCore.Instance, () => LianJinCore.Instance, () => DailySuanguaCore.Instance,
+            () => GiftCode.Instance, () => TaskManager.Instance, () => XueYuCore.Instance, () => WorkshopManager.Instance,
         };
-        foreach (IArchive a in all)
+        foreach (Func<IArchive> get in all)
         {
-            if (a != null)
-                m_saveData(a, noVersion);
+            try
+            {
+                IArchive a = get();
+                if (a != null)
+                    m_saveData(a, noVersion);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         long now = DateTimeManager.Now;

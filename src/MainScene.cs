@@ -172,8 +172,8 @@ public class MainScene : IScene
         XNumber exp = m_practice.Run() * (XNumber)(1 + m_baGuaRate);
         Player.Current.PracticeCount += 1;
         Player.Current.TotalPracticeCount += 1;
-        SceneView.OnTap((Vector2)msg.Sender, m_practice.CritType, false);
         m_level.AddExp(exp);
+        SceneView.OnTap((Vector2)msg.Sender, m_practice.CritType, false);
     }
 
     void Update()
