@@ -1,4 +1,7 @@
 public interface IRole : IEntity{
+	RaceType RaceType { get; }
+	GoodsQuality Quality { get; }
+	long BodyLevel { get; }
 }
 
 /// <summary>

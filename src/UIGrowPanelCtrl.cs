@@ -5,14 +5,14 @@ using UnityEngine.UI;
 /// Stat slots 0 to 5 are body HP, AT and DF followed by soul DF, AT and HP. The label order,
 /// AttrsID and the values in SetGrow all have to follow this same order.
 /// </summary>
-internal class GrowPanel
+internal class UIGrowPanelCtrl
 {
     Transform transform;
     UIPolygon m_polygon;
     Text[] m_names;
     BattleAttributeDesc[] firsAttrDesc;
 
-    public GrowPanel(Transform t)
+    public UIGrowPanelCtrl(Transform t)
     {
         if (t == null)
             return;
