@@ -8,6 +8,7 @@ public enum BattleActionType
     Position,
     Leave,
     Callback,
-    BattleEnd,
     Over,
+    // the marker BattleCore ends a battle's last round with; UIBattle plays it as Over (closes)
+    BattleEnd = Over,
 }

@@ -114,7 +114,7 @@ public class UIBattleRoleInfo : Window
         {
             if (m_power != null)
             {
-                m_power.text = string.Format("战力{0}", XNumber.Floor(value).ToString(true));
+                m_power.text = string.Format("战力{0}", ShowNumber.ToString(XNumber.Floor(value), true));
             }
         }
     }
@@ -213,7 +213,7 @@ public class UIBattleRoleInfo : Window
         var name = ui.GetChild<Text>("Name");
         if (name != null)
         {
-            name.text = string.Format("{0}  {1}", info.name, info.value.ToString(true));
+            name.text = string.Format("{0}  {1}", info.name, ShowNumber.ToString(info.value, true));
         }
         var desc = ui.GetChild<Text>("Desc");
         if (desc != null)

@@ -62,7 +62,7 @@ public class UISelectImmortal : Window
 		}
 
 		List<m_immortalItem> list = new List<m_immortalItem>();
-		List<ImmortalInfo> all = ImmortalCore.Instance.GetAllImmortalInfo();
+		ImmortalInfo[] all = ImmortalCore.Instance.GetAllImmortalInfo();
 		foreach (ImmortalInfo item in all)
 		{
 			int state = BattleActionCallImmortal.CheckImmortal(m_battle, item);
