@@ -52,6 +52,8 @@ public class BattleRoleManager
             return false;
         }
         m_lastBID++;
+        // Only the player's own fighter waits for orders; the game moves all others.
+        r.ActionByGame = !(r is BattlePlayer);
         r.position = (Position)pos;
         m_sides[(int)s][pos] = r;
         return true;
