@@ -2,6 +2,7 @@ public interface IRole : IEntity{
 	RaceType RaceType { get; }
 	GoodsQuality Quality { get; }
 	long BodyLevel { get; }
+	RoleModeView Mode { get; }
 }
 
 /// <summary>

@@ -1,12 +1,15 @@
--- type is the GoodsType number: RMB=1 Gold=2 Dao=3 Immortal=4 Dan=5 Mat=6 Goods=7 Formula=8 Formula_Dan=9 Gift=10 Equip=11 Worker=12 BodyExp=13
--- quality is the GoodsQuality number: Gray=0 White=1 Green=2 Blue=3 Purple=4 Yellow=5 Red=6
 return {
+	-- type is the GoodsType number: RMB=1 Gold=2 Dao=3 Immortal=4 Dan=5 Mat=6 Goods=7 Formula=8 Formula_Dan=9 Gift=10 Equip=11 Worker=12 BodyExp=13
+	-- quality is the GoodsQuality number: Gray=0 White=1 Green=2 Blue=3 Purple=4 Yellow=5 Red=6
 	[1]={id=1; name="goods_name_1"; desc="goods_desc_1"; icon="Icon/Goods/select"; type=7; quality=1; price=0; buy_cost=0; max_stack=1},
 	[2]={id=2; name="goods_name_2"; desc="goods_desc_2"; icon="Icon/Goods/random"; type=7; quality=1; price=0; buy_cost=0; max_stack=1},
 	[3]={id=3; name="goods_name_3"; desc="goods_desc_3"; icon="Icon/Goods/lock"; type=7; quality=1; price=0; buy_cost=0; max_stack=1},
 	[100001]={id=100001; name="goods_name_100001"; desc="goods_desc_100001"; icon="Icon/Goods/dan_1"; type=5; quality=2; price=10; buy_cost=50; max_stack=999; effect_id="EFFECT_GOODS_DAODAN"; effect_value="2"; batch_use=true},
 	[100002]={id=100002; name="goods_name_100002"; desc="goods_desc_100002"; icon="Icon/Goods/dan_2"; type=5; quality=4; price=50; buy_cost=200; max_stack=999; effect_id="EFFECT_GOODS_DAODAN"; effect_value="5"; batch_use=true},
 	[100003]={id=100003; name="goods_name_100003"; desc="goods_desc_100003"; icon="Icon/Goods/dan_3"; type=5; quality=5; price=100; buy_cost=500; max_stack=999; effect_id="EFFECT_GOODS_DAHUANDAN"; effect_value="1"; batch_use=false},
+	[100004]={id=100004; name="goods_name_100004"; desc="goods_desc_100004"; icon="Icon/Goods/dan_4"; type=5; quality=2; price=20; buy_cost=100; max_stack=999; effect_id="EFFECT_GOODS_BUFF"; effect_value="1"; batch_use=false},
+	[100005]={id=100005; name="goods_name_100005"; desc="goods_desc_100005"; icon="Icon/Goods/dan_5"; type=5; quality=2; price=20; buy_cost=100; max_stack=999; effect_id="EFFECT_GOODS_BUFF"; effect_value="2"; batch_use=false},
+	[100006]={id=100006; name="goods_name_100006"; desc="goods_desc_100006"; icon="Icon/Goods/dan_6"; type=5; quality=2; price=20; buy_cost=100; max_stack=999; effect_id="EFFECT_GOODS_BUFF"; effect_value="3"; batch_use=false},
 	[100101]={id=100101; name="goods_name_100101"; desc="goods_desc_100101"; icon="Icon/Goods/fu_1"; type=7; quality=2; price=20; buy_cost=100; max_stack=999},
 	[100102]={id=100102; name="goods_name_100102"; desc="goods_desc_100102"; icon="Icon/Goods/fu_2"; type=7; quality=2; price=20; buy_cost=100; max_stack=999},
 	[100103]={id=100103; name="goods_name_100103"; desc="goods_desc_100103"; icon="Icon/Goods/fu_3"; type=7; quality=2; price=20; buy_cost=100; max_stack=999},

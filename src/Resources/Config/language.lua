@@ -1,5 +1,5 @@
--- UI and config texts: one row a key (the row id), one column a language
 return {
+	-- UI and config texts: one row a key (the row id), one column a language
 	UIActivity_Activity_VersionFixed_Version = { zh_CN = "当前版本：{0}  最新版本：{1}"; zh_TW = "當前版本：{0}  最新版本：{1}"; zh_HK = "當前版本：{0}  最新版本：{1}" },
 	UICharge_CantCharge = { zh_CN = "暂时无法充值"; zh_TW = "暫時無法充值"; zh_HK = "暫時無法充值" },
 	UIGiftCodeBox_SavedGames_List_Auto_Upload_Text = { zh_CN = "自动存档"; zh_TW = "自動存檔"; zh_HK = "自動存檔" },
@@ -285,6 +285,12 @@ return {
 	goods_desc_100002 = { zh_CN = "离线收益提升至5倍"; zh_TW = "離線收益提升至5倍"; zh_HK = "離線收益提升至5倍" },
 	goods_name_100003 = { zh_CN = "大还丹"; zh_TW = "大還丹"; zh_HK = "大還丹" },
 	goods_desc_100003 = { zh_CN = "恢复受损的经脉"; zh_TW = "恢復受損的經脈"; zh_HK = "恢復受損的經脈" },
+	goods_name_100004 = { zh_CN = "悟道丹"; zh_TW = "悟道丹"; zh_HK = "悟道丹" },
+	goods_desc_100004 = { zh_CN = "修炼速度翻倍，持续30分钟"; zh_TW = "修煉速度翻倍，持續30分鐘"; zh_HK = "修煉速度翻倍，持續30分鐘" },
+	goods_name_100005 = { zh_CN = "聚宝丹"; zh_TW = "聚寶丹"; zh_HK = "聚寶丹" },
+	goods_desc_100005 = { zh_CN = "道行收益提升50%，持续30分钟"; zh_TW = "道行收益提升50%，持續30分鐘"; zh_HK = "道行收益提升50%，持續30分鐘" },
+	goods_name_100006 = { zh_CN = "清心丹"; zh_TW = "清心丹"; zh_HK = "清心丹" },
+	goods_desc_100006 = { zh_CN = "神通冷却清除，持续1小时"; zh_TW = "神通冷卻清除，持續1小時"; zh_HK = "神通冷卻清除，持續1小時" },
 	goods_name_100101 = { zh_CN = "金雷符"; zh_TW = "金雷符"; zh_HK = "金雷符" },
 	goods_desc_100101 = { zh_CN = "抵挡一道金雷"; zh_TW = "抵擋一道金雷"; zh_HK = "抵擋一道金雷" },
 	goods_name_100102 = { zh_CN = "木雷符"; zh_TW = "木雷符"; zh_HK = "木雷符" },
@@ -442,6 +448,8 @@ return {
 	eff_desc_effect_goods_daodan = { zh_CN = "离线收益倍数"; zh_TW = "離線收益倍數"; zh_HK = "離線收益倍數" },
 	eff_name_effect_goods_gift = { zh_CN = "礼包"; zh_TW = "禮包"; zh_HK = "禮包" },
 	eff_desc_effect_goods_gift = { zh_CN = "打开礼包"; zh_TW = "打開禮包"; zh_HK = "打開禮包" },
+	eff_name_effect_goods_buff = { zh_CN = "增益"; zh_TW = "增益"; zh_HK = "增益" },
+	eff_desc_effect_goods_buff = { zh_CN = "获得增益效果"; zh_TW = "獲得增益效果"; zh_HK = "獲得增益效果" },
 	attr_name_hp_max = { zh_CN = "生命上限"; zh_TW = "生命上限"; zh_HK = "生命上限" },
 	attr_desc_hp_max = { zh_CN = "生命上限"; zh_TW = "生命上限"; zh_HK = "生命上限" },
 	attr_name_mp_max = { zh_CN = "法力上限"; zh_TW = "法力上限"; zh_HK = "法力上限" },
