@@ -103,9 +103,8 @@ class EquipAgent : EquipInfo
         // SetLevel must come first because SetStrength reads m_baseAttrValues and BaseAttr, which
         // SetLevel fills.
         this.SetLevel(level);
-        // This passes the current strength, so SetStrength sees no increase and returns without
-        // changing anything.
-        this.SetStrength(strength);
+        // The saved strength is applied on top of the level's values.
+        this.SetStrength(cfg.Strength);
 
         this.AdditionAttributeMgr = new EquipAdditionAttributeAgent(m_config.AdditionAttribute);
         this.AdditionAttributeMgr.OnAttributeChange = m_onAdditionAttrChange;

@@ -295,10 +295,6 @@ public class EquipManager : IArchive
         {
             list.Add(m_equipList[i].Info);
         }
-        if (list.Count == 0)
-        {
-            return null;
-        }
 
         return list.ToArray();
     }

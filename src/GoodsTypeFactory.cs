@@ -388,7 +388,7 @@ public class GoodsEquip : GoodsItem
             return false;
         }
 
-        EquipInfo e = EquipManager.Instance.AddEquip(m_info.Type, (GoodsQuality)m_info.Quality, m_info.Level, m_info.Class, m_info.MakeRate, EquipFrom.None, true);
+        EquipInfo e = EquipManager.Instance.AddEquip(m_info.Type, (GoodsQuality)m_info.Quality, m_info.Level, m_info.Class, m_info.MakeRate, 0, true);
         return e != null;
     }
 }
