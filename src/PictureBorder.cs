@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The border rect of one named frame, from a border plist.
+/// A named border rect from the "borders" dictionary of a plist (PictureListPerser.PerserBorder).
 /// </summary>
 public class PictureBorder
 {

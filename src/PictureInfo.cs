@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One frame of a plist atlas, and the sprite cut from it.
+/// One frame of a plist atlas as PictureListPerser reads it: where it lies in the texture, whether
+/// it is stored turned, its offsets and, once cut, its sprite.
 /// </summary>
 public class PictureInfo
 {
@@ -9,8 +10,8 @@ public class PictureInfo
     public Vector2 postion;
     public Vector2 size;
     public Vector2 center_offset;
-    public bool rotated;
     public Vector2 source_offset;
     public Vector2 source_size;
+    public bool rotated;
     public Sprite picture;
 }
