@@ -1,4 +1,5 @@
 -- type is the GoodsType number: RMB=1 Gold=2 Dao=3 Immortal=4 Dan=5 Mat=6 Goods=7 Formula=8 Formula_Dan=9 Gift=10 Equip=11 Worker=12 BodyExp=13
+-- param of an Equip goods = the EquipConfig it makes: t EquipType, c EquipTemplate, q GoodsQuality, l level, r make rate
 -- quality is the GoodsQuality number: Gray=0 White=1 Green=2 Blue=3 Purple=4 Yellow=5 Red=6
 return {
 	[1]={id=1; name="goods_name_1"; desc="goods_desc_1"; icon="Icon/Goods/select"; type=7; quality=1; price=0; buy_cost=0; max_stack=1},
@@ -19,6 +20,7 @@ return {
 	[400001]={id=400001; name="goods_name_400001"; desc="goods_desc_400001"; icon="Icon/Goods/gift_1"; type=10; quality=3; price=0; buy_cost=0; max_stack=99; effect_id="EFFECT_GOODS_GIFT"; effect_value="1"; batch_use=true},
 	[500001]={id=500001; name="goods_name_500001"; desc="goods_desc_500001"; icon="Icon/Goods/formula_1"; type=8; quality=2; price=10; buy_cost=0; max_stack=1},
 	[500101]={id=500101; name="goods_name_500101"; desc="goods_desc_500101"; icon="Icon/Goods/formula_dan_1"; type=9; quality=2; price=10; buy_cost=0; max_stack=1},
+	[600001]={id=600001; name="goods_name_600001"; desc="goods_desc_600001"; icon="Icon/Equip/weapon_1"; type=11; quality=2; price=30; buy_cost=0; max_stack=1; param="t=1;c=0;q=2;l=10;r=0.5"},
 	[600101]={id=600101; name="goods_name_600101"; desc="goods_desc_600101"; icon="Icon/Equip/weapon_1"; type=11; quality=1; price=10; buy_cost=0; max_stack=1},
 	[600102]={id=600102; name="goods_name_600102"; desc="goods_desc_600102"; icon="Icon/Equip/armor_1"; type=11; quality=1; price=10; buy_cost=0; max_stack=1},
 	[600103]={id=600103; name="goods_name_600103"; desc="goods_desc_600103"; icon="Icon/Equip/ring_1"; type=11; quality=1; price=10; buy_cost=0; max_stack=1},

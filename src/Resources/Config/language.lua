@@ -317,6 +317,8 @@ return {
 	goods_desc_500001 = { zh_CN = "记载炼器之法"; zh_TW = "記載煉器之法"; zh_HK = "記載煉器之法" },
 	goods_name_500101 = { zh_CN = "丹方"; zh_TW = "丹方"; zh_HK = "丹方" },
 	goods_desc_500101 = { zh_CN = "记载炼丹之法"; zh_TW = "記載煉丹之法"; zh_HK = "記載煉丹之法" },
+	goods_name_600001 = { zh_CN = "精钢剑"; zh_TW = "精鋼劍"; zh_HK = "精鋼劍" },
+	goods_desc_600001 = { zh_CN = "锻造好的长剑，得到即可装备"; zh_TW = "鍛造好的長劍，得到即可裝備"; zh_HK = "鍛造好的長劍，得到即可裝備" },
 	goods_name_600101 = { zh_CN = "青锋剑"; zh_TW = "青鋒劍"; zh_HK = "青鋒劍" },
 	goods_desc_600101 = { zh_CN = "普通的长剑"; zh_TW = "普通的長劍"; zh_HK = "普通的長劍" },
 	goods_name_600102 = { zh_CN = "布衣"; zh_TW = "布衣"; zh_HK = "布衣" },
