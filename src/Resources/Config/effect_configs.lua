@@ -1,5 +1,5 @@
--- rows are keyed by the EFFECTIDS number of effect_id (EffectConfigs.getID)
 return {
+	-- rows are keyed by the EFFECTIDS number of effect_id (EffectConfigs.getID)
 	{effect_id="EFFECT_ATTR_All_POWER"; name="eff_name_effect_attr_all_power"; desc="eff_desc_effect_attr_all_power"; is_percent=1},
 	{effect_id="EFFECT_ATTR_BODY_EXP_INC"; name="eff_name_effect_attr_body_exp_inc"; desc="eff_desc_effect_attr_body_exp_inc"; is_percent=1},
 	{effect_id="EFFECT_ATTR_DAO_REWARD_INC"; name="eff_name_effect_attr_dao_reward_inc"; desc="eff_desc_effect_attr_dao_reward_inc"; is_percent=1},
@@ -14,4 +14,5 @@ return {
 	{effect_id="EFFECT_GOODS_DAHUANDAN"; name="eff_name_effect_goods_dahuandan"; desc="eff_desc_effect_goods_dahuandan"; is_percent=0},
 	{effect_id="EFFECT_GOODS_DAODAN"; name="eff_name_effect_goods_daodan"; desc="eff_desc_effect_goods_daodan"; is_percent=0},
 	{effect_id="EFFECT_GOODS_GIFT"; name="eff_name_effect_goods_gift"; desc="eff_desc_effect_goods_gift"; is_percent=0},
+	{effect_id="EFFECT_GOODS_BUFF"; name="eff_name_effect_goods_buff"; desc="eff_desc_effect_goods_buff"; is_percent=0},
 }

@@ -1,5 +1,5 @@
--- id = class*100 + type as EquipInfoTempConfigs.CalcID builds it: class = EquipTemplate number + UseLevel/10 (UseLevel 1 -> +0, 100 -> +10), type = EquipType number (Wepon=1 .. Jewelry=8)
 return {
+	-- id = class*100 + type as EquipInfoTempConfigs.CalcID builds it: class = EquipTemplate number + UseLevel/10 (UseLevel 1 -> +0, 100 -> +10), type = EquipType number (Wepon=1 .. Jewelry=8)
 	[1]={id=1; class=0; type=1; goods_id=600101},
 	[2]={id=2; class=0; type=2; goods_id=600102},
 	[3]={id=3; class=0; type=3; goods_id=600102},

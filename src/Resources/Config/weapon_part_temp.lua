@@ -1,5 +1,5 @@
--- id = class*100 + type: class = EquipTemplate number, type = EquipType number (Wepon=1 .. Jewelry=8), as EquipAgent looks it up; attrN = BattleAttributeIDS name, rateN its base rate
 return {
+	-- id = class*100 + type: class = EquipTemplate number, type = EquipType number (Wepon=1 .. Jewelry=8), as EquipAgent looks it up; attrN = BattleAttributeIDS name, rateN its base rate
 	[1]={id=1; class=0; type=1; attr1="at_body_add"; rate1=1; attr2="at_soul_add"; rate2=0.5; attr3="crit_add"; rate3=0.3},
 	[2]={id=2; class=0; type=2; attr1="df_body_add"; rate1=1; attr2="hp_body_add"; rate2=0.5; attr3=""; rate3=0},
 	[3]={id=3; class=0; type=3; attr1="df_body_add"; rate1=1; attr2="hp_soul_add"; rate2=0.5; attr3=""; rate3=0},
