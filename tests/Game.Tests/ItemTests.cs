@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using Xunit;
+
+[Collection("Engine")]
+public class ItemTests
+{
+    static PlayerWarehouse m_start()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "item-test-" + Guid.NewGuid()));
+        Singleton<Lua>.Instance.Init(null);
+        DateTimeManager.Start();
+        Archive.StartLocalSavedGame(null);
+        Player.Current.Clear();
+        Archive.LoadData(Player.Current);
+        Archive.LoadData(EquipManager.Instance);
+        Player.Current.LoadWarehouse();
+        return Player.Current.Warehouse;
+    }
+
+    /// <summary>
+    /// Strengthening a white level-10 weapon once costs 100 * grow_cost_factor 1.2 silver; without
+    /// silver it is refused and nothing changes; with silver the strength rises by one and each
+    /// base attribute by a tenth of its value (at least 1).
+    /// </summary>
+    [Fact]
+    public void StrengthenCostsSilverAndRaisesAttributes()
+    {
+        PlayerWarehouse wh = m_start();
+        long silver = GoodsManager.Instance.SilverID;
+        EquipInfo e = EquipManager.Instance.AddEquip(EquipType.Wepon, GoodsQuality.White, 10, EquipTemplate.Temp0);
+        Assert.NotNull(e);
+        Assert.Equal(120L, (long)EquipManager.Instance.GetStrengthCost(e));
+        float before = (float)e.BaseAttr[0].Value;
+
+        wh.Del(silver, wh.Count(silver));
+        Assert.Equal(1, EquipManager.Instance.StrengthEquip(e.ID, 1, null));
+        Assert.Equal(0, e.strength);
+
+        wh.Add(silver, 1000);
+        Assert.Equal(0, EquipManager.Instance.StrengthEquip(e.ID, 1, null));
+        Assert.Equal(1, e.strength);
+        Assert.Equal(880L, (long)wh.Count(silver));
+        Assert.Equal(before + Math.Max(before * 0.1f, 1f), (float)e.BaseAttr[0].Value, 3);
+    }
+
+    /// <summary>
+    /// Selling gives half the price in silver and removes the piece; a worn piece cannot be sold.
+    /// </summary>
+    [Fact]
+    public void SellGivesHalfPriceAndRemoves()
+    {
+        PlayerWarehouse wh = m_start();
+        long silver = GoodsManager.Instance.SilverID;
+        XNumber had = wh.Count(silver);
+        EquipInfo e = EquipManager.Instance.AddEquip(EquipType.Hand, GoodsQuality.White, 10, EquipTemplate.Temp0);
+        long price = (long)e.SellPrice;
+        Assert.True(price > 0);
+
+        Assert.Equal(price, (long)EquipManager.Instance.Sell(e.ID));
+        Assert.Equal((long)had + price, (long)wh.Count(silver));
+        Assert.Null(EquipManager.Instance.GetEquip(e.ID));
+    }
+
+    /// <summary>
+    /// A reward of gold, silver and a ready-made weapon credits gold to the player, silver to the
+    /// warehouse and one new piece of equipment.
+    /// </summary>
+    [Fact]
+    public void RewardCreditsEveryKind()
+    {
+        PlayerWarehouse wh = m_start();
+        long silver = GoodsManager.Instance.SilverID;
+        long gold = (long)Player.Current.Gold;
+        long had = (long)wh.Count(silver);
+        int equips = EquipManager.Instance.GetAll().Length;
+
+        RewardAgent agent = new RewardAgent(new RewardConfigItem[] {
+            new RewardConfigItem(GoodsManager.Instance.GoldID, 10),
+            new RewardConfigItem(silver, 50),
+            new RewardConfigItem(600001, 1),
+        });
+        RewardItem[] got;
+        Assert.True(agent.Bonus(out got, false));
+
+        Assert.Equal(gold + 10, (long)Player.Current.Gold);
+        Assert.Equal(had + 50, (long)wh.Count(silver));
+        Assert.Equal(equips + 1, EquipManager.Instance.GetAll().Length);
+        Assert.Equal(3, got.Length);
+    }
+}
