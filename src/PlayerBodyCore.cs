@@ -87,13 +87,13 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
     }
 
     /// <summary>
-    /// Body exp; each full bar is a body level.
+    /// Body exp, times the body exp rate (body_exp_rate); each full bar is a body level.
     /// </summary>
     public void AddExp(XNumber exp)
     {
         if (exp <= 0)
             return;
-        XNumber cur = Exp + exp;
+        XNumber cur = Exp + exp * Player.Current.AttributeSet.Get("body_exp_rate");
         long level = Level;
         while (cur >= GameFormula.Body_levelExp(level))
         {
@@ -106,6 +106,15 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
             m_config.Set<long>("level", level);
             MessageCenter.Instance.SendMessage(this, "Player_BodyLevelUp", level);
         }
+    }
+
+    /// <summary>
+    /// A rebirth: the body starts over at level 1; the equipment stays on.
+    /// </summary>
+    public void Samsara()
+    {
+        m_config.Set<long>("level", 1);
+        m_config.Set<XNumber>("exp", 0);
     }
 
     //---------------------------------equipment
