@@ -562,7 +562,7 @@ public class UISamsara : Window
 
         // The slider range is the larger of the level cap and the owned count. m_setDanCount still
         // clamps to the smaller of the two.
-        long macCount = Player.Current.Warehouse.Count(SamsaraCore.Instance.SamsaraDanID);
+        long macCount = (long)Player.Current.Warehouse.Count(SamsaraCore.Instance.SamsaraDanID);
 
         if (m_countSlider != null)
         {

@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class CharacterTests
+{
+    static void m_newGame()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "char-test-" + Guid.NewGuid()));
+        Singleton<Lua>.Instance.Init(null);
+        LanguageConfigs.LanguageType = "zh_CN";
+        DateTimeManager.Start();
+        if (GameObject.Find("XTimer") == null)
+            new GameObject("XTimer").AddComponent<XTimer>();
+        Archive.StartLocalSavedGame(null);
+        Player.Current.Clear();
+        Archive.LoadData(Player.Current);
+        Archive.LoadData(EquipManager.Instance);
+        Archive.LoadData(PlayerBodyCore.Instance);
+        Archive.LoadData(MeridianCore.Instance);
+        Archive.LoadData(PlayerSkillCore.Instance);
+    }
+
+    // A full bar of body exp is a body level; what is left over stays as exp.
+    [Fact]
+    public void BodyExpFillsLevels()
+    {
+        m_newGame();
+        PlayerBodyCore body = PlayerBodyCore.Instance;
+        Assert.Equal(1, body.Level);
+        body.AddExp(GameFormula.Body_levelExp(1) + GameFormula.Body_levelExp(2) + 7);
+        Assert.Equal(3, body.Level);
+        Assert.Equal(7, (long)body.Exp);
+        Assert.Equal(GameFormula.Body_levelExp(3), body.MaxExp);
+    }
+
+    // A piece worn goes into the body's list and its power counts; taken off, both go back.
+    [Fact]
+    public void EquipAndUnequip()
+    {
+        m_newGame();
+        PlayerBodyCore body = PlayerBodyCore.Instance;
+        EquipInfo e = EquipManager.Instance.AddEquip(EquipType.Hand, GoodsQuality.Green, 1, EquipTemplate.Temp0);
+        XNumber before = body.Power;
+        body.WareEquip((int)e.ID, 0);
+        Assert.True(e.IsEquiped);
+        Assert.Contains(body.EquipList, x => x.ID == e.ID);
+        Assert.Equal(before + e.Power, body.Power);
+        body.PutOffEquip(e, 0);
+        Assert.False(e.IsEquiped);
+        Assert.Empty(body.EquipList);
+        Assert.Equal(before, body.Power);
+    }
+
+    // Below the samsara level a rebirth is refused; at it the level falls back to 1, the immortal
+    // points rise by the SamsaraInfo amount, the count rises and "Samsara" is sent.
+    [Fact]
+    public void SamsaraResetsTheLevelAndAwardsImmortalPoints()
+    {
+        m_newGame();
+        Player p = Player.Current;
+        SamsaraCore core = SamsaraCore.Instance;
+        p.Level = core.NeedLevel - 1;
+        Assert.False(core.CanSamsara());
+        core.Samsara(0, null);
+        Assert.Equal(core.NeedLevel - 1, p.Level);
+
+        p.Level = core.NeedLevel + 20;
+        PlayerBodyCore.Instance.AddExp(GameFormula.Body_levelExp(1));
+        Assert.True(core.CanSamsara());
+        SamsaraInfo preview = core.GetInfo(0);
+        XNumber immortal = p.ImmortalPoint;
+        long count = p.SamsaraCount;
+        int sent = 0;
+        MessageCenter.MessageHandle h = msg => sent++;
+        MessageCenter.Instance.AddListener("Samsara", h);
+        SamsaraInfo got = null;
+        core.Samsara(0, info => got = info);
+        MessageCenter.Instance.RemoveListener("Samsara", h);
+
+        Assert.NotNull(got);
+        Assert.Equal(1, p.Level);
+        Assert.Equal(core.NeedLevel + 19, preview.LevelImmortalReward);
+        Assert.True(preview.TotalImmortalReward >= preview.LevelImmortalReward);
+        Assert.Equal(immortal + preview.TotalImmortalReward, p.ImmortalPoint);
+        Assert.Equal(count + 1, p.SamsaraCount);
+        Assert.Equal(1, PlayerBodyCore.Instance.Level);
+        Assert.Equal(1, sent);
+    }
+}
