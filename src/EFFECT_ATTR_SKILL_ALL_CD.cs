@@ -14,7 +14,7 @@ public class EFFECT_ATTR_SKILL_ALL_CD : EffectAgent
     {
         if (!m_on)
         {
-            PlayerSkillCore.Instance.OnStateChange += m_clear;
+            PlayerSkillCore.Instance.OnStateChange += m_onStateChange;
             m_on = true;
         }
         int n = 0;
@@ -30,8 +30,13 @@ public class EFFECT_ATTR_SKILL_ALL_CD : EffectAgent
     protected override void OnUnDo()
     {
         if (m_on)
-            PlayerSkillCore.Instance.OnStateChange -= m_clear;
+            PlayerSkillCore.Instance.OnStateChange -= m_onStateChange;
         m_on = false;
+    }
+
+    static void m_onStateChange(PlayerSkillInfo s)
+    {
+        m_clear(s);
     }
 
     static bool m_clear(PlayerSkillInfo s)

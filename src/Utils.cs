@@ -40,7 +40,7 @@ public static class Utils
     /// A span of milliseconds as "hh:mm:ss", with the days in front when there are any
     /// ("2天 03:04:05"); negative spans count as 0.
     /// </summary>
-    public static string DataTime(long ms)
+    public static string DataTime(this long ms)
     {
         var span = TimeSpan.FromMilliseconds(Math.Max(0, ms));
         string hms = string.Format("{0:00}:{1:00}:{2:00}", span.Hours, span.Minutes, span.Seconds);
