@@ -37,6 +37,7 @@ return {
 	com_label_imm_tiger_name = { zh_CN = "虎符"; zh_TW = "虎符"; zh_HK = "虎符" },
 	com_power_name = { zh_CN = "战力：{0}"; zh_TW = "戰力：{0}"; zh_HK = "戰力：{0}" },
 	game_name_yuanshen_xiangxing = { zh_CN = "{0}元神相性"; zh_TW = "{0}元神相性"; zh_HK = "{0}元神相性" },
+	act_versionfixed_name = { zh_CN = "版本更新礼"; zh_TW = "版本更新禮"; zh_HK = "版本更新禮" },
 	act_holiday_name = { zh_CN = "双旦好礼"; zh_TW = "雙旦好禮"; zh_HK = "雙旦好禮" },
 	sys_act_holiday_err1 = { zh_CN = "活动未开始"; zh_TW = "活動未開始"; zh_HK = "活動未開始" },
 	sys_act_holiday_err3 = { zh_CN = "今日奖励已领取"; zh_TW = "今日獎勵已領取"; zh_HK = "今日獎勵已領取" },
