@@ -46,7 +46,12 @@ public class ImmortalCore : Singleton<ImmortalCore>, IArchive
         CoreArchive.Load(m_configs, data);
         m_agents.Clear();
         for (int i = 0; i < m_configs.Length; i++)
-            m_agents.Add(new ImmortalAgent(m_configs[i]));
+        {
+            ImmortalAgent a = new ImmortalAgent(m_configs[i]);
+            if (!a.IsLock)
+                a.InitAttr();
+            m_agents.Add(a);
+        }
         m_saveVersion = CoreArchive.Version(m_configs);
         return true;
     }
@@ -139,25 +144,34 @@ public class ImmortalCore : Singleton<ImmortalCore>, IArchive
     }
 
     /// <summary>
-    /// One draw, weighted by the immortals' weights.
+    /// One draw, weighted by the immortals' weights. The draw made at a count of draws that is a
+    /// multiple of 10 is among the immortals of colour 3 up, at a multiple of 100 (from 100) of colour 5.
     /// </summary>
     ImmortalAgent m_draw()
     {
+        int c = GetXunFangCount();
+        int min = c > 99 && c % 100 == 0 ? 5 : c % 10 == 0 ? 3 : 0;
+        List<ImmortalAgent> pool = m_agents.FindAll((a) => a.Color >= min && a.Weight > 0);
+        if (pool.Count == 0)
+            pool = m_agents.FindAll((a) => a.Weight > 0);
         long total = 0;
-        m_agents.ForEach((a) => total += Math.Max(0, a.Weight));
+        pool.ForEach((a) => total += a.Weight);
         if (total <= 0)
             return null;
         long r = (long)(UnityEngine.Random.value * total);
-        ImmortalAgent got = m_agents[m_agents.Count - 1];
-        for (int i = 0; i < m_agents.Count; i++)
+        ImmortalAgent got = pool[pool.Count - 1];
+        for (int i = 0; i < pool.Count; i++)
         {
-            r -= Math.Max(0, m_agents[i].Weight);
-            if (r < 0) { got = m_agents[i]; break; }
+            r -= pool[i].Weight;
+            if (r < 0) { got = pool[i]; break; }
         }
         if (got.IsLock)
             got.Live();
         else
+        {
+            got.AddSame();
             Player.Current.Warehouse.Add(got.ComposeGoodsID, got.ComposeGoodsCount);
+        }
         Player.Current.Config.Set<int>("xf_c", GetXunFangCount() + 1);
         MessageCenter.Instance.SendMessage(got, "Immortal_GetNew", got);
         return got;
@@ -242,5 +256,177 @@ public class ImmortalCore : Singleton<ImmortalCore>, IArchive
         MessageCenter.Instance.SendMessage(a, "Immortal_GetNew", a);
         if (cb != null) cb();
         return 0;
+    }
+
+    //---------------------------------培养 / 升阶
+    Dictionary<long, BaseAttributeGrow> m_growRolls = new Dictionary<long, BaseAttributeGrow>();
+
+    ImmortalAgent m_owned(long id)
+    {
+        ImmortalAgent a = m_agents.Find((m) => m.ID == id);
+        if (a == null || a.IsLock)
+            return null;
+        a.InitAttr();
+        return a;
+    }
+
+    /// <summary>
+    /// Rolls a change of -0.05..+0.10 for each of the six growth factors (never past the cap) for
+    /// GrowUpGoddsCount growth goods; GrowOK keeps it. 0: rolled, 1: not owned or not enough goods,
+    /// 2: every factor is at its cap.
+    /// </summary>
+    public int RandomGrowValue(long id, Action<BaseAttributeGrow> cb)
+    {
+        ImmortalAgent a = m_owned(id);
+        if (a == null)
+            return 1;
+        float max = a.MaxGrowValue * 0.01f;
+        float[] now = a.BattleAttr.GrowFactor.Values;
+        if (Array.TrueForAll(now, (v) => v >= max))
+            return 2;
+        if (!Player.Current.Warehouse.Del(a.GrowUpGoodsID, a.GrowUpGoddsCount))
+            return 1;
+        float[] add = new float[now.Length];
+        for (int i = 0; i < add.Length; i++)
+            add[i] = Math.Min(((int)(UnityEngine.Random.value * 16) - 5) * 0.01f, Math.Max(0, max - now[i]));
+        BaseAttributeGrow grow = new BaseAttributeGrow { Values = add };
+        m_growRolls[id] = grow;
+        a.GrowRandom();
+        if (cb != null) cb(grow);
+        return 0;
+    }
+
+    /// <summary>
+    /// Keeps the last roll of RandomGrowValue. 0: kept, 1: no roll to keep.
+    /// </summary>
+    public int GrowOK(long id, Action cb)
+    {
+        BaseAttributeGrow grow;
+        ImmortalAgent a = m_owned(id);
+        if (a == null || !m_growRolls.TryGetValue(id, out grow))
+            return 1;
+        m_growRolls.Remove(id);
+        a.GrowUp(grow);
+        if (cb != null) cb();
+        return 0;
+    }
+
+    /// <summary>
+    /// One star more for StarUpCostNum compose goods. 0: done, 1: not enough goods, 2: not owned
+    /// or at the top star.
+    /// </summary>
+    public int StarUp(long id, Action cb)
+    {
+        ImmortalAgent a = m_owned(id);
+        if (a == null || !a.CanStarUp)
+            return 2;
+        if (!Player.Current.Warehouse.Del(a.ComposeGoodsID, a.StarUpCostNum))
+            return 1;
+        a.StarUp();
+        if (cb != null) cb();
+        return 0;
+    }
+
+    //---------------------------------兑换
+    // Row = colour. ToYu: five tokens (compose goods, the row's source) give the row's yu.
+    // ToImm: five tokens give one token of an immortal of the next colour (its row's imm_lst, by weight).
+    ImmortalExchageConfig m_exchageRow(int color)
+    {
+        return Configs<ImmortalExchageConfigs, ImmortalExchageConfig>.Instance.Get(color);
+    }
+
+    /// <summary>
+    /// Five of the row's tokens as the warehouse holds them; null if it holds fewer.
+    /// </summary>
+    long[] m_fastSelect(ImmortalExchageConfig row)
+    {
+        if (row == null || row.Source == null)
+            return null;
+        List<long> sel = new List<long>();
+        for (int i = 0; i < row.Source.Length && sel.Count < 5; i++)
+            for (long n = (long)Player.Current.Warehouse.Count(row.Source[i]); n > 0 && sel.Count < 5; n--)
+                sel.Add(row.Source[i]);
+        return sel.Count < 5 ? null : sel.ToArray();
+    }
+
+    public long[] FastSelectToYu(int color)
+    {
+        ImmortalExchageConfig row = m_exchageRow(color);
+        return row == null || row.Yu == null ? null : m_fastSelect(row);
+    }
+
+    public long[] FastSelectToImm(int color)
+    {
+        ImmortalExchageConfig next = m_exchageRow(color + 1);
+        return next == null || next.ImmortalList == null ? null : m_fastSelect(m_exchageRow(color));
+    }
+
+    /// <summary>
+    /// Takes the five tokens in ids (each one of the row's source) from the warehouse.
+    /// </summary>
+    bool m_pay(ImmortalExchageConfig row, long[] ids)
+    {
+        if (ids == null || ids.Length != 5)
+            return false;
+        Dictionary<long, int> need = new Dictionary<long, int>();
+        foreach (long id in ids)
+        {
+            if (Array.IndexOf(row.Source, id) < 0)
+                return false;
+            need[id] = need.ContainsKey(id) ? need[id] + 1 : 1;
+        }
+        foreach (var kv in need)
+            if (Player.Current.Warehouse.Count(kv.Key) < kv.Value)
+                return false;
+        foreach (var kv in need)
+            Player.Current.Warehouse.Del(kv.Key, kv.Value);
+        return true;
+    }
+
+    /// <summary>
+    /// Pays ids, then (all) every further five of the row's tokens, adding got() for each five.
+    /// </summary>
+    void m_exchage(ImmortalExchageConfig row, bool all, long[] ids, Func<GoodsGroup> got, Action<RewardItem[]> cb)
+    {
+        List<RewardItem> rewards = new List<RewardItem>();
+        while (row != null && m_pay(row, ids))
+        {
+            GoodsGroup g = got();
+            Player.Current.Warehouse.Add(g.id, g.count);
+            RewardItem r = rewards.Find((x) => x.item.ID == g.id);
+            if (r == null)
+                rewards.Add(r = new RewardItem { item = GoodsManager.Instance.Get(g.id), count = 0 });
+            r.count += g.count;
+            if (!all)
+                break;
+            ids = m_fastSelect(row);
+        }
+        if (rewards.Count > 0 && cb != null)
+            cb(rewards.ToArray());
+    }
+
+    public void ExchageToYu(int color, bool all, long[] ids, Action<RewardItem[]> cb)
+    {
+        ImmortalExchageConfig row = m_exchageRow(color);
+        if (row != null && row.Yu != null)
+            m_exchage(row, all, ids, () => row.Yu, cb);
+    }
+
+    public void ExchageToImm(int color, bool all, long[] ids, Action<RewardItem[]> cb)
+    {
+        ImmortalExchageConfig next = m_exchageRow(color + 1);
+        if (next == null || next.ImmortalList == null)
+            return;
+        m_exchage(m_exchageRow(color), all, ids, () =>
+        {
+            float total = 0;
+            foreach (var v in next.ImmortalList) total += v.y;
+            float r = UnityEngine.Random.value * total;
+            UnityEngine.Vector2 got = next.ImmortalList[next.ImmortalList.Length - 1];
+            foreach (var v in next.ImmortalList)
+                if ((r -= v.y) < 0) { got = v; break; }
+            ImmortalInfo imm = Get((long)got.x);
+            return new GoodsGroup(imm.ComposeGoodsID, 1);
+        }, cb);
     }
 }

@@ -77,8 +77,10 @@ public class UIGetImmortal : Window {
 
     protected override bool OnOpen(object[] param)
     {
-        // Anything other than an ImmortalInfo array closes the window at once.
+        // Anything other than an ImmortalInfo array (or one ImmortalInfo) closes the window at once.
         m_infos = param as ImmortalInfo[];
+        if (m_infos == null && GetParamAt(param) is ImmortalInfo)
+            m_infos = new ImmortalInfo[] { (ImmortalInfo)GetParamAt(param) };
         if(m_infos == null)
         {
             Close();
