@@ -195,7 +195,7 @@ public class UIImmortalInfomation : Window
                     return;
                 }
                 //检查材料是否足够
-                long count = Player.Current.Warehouse.Count(m_info.ComposeGoodsID);
+                long count = (long)Player.Current.Warehouse.Count(m_info.ComposeGoodsID);
                 long need = m_info.ComposeGoodsCount;
                 // Compose runs only while IsLock is true, meaning not yet owned. The material
                 // count is read again here, so the check does not depend on the button state set
@@ -392,7 +392,7 @@ public class UIImmortalInfomation : Window
         GoodsItem material = GoodsManager.Instance.Get(m_info.ComposeGoodsID);
         m_composeRoot.Set(material);
         Image image = UnityEx.GetChild<Image>(m_composeRoot.transform,"Process/Image");
-        long have = Player.Current.Warehouse.Count(m_info.ComposeGoodsID);
+        long have = (long)Player.Current.Warehouse.Count(m_info.ComposeGoodsID);
         long need = m_info.ComposeGoodsCount;
         // The ratio is the progress fill. For example, 3 of 10 fragments gives 0.3. When have
         // exceeds need, Unity clamps fillAmount to 1.
