@@ -159,15 +159,21 @@ public class MainScene : IScene
 
     void m_onTap(GameMessage msg)
     {
+        // Hidden under a full window, the scene takes no taps.
+        if (m_pause || !gameObject.activeInHierarchy)
+            return;
         // Taps on a button belong to the UI, not to practice.
         GameObject go = msg.Param[0] as GameObject;
-        if (m_pause || (go != null && go.GetComponentInParent<Button>() != null))
-            return;
+        for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
+        {
+            if (t.GetComponent<Button>() != null)
+                return;
+        }
         XNumber exp = m_practice.Run() * (XNumber)(1 + m_baGuaRate);
         Player.Current.PracticeCount += 1;
         Player.Current.TotalPracticeCount += 1;
-        SceneView.OnTap((Vector2)msg.Sender, m_practice.CritType, false);
         m_level.AddExp(exp);
+        SceneView.OnTap((Vector2)msg.Sender, m_practice.CritType, false);
     }
 
     void Update()
