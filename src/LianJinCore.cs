@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
-/// 炼金 (alchemy): the alchemy level and exp and the learned formulas, kept in one LianJinConfig.
+/// 炼金 (alchemy): the alchemy level and exp and the learned formulas, kept in one LianJinConfig,
+/// and the brew under way: its materials go in at the start, after the formula's Time it succeeds
+/// by its rate (the product and its exp) or fails (the materials are lost).
 /// </summary>
 public class LianJinCore : Singleton<LianJinCore>, IArchive
 {
@@ -36,7 +39,115 @@ public class LianJinCore : Singleton<LianJinCore>, IArchive
         List<long> ids = new List<long>();
         m_config.FormulaID.ForEach((id) => { if (!ids.Contains(id)) ids.Add(id); });
         m_config.FormulaID = ids;
+        if (Level < 1)
+            m_config.Set<int>("level", 1);
+        m_formulas = null;
         m_saveVersion = m_config.Version;
         return true;
+    }
+
+    public int Level
+    {
+        get { return m_config.Get<int>("level"); }
+    }
+
+    public long Exp
+    {
+        get { return m_config.Get<int>("exp"); }
+    }
+
+    /// <summary>
+    /// Exp the current level needs to go up (LianJinLevelConfigs).
+    /// </summary>
+    public long MaxExp
+    {
+        get { return LianJinLevelConfigs.Instance.GetExp(Level); }
+    }
+
+    public void AddExp(long exp)
+    {
+        long cur = Exp + exp;
+        int lv = Level;
+        while (cur >= LianJinLevelConfigs.Instance.GetExp(lv))
+        {
+            cur -= LianJinLevelConfigs.Instance.GetExp(lv);
+            lv++;
+        }
+        m_config.Set<int>("exp", (int)cur);
+        m_config.Set<int>("level", lv);
+    }
+
+    LianJinFormula[] m_formulas;
+    /// <summary>
+    /// The learned formulas (LianJinFormulaConfigs rows of the saved formula ids).
+    /// </summary>
+    public LianJinFormula[] Formulas
+    {
+        get
+        {
+            if (m_formulas == null)
+            {
+                List<LianJinFormula> list = new List<LianJinFormula>();
+                m_config.FormulaID.ForEach((id) =>
+                {
+                    LianJinFormulaConfig cfg = LianJinFormulaConfigs.Instance.Get(id);
+                    if (cfg != null) list.Add(new LianJinFormula(0, cfg));
+                });
+                m_formulas = list.ToArray();
+            }
+            return m_formulas;
+        }
+    }
+
+    /// <summary>
+    /// Chance of success in ‱: Rate, plus LevelRate for each alchemy level above the formula's,
+    /// at most 10000.
+    /// </summary>
+    public int SuccessRate(LianJinFormula f)
+    {
+        return System.Math.Min(10000, f.Rate + f.LevelRate * System.Math.Max(0, Level - f.Level));
+    }
+
+    /// <summary>
+    /// The formula brewing now (null when the pot is empty) and when it is done.
+    /// </summary>
+    public LianJinFormula Brewing { get; private set; }
+    public long BrewEndTS { get; private set; }
+
+    /// <summary>
+    /// Puts the formula's materials in and starts brewing. 0 started, 1 already brewing, 2 alchemy
+    /// level too low, 3 not enough materials.
+    /// </summary>
+    public int Brew(LianJinFormula f)
+    {
+        if (Brewing != null)
+            return 1;
+        if (f.Level > Level)
+            return 2;
+        Warehouse wh = Player.Current.Warehouse;
+        if (!f.CheckSource(wh))
+            return 3;
+        foreach (GoodsGroup r in GoodsGroup.Abs(f.Source))
+            wh.Del(r.id, r.count);
+        Brewing = f;
+        BrewEndTS = DateTimeManager.Now + f.Time;
+        return 0;
+    }
+
+    /// <summary>
+    /// Ends the brew once its time is over: -1 nothing done yet, 0 failed, 1 the product is added
+    /// and the formula's exp gained.
+    /// </summary>
+    public int Collect()
+    {
+        if (Brewing == null || DateTimeManager.Now < BrewEndTS)
+            return -1;
+        LianJinFormula f = Brewing;
+        Brewing = null;
+        if (Random.Range(0, 10000) >= SuccessRate(f))
+            return 0;
+        Player.Current.Warehouse.Add(f.Target.id, f.Target.count);
+        AddExp(f.Exp);
+        return 1;
     }
 }

@@ -1,4 +1,4 @@
 return {
-	[1]={id=1; level=1; exp=10; formula="1|2"},
-	[2]={id=2; level=2; exp=20; formula="3"},
+	-- the forging state a new game starts from (DuanZaoConfigs.Data(), row 1): level, exp, learned equip_formula ids
+	[1]={id=1; level=1; exp=0; formula="1;2"},
 }

@@ -36,4 +36,5 @@ return {
 	[900005]={id=900005; name="goods_name_900005"; desc="goods_desc_900005"; icon="Icon/Goods/food"; type=7; quality=1; price=0; buy_cost=0; max_stack=99999999},
 	[900006]={id=900006; name="goods_name_900006"; desc="goods_desc_900006"; icon="Icon/Goods/rmb"; type=1; quality=5; price=0; buy_cost=0; max_stack=99999999},
 	[900007]={id=900007; name="goods_name_900007"; desc="goods_desc_900007"; icon="Icon/Goods/body_exp"; type=13; quality=2; price=0; buy_cost=0; max_stack=99999999},
+	[900008]={id=900008; name="goods_name_900008"; desc="goods_desc_900008"; icon="Icon/Goods/refine_stone"; type=6; quality=2; price=1; buy_cost=10; max_stack=99999999},
 }
