@@ -55,17 +55,27 @@ public class DailySuanguaCore : Singleton<DailySuanguaCore>, IArchive
     }
 
     /// <summary>
+    /// Sets a value through its parser (the config's fields are what it saves) and marks it
+    /// changed for the next save.
+    /// </summary>
+    void m_set<T>(string key, T v)
+    {
+        Config.FromString(key + "=" + v);
+        Config.Set<T>(key, v);
+    }
+
+    /// <summary>
     /// A new day since the last claim gives a new gift; a new day since the last draw gives the
     /// free draw and the paid count back.
     /// </summary>
     void m_checkDay()
     {
-        if (Config.TodayDone && DateTimeManager.ATToday(Config.GetDailyGifTS) != 0)
-            Config.Set<int>("today_done", 0);
-        if (DateTimeManager.ATToday(Config.LastSuanGuaTS) != 0 && (Config.SuanguaUsed > 0 || !Config.BSuanguaFree))
+        if (Config.TodayDone && DateTimeManager.ATToday(Config.GetDailyGifTS) < 0)
+            m_set<int>("today_done", 0);
+        if (DateTimeManager.ATToday(Config.LastSuanGuaTS) < 0 && (Config.SuanguaUsed > 0 || !Config.BSuanguaFree))
         {
-            Config.Set<int>("suangua_used", 0);
-            Config.Set<int>("suangua_free", 1);
+            m_set<int>("suangua_used", 0);
+            m_set<int>("suangua_free", 1);
         }
     }
 
@@ -103,10 +113,10 @@ public class DailySuanguaCore : Singleton<DailySuanguaCore>, IArchive
         RewardAgent agent = new RewardAgent();
         if (gift == null || !agent.Add(gift.ID, 1) || !agent.Bonus(out rwd))
             return 2;
-        Config.Set<int>("cur_d", (Config.Daily_Cur + 1) % Config.DailyGifs.Length);
-        Config.Set<int>("total", Config.TotalDays + 1);
-        Config.Set<long>("get_daily_ts", DateTimeManager.Now);
-        Config.Set<int>("today_done", 1);
+        m_set<int>("cur_d", (Config.Daily_Cur + 1) % Config.DailyGifs.Length);
+        m_set<int>("total", Config.TotalDays + 1);
+        m_set<long>("get_daily_ts", DateTimeManager.Now);
+        m_set<int>("today_done", 1);
         return 0;
     }
 
@@ -159,15 +169,15 @@ public class DailySuanguaCore : Singleton<DailySuanguaCore>, IArchive
         if (!agent.Add(r.goodsid, r.count))
             return 3;
         if (cost == 0)
-            Config.Set<int>("suangua_free", 0);
+            m_set<int>("suangua_free", 0);
         else if (!Player.Current.CostGold(cost, this, "Suangua"))
             return 2;
         else
-            Config.Set<int>("suangua_used", Config.SuanguaUsed + 1);
+            m_set<int>("suangua_used", Config.SuanguaUsed + 1);
         agent.Bonus(out rwd);
-        Config.Set<int>("suangua_total", Config.SuanguaTotalCount + 1);
-        Config.Set<long>("suangua_ts", DateTimeManager.Now);
-        Config.Set<int>("luck_value", Random.Range(1, 101));
+        m_set<int>("suangua_total", Config.SuanguaTotalCount + 1);
+        m_set<long>("suangua_ts", DateTimeManager.Now);
+        m_set<int>("luck_value", Random.Range(1, 101));
         return 0;
     }
 }
