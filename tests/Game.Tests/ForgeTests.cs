@@ -44,16 +44,18 @@ public class ForgeTests
         long mat = f.Source[0].id;
         long need = (long)f.Source[0].count;
         wh.Del(mat, wh.Count(mat));
-        core.Strike(0.5f);
+        for (int i = 0; i < f.Count; i++)
+            core.Strike(0.5f);
         Assert.Null(core.Forge(f));
-        Assert.Equal(1, core.StrikeCount);
+        Assert.Equal(f.Count, core.StrikeCount);
 
         Assert.Equal(0f, DailySuanguaCore.Instance.LuckDayValue);
         wh.Add(mat, need * 40);
         for (int i = 0; i < 20; i++)
         {
             core.ClearStrikes();
-            core.Strike(0f);
+            for (int s = 0; s < f.Count; s++)
+                core.Strike(0f);
             EquipInfo e = core.Forge(f);
             Assert.NotNull(e);
             Assert.Equal(1, e.Quality);
@@ -62,7 +64,8 @@ public class ForgeTests
         Assert.Equal(need * 20, (long)wh.Count(mat));
         for (int i = 0; i < 20; i++)
         {
-            core.Strike(0.5f);
+            for (int s = 0; s < f.Count; s++)
+                core.Strike(0.5f);
             EquipInfo e = core.Forge(f);
             Assert.InRange(e.Quality, 1, 5);
         }
