@@ -4,9 +4,9 @@ using UnityEngine;
 public class LanguageConfigs : Configs<LanguageConfigs, LanguageConfig>
 {
     //default language
-    private static string defLanguage = "zh_CZ";
+    private static string defLanguage = "zh_CN";
     //current language
-    private static string curLanguage = "zh_CZ";
+    private static string curLanguage = "zh_CN";
     //language change
     public static event System.Action LanguageChange;
 

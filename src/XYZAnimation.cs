@@ -10,6 +10,8 @@ public class XYZAnimation : MonoBehaviour
 {
     public Sprite[] Frames = new Sprite[0];
     public int FPS = 12;
+    /// <summary>How many times faster than FPS the frames run (the battle's speed-up).</summary>
+    public int PlaySpeedScale = 1;
     public bool AutoPlay = true;
     public bool AutoPlayAudio;
     public bool Forward = true;
@@ -141,7 +143,7 @@ public class XYZAnimation : MonoBehaviour
             }
             return;
         }
-        m_time += Time.deltaTime;
+        m_time += Time.deltaTime * Math.Max(PlaySpeedScale, 1);
         float frameTime = 1f / Math.Max(FPS, 1);
         while (m_playing && !m_paused && m_time >= frameTime)
         {

@@ -15,6 +15,12 @@ namespace SLua
 
         public LuaState()
         {
+            // MoonSharp sees the UnityEngine stand-in and tries Unity's asset loader once, printing its failure to
+            // standard output, which is the host's screen; this loader replaces it anyway.
+            var screen = System.Console.Out;
+            System.Console.SetOut(System.IO.TextWriter.Null);
+            try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Script).TypeHandle); }
+            finally { System.Console.SetOut(screen); }
             script = new Script();
             script.Options.ScriptLoader = new Loader(this);
         }

@@ -19,7 +19,7 @@ public class ItemTests
     }
 
     /// <summary>
-    /// Strengthening a white level-10 weapon once costs 100 * grow_cost_factor 1.2 silver; without
+    /// Strengthening a white level-10 weapon once costs 100 * grow_cost_factor 1.25 silver; without
     /// silver it is refused and nothing changes; with silver the strength rises by one and each
     /// base attribute by a tenth of its value (at least 1).
     /// </summary>
@@ -30,7 +30,7 @@ public class ItemTests
         long silver = GoodsManager.Instance.SilverID;
         EquipInfo e = EquipManager.Instance.AddEquip(EquipType.Wepon, GoodsQuality.White, 10, EquipTemplate.Temp0);
         Assert.NotNull(e);
-        Assert.Equal(120L, (long)EquipManager.Instance.GetStrengthCost(e));
+        Assert.Equal(125L, (long)EquipManager.Instance.GetStrengthCost(e));
         float before = (float)e.BaseAttr[0].Value;
 
         wh.Del(silver, wh.Count(silver));
@@ -40,7 +40,7 @@ public class ItemTests
         wh.Add(silver, 1000);
         Assert.Equal(0, EquipManager.Instance.StrengthEquip(e.ID, 1, null));
         Assert.Equal(1, e.strength);
-        Assert.Equal(880L, (long)wh.Count(silver));
+        Assert.Equal(875L, (long)wh.Count(silver));
         Assert.Equal(before + Math.Max(before * 0.1f, 1f), (float)e.BaseAttr[0].Value, 3);
     }
 

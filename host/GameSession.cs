@@ -1,0 +1,174 @@
+// The host: does the part of Unity's player that the engine stand-in leaves out. It builds the first
+// scene's objects, runs frames on the engine clock and carries out the commands of DESIGN.md
+// (show, click, type, slide, tap, drag, wait, pause, resume, quit). The tests start the game with the
+// same Start method.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Host;
+using UnityEngine.UI;
+
+namespace GameHost
+{
+    public class GameSession
+    {
+        public const float FrameTime = 0.1f;
+
+        public GameApplication Application { get; private set; }
+
+        /// <summary>Builds the first scene and runs frames until the game plays (or the start gives up).</summary>
+        public static GameSession Start(float maxStartSeconds = 30f)
+        {
+            var session = new GameSession();
+            var camera = new GameObject("Main Camera").AddComponent<Camera>();
+            camera.tag = "MainCamera";
+            camera.orthographicSize = 6.4f;
+            new GameObject("XTimer").AddComponent<XTimer>();
+            new GameObject("Game").AddComponent<Game>();
+            new GameObject("GameAudioManager").AddComponent<GameAudioManager>();
+            new GameObject("GameLoading").AddComponent<GameLoading>();
+            new GameObject("WindowsRoot").AddComponent<WindowsRoot>();
+            session.Application = new GameObject("GameApplication").AddComponent<GameApplication>();
+            for (float t = 0; t < maxStartSeconds && !(Game.Instance != null && Game.Instance.IsRunning); t += FrameTime)
+                Engine.Frame(FrameTime);
+            session.Wait(1f);
+            return session;
+        }
+
+        public void Wait(float seconds)
+        {
+            for (float t = 0; t < seconds - 1e-4f; t += FrameTime)
+                Engine.Frame(Math.Min(FrameTime, seconds - t));
+        }
+
+        /// <summary>Carries out one command line; returns what it prints, or null for quit.</summary>
+        public string Execute(string line)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return "";
+            string rest = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "show": return Show();
+                case "click": return Act(rest, Click);
+                case "type": return Act(rest, (t, v) => Set<InputField>(t, f => f.text = v));
+                case "slide": return Act(rest, (t, v) => Set<Slider>(t, s => s.value = float.Parse(v, CultureInfo.InvariantCulture)));
+                case "tap":
+                {
+                    var n = Numbers(rest);
+                    Application.Tap(n[0], n[1]);
+                    Wait(FrameTime);
+                    return "";
+                }
+                case "drag":
+                {
+                    var n = Numbers(rest);
+                    Application.Drag(n[0], n[1], n[2], n[3]);
+                    Wait(FrameTime);
+                    return "";
+                }
+                case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return "";
+                case "pause": Engine.Broadcast("OnApplicationPause", true); Wait(FrameTime); return "";
+                case "resume": Engine.Broadcast("OnApplicationPause", false); Wait(FrameTime); return "";
+                case "quit": Engine.Broadcast("OnApplicationQuit"); return null;
+                default: return "unknown command: " + parts[0];
+            }
+        }
+
+        static float[] Numbers(string s)
+        {
+            return s.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+        }
+
+        string Act(string rest, Func<Transform, string, string> act)
+        {
+            var parts = rest.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return "no path given";
+            var target = FindPath(parts[0]);
+            if (target == null) return "not found: " + parts[0];
+            string said = act(target, parts.Length > 1 ? parts[1] : "");
+            Wait(FrameTime);
+            return said;
+        }
+
+        string Click(Transform target, string unused)
+        {
+            var button = target.GetComponent<Button>();
+            if (button != null)
+            {
+                button.onClick.Invoke();
+                return "";
+            }
+            var handler = target.GetComponent<IPointerClickHandler>();
+            if (handler == null) return "no button at " + target.name;
+            handler.OnPointerClick(new PointerEventData { position = Vector2.zero });
+            return "";
+        }
+
+        static string Set<T>(Transform target, Action<T> set) where T : Component
+        {
+            var c = target.GetComponent<T>();
+            if (c == null) return "no " + typeof(T).Name + " at " + target.name;
+            set(c);
+            return "";
+        }
+
+        /// <summary>The open windows, bottom to top.</summary>
+        public List<Window> OpenWindows()
+        {
+            var list = new List<Window>();
+            WindowsRoot.TraverseWindows(w => { if (w.gameObject.activeInHierarchy) list.Add(w); return true; }, false);
+            return list;
+        }
+
+        /// <summary>A path from the top window's root, or a full path from a scene root.</summary>
+        public Transform FindPath(string path)
+        {
+            var windows = OpenWindows();
+            for (int i = windows.Count - 1; i >= 0; --i)
+            {
+                var t = windows[i].transform.Find(path);
+                if (t != null && t.gameObject.activeInHierarchy) return t;
+                if (i == windows.Count - 1 && t != null) return t;
+            }
+            string first = path.Split('/')[0];
+            foreach (var root in Engine.Roots)
+            {
+                if (root.name != first) continue;
+                var t = path == first ? root.transform : root.transform.Find(path.Substring(first.Length + 1));
+                if (t != null) return t;
+            }
+            return null;
+        }
+
+        public string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (var w in OpenWindows())
+            {
+                sb.Append("== ").Append(w.GetType().Name).Append('\n');
+                Describe(w.transform, "", sb);
+            }
+            return sb.ToString();
+        }
+
+        static void Describe(Transform t, string path, StringBuilder sb)
+        {
+            foreach (Transform child in t)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                string p = path == "" ? child.name : path + "/" + child.name;
+                var text = child.GetComponent<Text>();
+                if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+                    sb.Append("  ").Append(p).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
+                if (child.GetComponent<Button>() != null || child.GetComponent<IPointerClickHandler>() != null)
+                    sb.Append("  [").Append(p).Append("]\n");
+                Describe(child, p, sb);
+            }
+        }
+    }
+}
