@@ -269,7 +269,7 @@ public class UIPlayerBody : Window
         // Starts empty with count -1; the type name label stays visible until something is
         // equipped.
         icon.Icon.Set(null, -1);
-        icon.Icon.name = string.Empty;
+        icon.Icon.Name = string.Empty;
 
         icon.Icon.OnClick = () => {
             m_clickEquip(icon, eType, index);
