@@ -88,6 +88,9 @@ public class UIEquipInfo : Window
 
     protected override void OnRefresh()
     {
+        // Window.Open shows the window (and refreshes it) before OnOpen has set the piece.
+        if (m_info == null)
+            return;
         bool owned = m_info.ID > 0 && EquipManager.Instance.GetEquip(m_info.ID) != null;
         bool custom = m_customAction != null;
         if (m_icon != null)
