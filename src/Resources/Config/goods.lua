@@ -35,6 +35,11 @@ return {
 	[600201]={id=600201; name="goods_name_600201"; desc="goods_desc_600201"; icon="Icon/Equip/weapon_2"; type=11; quality=2; price=30; buy_cost=0; max_stack=1},
 	[600202]={id=600202; name="goods_name_600202"; desc="goods_desc_600202"; icon="Icon/Equip/armor_2"; type=11; quality=2; price=30; buy_cost=0; max_stack=1},
 	[600203]={id=600203; name="goods_name_600203"; desc="goods_desc_600203"; icon="Icon/Equip/ring_2"; type=11; quality=2; price=30; buy_cost=0; max_stack=1},
+	[700001]={id=700001; name="goods_name_700001"; desc="goods_desc_700001"; icon="Icon/Goods/token_1"; type=7; quality=2; price=0; buy_cost=0; max_stack=9999},
+	[700002]={id=700002; name="goods_name_700002"; desc="goods_desc_700002"; icon="Icon/Goods/token_2"; type=7; quality=3; price=0; buy_cost=0; max_stack=9999},
+	[700003]={id=700003; name="goods_name_700003"; desc="goods_desc_700003"; icon="Icon/Goods/token_3"; type=7; quality=4; price=0; buy_cost=0; max_stack=9999},
+	[700004]={id=700004; name="goods_name_700004"; desc="goods_desc_700004"; icon="Icon/Goods/token_4"; type=7; quality=5; price=0; buy_cost=0; max_stack=9999},
+	[700005]={id=700005; name="goods_name_700005"; desc="goods_desc_700005"; icon="Icon/Goods/token_5"; type=7; quality=2; price=0; buy_cost=0; max_stack=9999},
 	[800001]={id=800001; name="goods_name_800001"; desc="goods_desc_800001"; icon="Icon/Goods/worker"; type=12; quality=1; price=0; buy_cost=0; max_stack=999},
 	[900001]={id=900001; name="goods_name_900001"; desc="goods_desc_900001"; icon="Icon/Goods/gold"; type=2; quality=5; price=0; buy_cost=0; max_stack=99999999},
 	[900002]={id=900002; name="goods_name_900002"; desc="goods_desc_900002"; icon="Icon/Goods/dao"; type=3; quality=1; price=0; buy_cost=0; max_stack=99999999},
@@ -43,4 +48,5 @@ return {
 	[900005]={id=900005; name="goods_name_900005"; desc="goods_desc_900005"; icon="Icon/Goods/food"; type=7; quality=1; price=0; buy_cost=0; max_stack=99999999},
 	[900006]={id=900006; name="goods_name_900006"; desc="goods_desc_900006"; icon="Icon/Goods/rmb"; type=1; quality=5; price=0; buy_cost=0; max_stack=99999999},
 	[900007]={id=900007; name="goods_name_900007"; desc="goods_desc_900007"; icon="Icon/Goods/body_exp"; type=13; quality=2; price=0; buy_cost=0; max_stack=99999999},
+	[900008]={id=900008; name="goods_name_900008"; desc="goods_desc_900008"; icon="Icon/Goods/refine_stone"; type=6; quality=2; price=1; buy_cost=10; max_stack=99999999},
 }
