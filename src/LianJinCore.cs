@@ -34,7 +34,10 @@ public class LianJinCore : Singleton<LianJinCore>, IArchive
     public bool loadSaveString(string data)
     {
         m_config = new LianJinConfig();
-        m_config.FromString(data);
+        // The constructor stores the default formula text without parsing it; a new game parses
+        // it, so that formula is known.
+        if (!m_config.FromString(data))
+            m_config.FromString("formula=\"" + m_config["formula"] + "\"");
         // The formula parser adds to the list the constructor already began.
         List<long> ids = new List<long>();
         m_config.FormulaID.ForEach((id) => { if (!ids.Contains(id)) ids.Add(id); });
