@@ -85,14 +85,17 @@ public class DailySuanguaCore : Singleton<DailySuanguaCore>, IArchive
     }
 
     /// <summary>
-    /// Today's gift (the next one of days_gift), null without a list.
+    /// Today's gift of days_gift (once claimed, cur_d already points at the next), null without a
+    /// list.
     /// </summary>
     public GoodsItem TodayGift
     {
         get
         {
             GoodsItem[] gifts = Config.DailyGifs;
-            return gifts == null || gifts.Length == 0 ? null : gifts[Config.Daily_Cur % gifts.Length];
+            if (gifts == null || gifts.Length == 0)
+                return null;
+            return gifts[(Config.Daily_Cur + (TodayDone ? gifts.Length - 1 : 0)) % gifts.Length];
         }
     }
 
