@@ -6,6 +6,14 @@ using UnityEngine;
 /// </summary>
 public class UIDuanZao_PanelBase : UIBehaviour
 {
+    /// <summary>
+    /// The tabs start hidden, as in the window's prefab; UIDuanZao shows the chosen one.
+    /// </summary>
+    void Awake()
+    {
+        gameObject.SetActive(false);
+    }
+
     public void Show()
     {
         if (!Init())
