@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A tab panel of UIDuanZao: Show inits it once, shows it and calls OnShow; Refresh shows its
+/// A tab panel of UIDuanZao: Show shows it, inits it once and calls OnShow; Refresh shows its
 /// data again; Close hides it and calls OnClose.
 /// </summary>
 public class UIDuanZao_PanelBase : UIBehaviour
@@ -14,11 +14,17 @@ public class UIDuanZao_PanelBase : UIBehaviour
         gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// Shown before its first Init, so the init finds its children active.
+    /// </summary>
     public void Show()
     {
-        if (!Init())
-            return;
         setActive(true);
+        if (!Init())
+        {
+            setActive(false);
+            return;
+        }
         OnShow();
     }
 
