@@ -5,7 +5,6 @@ using Xunit;
 /// <summary>
 /// 仙缘 through ImmortalCore: the recruit cost and free draw, compose, the exchange amounts.
 /// </summary>
-[Collection("Game")]
 public class ImmortalTests
 {
     static void m_newGame()
