@@ -11,7 +11,10 @@ public class ImmortalTests
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "imm-test-" + Guid.NewGuid()));
         Singleton<Lua>.Instance.Init(null);
+        LanguageConfigs.LanguageType = "zh_CN";
         DateTimeManager.Start();
+        if (UnityEngine.GameObject.Find("XTimer") == null)
+            new UnityEngine.GameObject("XTimer").AddComponent<XTimer>();
         Archive.StartLocalSavedGame(null);
         Player.Current.Clear();
         Archive.LoadData(Player.Current);
