@@ -122,7 +122,7 @@ return {
 	sys_giftcode_err_used = { zh_CN = "兑换码已使用"; zh_TW = "兌換碼已使用"; zh_HK = "兑換碼已使用" },
 	sys_home_label_level = { zh_CN = "等级：{0}"; zh_TW = "等級：{0}"; zh_HK = "等級：{0}" },
 	sys_home_label_power = { zh_CN = "加成：{0}%"; zh_TW = "加成：{0}%"; zh_HK = "加成：{0}%" },
-	sys_immortal_ask_info = { zh_CN = "花费{0}{1}召唤仙人？"; zh_TW = "花費{0}{1}召喚仙人？"; zh_HK = "花費{0}{1}召喚仙人？" },
+	sys_immortal_ask_info = { zh_CN = "花费{0}元宝寻访{1}次？"; zh_TW = "花費{0}元寶尋訪{1}次？"; zh_HK = "花費{0}元寶尋訪{1}次？" },
 	sys_immortal_ask_title = { zh_CN = "召唤仙人"; zh_TW = "召喚仙人"; zh_HK = "召喚仙人" },
 	sys_last_web_time = { zh_CN = "上次网络时间：{0}"; zh_TW = "上次網絡時間：{0}"; zh_HK = "上次網絡時間：{0}" },
 	sys_main_bl_imm_levelup = { zh_CN = "{0}提升了等级"; zh_TW = "{0}提升了等級"; zh_HK = "{0}提升了等級" },
