@@ -108,6 +108,8 @@ public class ElixirItem : ToBehaviour
 		buyUI.OKButtonText = btn_just_buy;
 		buyUI.OnOKClickAction = ()=>{			
 			Refresh();
+			if (BuyAction != null)
+				BuyAction(this);
 		};
 		
 	}
