@@ -63,6 +63,8 @@ public class MainScene : IScene
             Player.Current.SavedLevelPhase, Player.Current.SavedLevelExp);
         m_pause = false;
         MessageCenter.Instance.AddListener("Screen_SimpleTap", m_onTap);
+        MessageCenter.Instance.AddListener("Buff_OnStart", m_onBuff);
+        MessageCenter.Instance.AddListener("Buff_OnEnd", m_onBuff);
         SceneView.Show(true);
     }
 
@@ -71,6 +73,8 @@ public class MainScene : IScene
         if (!Inited)
             return;
         MessageCenter.Instance.RemoveListener("Screen_SimpleTap", m_onTap);
+        MessageCenter.Instance.RemoveListener("Buff_OnStart", m_onBuff);
+        MessageCenter.Instance.RemoveListener("Buff_OnEnd", m_onBuff);
         Player.Current.SaveMainSceneLevelInfo();
         SceneView.Show(false);
     }
@@ -155,6 +159,12 @@ public class MainScene : IScene
         m_baGuaRate = (idx + 1) * 0.1f;
         if (cb != null)
             cb(badd, m_baGuaRate);
+    }
+
+    // A buff changes the practice power: the practice shows its new base.
+    void m_onBuff(GameMessage msg)
+    {
+        m_practice.UpdateInfo();
     }
 
     void m_onTap(GameMessage msg)
