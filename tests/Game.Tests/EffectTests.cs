@@ -48,6 +48,21 @@ public class EffectTests
         Assert.Equal((double)before, (double)attrs.Get(attr), 6);
     }
 
+    // A phase's battle effect changes the fight attribute its BattleAttributeIDS names, and back.
+    [Fact]
+    public void BattleAttrEffectDoThenUnDo()
+    {
+        m_newGame();
+        AttributeGroup attrs = Player.Current.AttributeSet;
+        XNumber before = attrs.Get("fight_attr_at_inc");
+        var agent = new EFFECT_CHANGE_BATTLE_ATTR(EFFECTIDS.EFFECT_CHANGE_BATTLE_ATTR, BattleAttributeIDS.at_soul_inc);
+        agent.SetValue(0.25);
+        agent.Do();
+        Assert.Equal((double)before + 0.25, (double)attrs.Get("fight_attr_at_inc"), 6);
+        agent.UnDo();
+        Assert.Equal((double)before, (double)attrs.Get("fight_attr_at_inc"), 6);
+    }
+
     // The pill of buff 1 doubles the practice power while its buff runs.
     [Fact]
     public void ExperiencePillDoublesPracticePower()
