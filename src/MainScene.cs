@@ -13,7 +13,6 @@ public class MainScene : IScene
     PracticeAgent m_practice;
     bool m_pause;
     int m_baGua = -1;
-    float m_baGuaRate;
 
     public MainSceneView SceneView { get; private set; }
 
@@ -45,13 +44,49 @@ public class MainScene : IScene
 
     void m_bindLevel()
     {
-        m_level.OnLevelEnd = SceneView.OnLevelEnd;
-        m_level.OnProcessEnd = SceneView.OnLevelProcessEnd;
+        m_level.OnLevelEnd = m_onLevelEnd;
+        m_level.OnProcessEnd = m_onProcessEnd;
         m_level.OnProcessCancel = SceneView.OnLevelCancel;
         m_level.OnProcessStart = SceneView.OnLevelProcess;
         m_level.OnProcessFaild = SceneView.OnLevelFaild;
         m_level.OnAddExp = SceneView.OnAddExp;
         m_level.OnThunder = SceneView.OnThunder;
+    }
+
+    // A stage's dao is the player's when the stage ends (the drops UIMain flies are its show).
+    void m_onProcessEnd(LevelInfo info)
+    {
+        Player.Current.AddDao(info.Dao, this, "LEVEL_PROCESS");
+        SceneView.OnLevelProcessEnd(info);
+    }
+
+    // The boss stage ends the level: its LevelReward is credited here, once, before the view shows it.
+    void m_onLevelEnd(LevelInfo info, LevelReward reward)
+    {
+        Player.Current.AddDao(reward.dao, this, "LEVEL_END");
+        m_credit(reward);
+        if (info.IsTianJie)
+            Player.Current.DujieCount += 1;
+        SceneView.OnLevelEnd(info, reward);
+    }
+
+    static void m_credit(LevelReward reward)
+    {
+        Player p = Player.Current;
+        p.AddGold((int)reward.gold, p, "LEVEL_END");
+        p.AddImmortalPoint((int)reward.immortal, p, "LEVEL_END");
+        for (int i = 0; reward.phase != null && i < reward.phase.Length; i++)
+        {
+            if (reward.phase[i] != 0)
+                p.AddPhase(i + 1, reward.phase[i]);
+        }
+    }
+
+    // Player.Level follows the level; Condition_PlayerLevel hears the new level.
+    void m_levelUp()
+    {
+        Player.Current.SaveMainSceneLevelInfo();
+        MessageCenter.Instance.SendMessage(this, "Level_Up", m_level.Level);
     }
 
     public override void Open()
@@ -95,7 +130,7 @@ public class MainScene : IScene
         LevelInfo info = m_level.NewLevel();
         if (info != null)
         {
-            Player.Current.SaveMainSceneLevelInfo();
+            m_levelUp();
             SceneView.OnNewLevel(info);
         }
         return info;
@@ -133,28 +168,34 @@ public class MainScene : IScene
     }
 
     /// <summary>
-    /// Offline play finished its own copy of the level; it becomes the current one.
+    /// Offline play finished its own copy of the level; it becomes the current one. The levels'
+    /// gold, immortal points and phases are credited here; the dao waits for UIOffLineExp.
     /// </summary>
     public void AddOfflineLevel(LevelCtrl level, LevelReward reward)
     {
+        bool up = level.Level > m_level.Level;
         m_level = level;
         m_bindLevel();
-        Player.Current.SaveMainSceneLevelInfo();
+        m_credit(reward);
+        if (up)
+            m_levelUp();
+        else
+            Player.Current.SaveMainSceneLevelInfo();
         SceneView.ResetPracticeView();
         SceneView.OnNewLevel(m_level);
     }
 
     /// <summary>
-    /// Each bagua tier lit by a fast practice adds a tenth more experience to each tap; the callback
-    /// hears whether a new tier was reached and the bonus it gives.
+    /// Fast practice lights the bagua: the taps of the last second speed up the meridians
+    /// (MeridianCore.RunRate = 1 / (1 + rate)), so the callback hears whether a new tier was
+    /// reached and that speed-up ("修炼速度+N%").
     /// </summary>
     public void SetBaGuaByTap(int idx, Action<bool, float> cb)
     {
         bool badd = idx > m_baGua;
         m_baGua = idx;
-        m_baGuaRate = (idx + 1) * 0.1f;
         if (cb != null)
-            cb(badd, m_baGuaRate);
+            cb(badd, 1f / MeridianCore.Instance.RunRate - 1f);
     }
 
     void m_onTap(GameMessage msg)
@@ -169,7 +210,7 @@ public class MainScene : IScene
             if (t.GetComponent<Button>() != null)
                 return;
         }
-        XNumber exp = m_practice.Run() * (XNumber)(1 + m_baGuaRate);
+        XNumber exp = m_practice.Run();
         Player.Current.PracticeCount += 1;
         Player.Current.TotalPracticeCount += 1;
         m_level.AddExp(exp);
@@ -183,10 +224,7 @@ public class MainScene : IScene
         m_level.Update();
         m_practice.UpdateRunRate();
         if (m_practice.RunSpeed < 5)
-        {
             m_baGua = -1;
-            m_baGuaRate = 0;
-        }
         SceneView.OnUpdate(Time.deltaTime);
     }
 }
