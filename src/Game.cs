@@ -270,7 +270,7 @@ public class Game : MonoBehaviour {
             if (pc != null)
             {
                 lpw = Player.Current.Config.Get<long>("lastPlayWorldTime");
-                lpt = Player.Current.Config.Get<long>("lastPlayTruthTime");
+                lpt = Player.Current.LastPlayTimeTS; // a new save has no lastPlayTruthTime: 0 aged the player past his life
                 // Real seconds elapsed since the last play. For example, a 90000 ms gap gives 90.
                 // Without a config the clock starts at now with no catch-up.
                 delta = (long)((DateTimeManager.Now - lpt) * 0.001f);

@@ -436,7 +436,7 @@ public class OffLineSys
         }
 
         // 各种奖励
-        Reward = default(LevelReward);
+        Reward = new LevelReward(); // LevelReward is a class: default() was null
 
         m_newLevel = new LevelCtrl(
                           Player.Current.Level,
