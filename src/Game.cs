@@ -213,6 +213,7 @@ public class Game : MonoBehaviour {
             GameLoading.Instance.Tips = "角色数据...";
             Archive.LoadData(Player.Current);
             Player.Current.LoadAttr();
+            GameFormula.Init(); // its formulas read game_const; nothing else called it
             GameLoading.Instance.Tips = "装备数据...";
             Archive.LoadData(EquipManager.Instance);
             GameLoading.Instance.Tips = "金身数据...";

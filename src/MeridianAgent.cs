@@ -231,9 +231,9 @@ public class MeridianAgent : MeridianInfo
         int level = IsLock ? 0 : Level;
         int nextLevel = level + 1;
         this.LevelUpCost = getCostByLevel(nextLevel, 0);
-        this.LevelUp10Cost = getCostByLevel(nextLevel, 10);
-        this.LevelUp100Cost = getCostByLevel(nextLevel, 100);
-        this.LevelUp1000Cost = getCostByLevel(nextLevel, 1000);
+        this.LevelUp10Cost = getCostByLevel(nextLevel, 9); // levelUp counts the levels after the first, as GetCostLevelUp charges
+        this.LevelUp100Cost = getCostByLevel(nextLevel, 99);
+        this.LevelUp1000Cost = getCostByLevel(nextLevel, 999);
 
         this.NowEffValue = getEffValueByLevel(level);
         this.NextEffValue = getEffValueByLevel(nextLevel);

@@ -70,23 +70,15 @@ public class PlayerSkillAgent : PlayerSkillInfo
         LevelUp1000Cost = GetCost(next, 1000);
         NowEffValue = IsLock ? (XNumber)0 : m_value(Level);
         NextEffValue = m_value(next);
-        // One skill level per realm level from the unlock level on.
-        LevelUpLimit = UnlockLevel + Level;
+        // The row's only level rule is the realm level that unlocks it (unlock_level).
+        LevelUpLimit = UnlockLevel;
         CanUnlock = IsLock && Player.Current.Level >= UnlockLevel;
-        CanLevelUp = !IsLock && Player.Current.Level >= LevelUpLimit;
+        CanLevelUp = !IsLock;
         if (!IsLock)
             Skill.SetValue(EffectID, NowEffValue);
         long now = DateTimeManager.Now;
         ActiveLeft = State == SkillState.Active ? Math.Max(0, ActiveTS + ActiveTime - now) : 0;
         CDLeft = State == SkillState.CD ? Math.Max(0, CDTS + CD - now) : 0;
-    }
-
-    /// <summary>
-    /// Largest number of levels (at most max) that the limit allows.
-    /// </summary>
-    public long MaxLevelUp(long max)
-    {
-        return Math.Max(0, Math.Min(max, Player.Current.Level - LevelUpLimit + 1));
     }
 
     public void Unlock()

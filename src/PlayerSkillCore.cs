@@ -8,9 +8,9 @@ using System.Collections.Generic;
 public class PlayerSkillCore : Singleton<PlayerSkillCore>, IArchive
 {
     /// <summary>
-    /// Goods id of 清除冷却丹, the pill that clears a cooldown.
+    /// Goods id of the pill that clears a cooldown: 清心丹 (goods 100006, "神通冷却清除"); 900006 is the RMB goods.
     /// </summary>
-    public const long ClearCDDanID = 900006;
+    public const long ClearCDDanID = 100006;
 
     public Action<PlayerSkillInfo> OnStateChange;
 
@@ -23,6 +23,8 @@ public class PlayerSkillCore : Singleton<PlayerSkillCore>, IArchive
     {
         MessageCenter.Instance.RegisterMessage("Skill_Level_Up");
         MessageCenter.Instance.RegisterMessage("PlayerSkill_Idle");
+        // A new realm level can unlock a skill.
+        MessageCenter.Instance.AddListener("Level_Up", (msg) => m_skills.ForEach((s) => s.Calc()));
     }
 
     //---------------------------------archive
@@ -136,12 +138,10 @@ public class PlayerSkillCore : Singleton<PlayerSkillCore>, IArchive
     public void LevelUp(int id, int add, Action cb)
     {
         PlayerSkillAgent s = m_get(id);
-        if (s == null || !s.CanLevelUp)
+        // GameFormula's skill costs take the number of levels bought (LevelUp10Cost = GetCost(next, 10)).
+        if (s == null || !s.CanLevelUp || add < 1 || !Player.Current.CostDao(s.GetCost(s.Level + 1, add), this, "skill_levelup"))
             return;
-        long n = s.MaxLevelUp(add);
-        if (n < 1 || !Player.Current.CostDao(s.GetCost(s.Level + 1, n - 1), this, "skill_levelup"))
-            return;
-        s.LevelUp(n);
+        s.LevelUp(add);
         m_levelUp(s, cb);
     }
 
