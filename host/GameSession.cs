@@ -161,6 +161,8 @@ namespace GameHost
             foreach (Transform child in t)
             {
                 if (!child.gameObject.activeSelf) continue;
+                var canvas = child.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled) continue;
                 string p = path == "" ? child.name : path + "/" + child.name;
                 var text = child.GetComponent<Text>();
                 if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
