@@ -8,9 +8,9 @@ using System.Collections.Generic;
 public class PlayerSkillCore : Singleton<PlayerSkillCore>, IArchive
 {
     /// <summary>
-    /// Goods id of 清除冷却丹, the pill that clears a cooldown.
+    /// Goods id of the pill that clears a cooldown: 清心丹 (goods 100006, "神通冷却清除"); 900006 is the RMB goods.
     /// </summary>
-    public const long ClearCDDanID = 900006;
+    public const long ClearCDDanID = 100006;
 
     public Action<PlayerSkillInfo> OnStateChange;
 

@@ -103,9 +103,17 @@ public class WorldCore : Singleton<WorldCore>, IArchive
         }
         SceneMgr.Instance.Open<FightScene>((fs) =>
         {
-            fs.AddFighter(FightSide.A, m_fighter(Player.Current.UID, Player.Current.Name, Player.Current.Level,
-                Player.Current.CurDao, Player.Current.AttributeSet.Get("practice_power"), Player.Current.Mode, PlayerSkillCore.Instance.GetAllSkillInfo()));
-            fs.AddFighter(FightSide.B, m_fighter(-a.ID, a.Name, a.Level, 0, 0, null, null));
+            AttributeGroup attrs = Player.Current.AttributeSet;
+            FightRoleData self = m_fighter(Player.Current.UID, Player.Current.Name, Player.Current.Level,
+                Player.Current.CurDao, Player.Current.Mode, PlayerSkillCore.Instance.GetAllSkillInfo());
+            // The player's own fight attributes (gear) and tap power come on top; a crit multiplies by crit_value.
+            self.hp += attrs.Get("fight_attr_hp");
+            self.at += attrs.Get("fight_attr_at") + attrs.Get("practice_power");
+            self.def += attrs.Get("fight_attr_df");
+            self.crit_rate = attrs.Get("crit_chance");
+            self.crit_damage = attrs.Get("crit_value") - 1;
+            fs.AddFighter(FightSide.A, self);
+            fs.AddFighter(FightSide.B, m_fighter(-a.ID, a.Name, a.Level, 0, null, null));
             fs.OnFightEnd = (win) =>
             {
                 fs.OnFightEnd = null;
@@ -120,15 +128,15 @@ public class WorldCore : Singleton<WorldCore>, IArchive
     }
 
     /// <summary>
-    /// A fighter of the given level: 100 life, 10 attack (plus the tap power), 2 defence and 5
-    /// damage a second a level; so of two fighters of one level, the one who taps wins.
+    /// A fighter of the given level (no table gives the areas' fighters): 100 life, 10 attack,
+    /// 2 defence and 5 damage a second a level; so of two fighters of one level, the one who taps wins.
     /// </summary>
-    static FightRoleData m_fighter(int uid, string name, long level, XNumber dao, XNumber tap, IModeView mode, PlayerSkillInfo[] skills)
+    static FightRoleData m_fighter(int uid, string name, long level, XNumber dao, IModeView mode, PlayerSkillInfo[] skills)
     {
         return new FightRoleData
         {
             uid = uid, name = name, level = level, dao = dao, modeView = mode, skills = skills,
-            hp = 100 * level, at = 10 * level + tap, def = 2 * level, dps = 5 * level,
+            hp = 100 * level, at = 10 * level, def = 2 * level, dps = 5 * level,
             crit_rate = 0.05, crit_damage = 1,
         };
     }

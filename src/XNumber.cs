@@ -276,42 +276,12 @@ public partial struct XNumber
         {
             return d1.Num < d2.Num;
         }
-        // With equal exponents the mantissas are compared directly for exp >= 0. For a negative
-        // exponent the result is reversed from a plain mantissa compare.
+        // Mantissas are normalised to [1, 10000), so with equal exponents the mantissas decide and
+        // otherwise the larger exponent is the larger value (the smaller one for negatives), whatever
+        // the exponents' signs: 0.5 (5000#-1) is above 0.05 (500#-1) and 0.00005 (5000#-2).
         if (d1.Exp == d2.Exp)
-        {
-            if (d1.Exp >= 0)
-                return d1.Num < d2.Num;
-            else
-                return d1.Num > d2.Num;
-        }
-
-        // The product of the two exponents is at most zero when they have opposite signs or one of
-        // them is zero. In that case only the exponent difference decides. The cast to long keeps
-        // the product from overflowing int.
-        long expo = d1.Exp * d2.Exp;
-        if (d1.Num > 0)
-        {
-            if (expo <= 0)
-            {
-                return d1.Exp < d2.Exp;
-            }
-            if (d1.Exp < 0)
-                return d1.Exp > d2.Exp;
-            else
-                return d1.Exp < d2.Exp;
-        }
-        else
-        {
-            if (expo <= 0)
-            {
-                return d1.Exp > d2.Exp;
-            }
-            if (d1.Exp < 0)
-                return d1.Exp < d2.Exp;
-            else
-                return d1.Exp > d2.Exp;
-        }
+            return d1.Num < d2.Num;
+        return d1.Num > 0 ? d1.Exp < d2.Exp : d1.Exp > d2.Exp;
     }
 
     public static bool operator >(XNumber d1, XNumber d2)
