@@ -33,6 +33,9 @@ namespace GameHost
             new GameObject("GameLoading").AddComponent<GameLoading>();
             new GameObject("WindowsRoot").AddComponent<WindowsRoot>();
             session.Application = new GameObject("GameApplication").AddComponent<GameApplication>();
+            // The player window has the focus once the first frame ran, and again on each resume.
+            Engine.Frame(FrameTime);
+            Engine.Broadcast("OnApplicationFocus", true);
             for (float t = 0; t < maxStartSeconds && !(Game.Instance != null && Game.Instance.IsRunning); t += FrameTime)
                 Engine.Frame(FrameTime);
             session.Wait(1f);
@@ -73,7 +76,7 @@ namespace GameHost
                 }
                 case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return "";
                 case "pause": Engine.Broadcast("OnApplicationPause", true); Wait(FrameTime); return "";
-                case "resume": Engine.Broadcast("OnApplicationPause", false); Wait(FrameTime); return "";
+                case "resume": Engine.Broadcast("OnApplicationPause", false); Engine.Broadcast("OnApplicationFocus", true); Wait(FrameTime); return "";
                 case "quit": Engine.Broadcast("OnApplicationQuit"); return null;
                 default: return "unknown command: " + parts[0];
             }
@@ -165,6 +168,9 @@ namespace GameHost
                 var text = child.GetComponent<Text>();
                 if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
                     sb.Append("  ").Append(p).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
+                var slider = child.GetComponent<Slider>();
+                if (slider != null)
+                    sb.Append("  ").Append(p).Append(" = ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append('\n');
                 if (child.GetComponent<Button>() != null || child.GetComponent<IPointerClickHandler>() != null)
                     sb.Append("  [").Append(p).Append("]\n");
                 Describe(child, p, sb);

@@ -185,6 +185,7 @@ public static class Archive
         if (CommonGameServer.IsConnect && bytes != null)
         {
             AutoSavedGameArchive = GameArchive;
+            CommonGameServer.ReportAllScore();
             CommonGameServer.WriteSavedGameData(CommonGameServer.SavedGameName.autoSaved, bytes, GameArchive.ArchiveDesc(),
                 GameArchive.Get<long>("total_play_time"), err => { if (done != null) done(); }, AppliactionUtils.GetVersionCode());
         }

@@ -51,9 +51,8 @@ public class CommonGameServer  {
     public static void Init()
     {
         GameServices.UserLoginSucceeded += m_onLoginSucceeded;
-        // Failures go straight to subscribers, while successes pass through m_onLoginSucceeded so
-        // the save cache is reset first.
-        GameServices.UserLoginFailed += UserLoginFailed;
+        // Successes pass through m_onLoginSucceeded so the save cache is reset first.
+        GameServices.UserLoginFailed += () => { if (UserLoginFailed != null) UserLoginFailed(); };
         RuntimeManager.Init();
         Login();
     }

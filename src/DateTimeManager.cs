@@ -274,7 +274,7 @@ public class DateTimeManager
     /// </summary>
     static void DiffWebDate(long webts)
     {
-        _lastCheckWebTS = Now;    
+        _lastCheckWebTS = Now;
         _webNow = webts;
         // A positive value means the local clock is ahead of the web time.
         _webDiffTS = _lastCheckWebTS - webts;         //当前系统时间与标准时间的时间差
@@ -320,7 +320,7 @@ public class DateTimeManager
             if (m_checkWebTimeType == 0)
             {
                 float startTime = Time.realtimeSinceStartup;
-                WWW www = new WWW("http://www.hko.gov.hk/cgi-bin/gts/time5a.pr?a=1");
+                WWW www = new WWW(Configs<GameConstConfigs, GameConstConfig>.Instance.Const.Get<string>("web_time_url"));
                 yield return www;
 
                 bool bSucceed = false;
@@ -366,7 +366,7 @@ public class DateTimeManager
     {
         DateTime datetime = new DateTime();
         
-        string[] hosts = { "132.163.96.3", "129.6.15.28", "129.6.15.29", "210.72.145.44", "133.100.11.8", "103.18.128.60", "120.25.115.20", "203.107.6.88", "114.215.122.87", "132.163.96.1", "132.163.96.2", "132.163.96.3", "128.138.140.44" };
+        string[] hosts = Configs<GameConstConfigs, GameConstConfig>.Instance.Const.Get<string>("web_time_hosts").Split(';');
         try
         {
             int port = 13;
@@ -377,7 +377,8 @@ public class DateTimeManager
             String rawdata;
             for (int ii = 0; ii < hosts.Length; ii++)
             {
-                hostname = hosts[ii];
+                hostname = hosts[ii].Split(':')[0];
+                port = int.Parse(hosts[ii].Split(':')[1]);
                 TcpClient info = new TcpClient();
                 // Only the send timeout is set, so Connect and Read can still block the calling
                 // thread.

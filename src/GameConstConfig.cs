@@ -90,6 +90,10 @@ public class GameConstConfig : Config
         //bbs
         this.Define<string>("bbs_url", 1);
 
+        //web time: the time page and the daytime servers ("host:port;host:port")
+        this.Define<string>("web_time_url", 1);
+        this.Define<string>("web_time_hosts", 1);
+
         //offline
         this.Define<int>("offline_gold_factor", 1);
         this.Define<int>("offline_gold_cost", 1);

@@ -20,6 +20,7 @@ return {
 		feature_main_world_open_level=10; feature_main_Immortal_open_level=20;
 		weapon_value_base=1;
 		bbs_url="";
+		web_time_url="http://127.0.0.1:8012/time5a.pr?a=1"; web_time_hosts="127.0.0.1:8013";
 		offline_gold_factor=2; offline_gold_cost=50;
 		offline_dan_lowid=100001; offline_dan_hightid=100002;
 		load_savedgame_count=3;
