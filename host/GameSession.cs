@@ -134,7 +134,7 @@ namespace GameHost
             var windows = OpenWindows();
             for (int i = windows.Count - 1; i >= 0; --i)
             {
-                var t = windows[i].transform.Find(path);
+                var t = Find(windows[i].transform, path);
                 if (t != null && t.gameObject.activeInHierarchy) return t;
                 if (i == windows.Count - 1 && t != null) return t;
             }
@@ -142,10 +142,31 @@ namespace GameHost
             foreach (var root in Engine.Roots)
             {
                 if (root.name != first) continue;
-                var t = path == first ? root.transform : root.transform.Find(path.Substring(first.Length + 1));
+                var t = path == first ? root.transform : Find(root.transform, path.Substring(first.Length + 1));
                 if (t != null) return t;
             }
             return null;
+        }
+
+        /// <summary>Transform.Find, where a part "Name#N" is the N-th child so named (as show prints it).</summary>
+        static Transform Find(Transform t, string path)
+        {
+            foreach (var part in path.Split('/'))
+            {
+                int at = part.LastIndexOf('#');
+                int n;
+                if (at < 1 || !int.TryParse(part.Substring(at + 1), out n)) { n = 1; at = part.Length; }
+                string name = part.Substring(0, at);
+                t = t.Cast<Transform>().Where(c => c.name == name).Skip(n - 1).FirstOrDefault();
+                if (t == null) return null;
+            }
+            return t;
+        }
+
+        static string Name(Transform t)
+        {
+            int n = t.parent.Cast<Transform>().TakeWhile(c => c != t).Count(c => c.name == t.name);
+            return n == 0 ? t.name : t.name + "#" + (n + 1);
         }
 
         public string Show()
@@ -164,7 +185,7 @@ namespace GameHost
             foreach (Transform child in t)
             {
                 if (!child.gameObject.activeSelf) continue;
-                string p = path == "" ? child.name : path + "/" + child.name;
+                string p = path == "" ? Name(child) : path + "/" + Name(child);
                 var text = child.GetComponent<Text>();
                 if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
                     sb.Append("  ").Append(p).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
