@@ -514,7 +514,8 @@ public partial class UIMain : Window
             panel.Hide();
         }
         // -------------------
-        UIButton[] btns = m_functionalButtons.GetComponentsInChildren<UIButton>();
+        // true: OnInit runs while the window is still hidden (inactive)
+        UIButton[] btns = m_functionalButtons.GetComponentsInChildren<UIButton>(true);
         if (btns != null)
         {
             for (int i = 0; i < btns.Length; ++i)
