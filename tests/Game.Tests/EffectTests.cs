@@ -70,11 +70,12 @@ public class EffectTests
         m_newGame();
         BuffCore.Instance.loadSaveString(null);
         XNumber power = Player.Current.AttributeSet.Get("practice_power");
+        XNumber count = Player.Current.Warehouse.Count(100004);
         Player.Current.Warehouse.Add(100004, 1);
         string err;
         Assert.Equal(1, (long)Player.Current.Warehouse.Use(100004, 1, out err));
         Assert.Equal((double)power * 2, (double)Player.Current.AttributeSet.Get("practice_power"), 6);
-        Assert.Equal(0, (long)Player.Current.Warehouse.Count(100004));
+        Assert.Equal((long)count, (long)Player.Current.Warehouse.Count(100004));
         BuffCore.Instance.loadSaveString(null);
         Assert.Equal((double)power, (double)Player.Current.AttributeSet.Get("practice_power"), 6);
     }
@@ -114,7 +115,7 @@ public class EffectTests
         Player.Current.AddGold(pill.Price * 2 - 1, this, "TEST");
         XNumber gold = Player.Current.Gold;
         XNumber count = Player.Current.Warehouse.Count(pill.Goods.ID);
-        Assert.False(ShopCore.Instance.Buy(pill.ID, 2));
+        Assert.False(ShopCore.Instance.Buy(pill.ID, (int)((double)gold / pill.Price) + 1));
         Assert.Equal((double)gold, (double)Player.Current.Gold);
         Assert.Equal((double)count, (double)Player.Current.Warehouse.Count(pill.Goods.ID));
         Assert.True(ShopCore.Instance.Buy(pill.ID, 1));
