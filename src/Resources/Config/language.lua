@@ -98,7 +98,7 @@ return {
 	sys_dzao_strike_2 = { zh_CN = "优秀"; zh_TW = "優秀"; zh_HK = "優秀" },
 	sys_dzao_strike_3 = { zh_CN = "罕见"; zh_TW = "罕見"; zh_HK = "罕見" },
 	sys_dzao_strike_4 = { zh_CN = "传说"; zh_TW = "傳說"; zh_HK = "傳說" },
-	sys_dzao_label_recast_info = { zh_CN = "制作度 {0:P0}~{1:P0}  附加属性 {2}~{3}条"; zh_TW = "製作度 {0:P0}~{1:P0}  附加屬性 {2}~{3}條"; zh_HK = "製作度 {0:P0}~{1:P0}  附加屬性 {2}~{3}條" },
+	sys_dzao_label_recast_info = { zh_CN = "制作度 {0:0%}~{1:0%}  附加属性 {2}~{3}条"; zh_TW = "製作度 {0:0%}~{1:0%}  附加屬性 {2}~{3}條"; zh_HK = "製作度 {0:0%}~{1:0%}  附加屬性 {2}~{3}條" },
 	sys_dzao_tip_recast_need = { zh_CN = "请放入重铸装备与四件材料"; zh_TW = "請放入重鑄裝備與四件材料"; zh_HK = "請放入重鑄裝備與四件材料" },
 	sys_dzao_tip_recast_ok = { zh_CN = "重铸成功：{0}"; zh_TW = "重鑄成功：{0}"; zh_HK = "重鑄成功：{0}" },
 	sys_dzao_tip_recast_fail = { zh_CN = "无法重铸"; zh_TW = "無法重鑄"; zh_HK = "無法重鑄" },
