@@ -47,7 +47,7 @@ public class UIGetImmortal : Window {
         m_iconsPanel = UnityEx.GetChild<RectTransform>(transform,"Icons");
         if (m_iconsPanel != null)
         {
-            m_icons = m_iconsPanel.GetComponentsInChildren<UIIcon>();
+            m_icons = m_iconsPanel.GetComponentsInChildren<UIIcon>(true);
             if(m_icons != null)
             {
                 for(int i = 0;i < m_icons.Length; ++i)
