@@ -11,6 +11,7 @@ public class MainScene : IScene
 {
     LevelCtrl m_level;
     PracticeAgent m_practice;
+    SpellsCore m_spells = new SpellsCore();
     bool m_pause;
     int m_baGua = -1;
 
@@ -33,6 +34,7 @@ public class MainScene : IScene
         SceneView = new MainSceneView();
         m_practice.OnInfoUpdate = SceneView.OnUpdatePracticeInfo;
         m_practice.OnRun = SceneView.OnPracticeRun;
+        m_spells.OnAutoPractice = m_autoPractice;
         return SceneView.Init(this, transform);
     }
 
@@ -217,11 +219,34 @@ public class MainScene : IScene
         SceneView.OnTap((Vector2)msg.Sender, m_practice.CritType, false);
     }
 
+    // The month card's auto taps (VipCore.AutoPractieSpeed, which holds auto_practice_rate_add
+    // that SetBasePracticeRate adds again) land on a random spot of the qi field.
+    void m_updateSpells()
+    {
+        int speed = VipCore.Instance.MoonLeftDay > 0 ? VipCore.Instance.AutoPractieSpeed : 0;
+        if (speed > 0 && !m_spells.IsRunning)
+        {
+            m_spells.SetBasePracticeRate(speed - (int)Player.Current.AttributeSet.Get("auto_practice_rate_add"));
+            m_spells.Start(Time.time);
+        }
+        else if (speed <= 0)
+            m_spells.End();
+        m_spells.Update(Time.deltaTime);
+    }
+
+    void m_autoPractice()
+    {
+        m_level.AddExp(m_practice.RunAuto());
+        Vector3 pos = Camera.main == null ? Vector3.zero : Camera.main.WorldToScreenPoint(SceneView.RandomQiPosition());
+        SceneView.OnTap(pos, m_practice.CritType, true);
+    }
+
     void Update()
     {
         if (!Inited || m_pause)
             return;
         m_level.Update();
+        m_updateSpells();
         m_practice.UpdateRunRate();
         if (m_practice.RunSpeed < 5)
             m_baGua = -1;
