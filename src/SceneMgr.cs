@@ -27,8 +27,8 @@ public class SceneMgr : Singleton<SceneMgr>
         GameObject go = UnityEngine.Object.Instantiate<GameObject>(res);
         go.name = typeof(T).Name;
         scene = go.GetComponent<T>();
+        scene.Init(); // while active, as Unity's prefab is: Init looks up active children (PracticeView's thunders)
         go.SetActive(false);
-        scene.Init();
         m_scenes[typeof(T)] = scene;
         return scene;
     }
