@@ -35,6 +35,8 @@ public class MainScene : IScene
         m_practice.OnInfoUpdate = SceneView.OnUpdatePracticeInfo;
         m_practice.OnRun = SceneView.OnPracticeRun;
         m_spells.OnAutoPractice = m_autoPractice;
+        // The timer treasure counts its minutes from the start of play, not from the first resume.
+        _ = TimerTreasure.Instance;
         return SceneView.Init(this, transform);
     }
 

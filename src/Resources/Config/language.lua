@@ -361,6 +361,8 @@ return {
 	goods_desc_200003 = { zh_CN = "珍稀炼器材料"; zh_TW = "珍稀煉器材料"; zh_HK = "珍稀煉器材料" },
 	goods_name_300001 = { zh_CN = "灵泉水"; zh_TW = "靈泉水"; zh_HK = "靈泉水" },
 	goods_desc_300001 = { zh_CN = "灵泉中取来的清水"; zh_TW = "靈泉中取來的清水"; zh_HK = "靈泉中取來的清水" },
+	goods_name_100000 = { zh_CN = "天降宝箱"; zh_TW = "天降寶箱"; zh_HK = "天降寶箱" },
+	goods_desc_100000 = { zh_CN = "天降宝物，打开可获得随机奖励"; zh_TW = "天降寶物，打開可獲得隨機獎勵"; zh_HK = "天降寶物，打開可獲得隨機獎勵" },
 	goods_name_400001 = { zh_CN = "修仙礼包"; zh_TW = "修仙禮包"; zh_HK = "修仙禮包" },
 	goods_desc_400001 = { zh_CN = "打开可获得随机奖励"; zh_TW = "打開可獲得隨機獎勵"; zh_HK = "打開可獲得隨機獎勵" },
 	goods_name_500001 = { zh_CN = "炼器图谱"; zh_TW = "煉器圖譜"; zh_HK = "煉器圖譜" },
