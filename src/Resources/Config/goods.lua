@@ -41,6 +41,7 @@ return {
 	[700003]={id=700003; name="goods_name_700003"; desc="goods_desc_700003"; icon="Icon/Goods/token_3"; type=7; quality=4; price=0; buy_cost=0; max_stack=9999},
 	[700004]={id=700004; name="goods_name_700004"; desc="goods_desc_700004"; icon="Icon/Goods/token_4"; type=7; quality=5; price=0; buy_cost=0; max_stack=9999},
 	[700005]={id=700005; name="goods_name_700005"; desc="goods_desc_700005"; icon="Icon/Goods/token_5"; type=7; quality=2; price=0; buy_cost=0; max_stack=9999},
+	[700027]={id=700027; name="goods_name_700027"; desc="goods_desc_700027"; icon="Icon/Goods/token_27"; type=7; quality=3; price=0; buy_cost=0; max_stack=9999},
 	[800001]={id=800001; name="goods_name_800001"; desc="goods_desc_800001"; icon="Icon/Goods/worker"; type=12; quality=1; price=0; buy_cost=0; max_stack=999},
 	[900001]={id=900001; name="goods_name_900001"; desc="goods_desc_900001"; icon="Icon/Goods/gold"; type=2; quality=5; price=0; buy_cost=0; max_stack=99999999},
 	[900002]={id=900002; name="goods_name_900002"; desc="goods_desc_900002"; icon="Icon/Goods/dao"; type=3; quality=1; price=0; buy_cost=0; max_stack=99999999},

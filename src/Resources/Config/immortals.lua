@@ -1,5 +1,5 @@
 return {
-	-- immortals; mode = role_mode id; race_type = racetype_configs id; color = GoodsQuality (2..5, the exchange's colours); level-up costs goods 900003;
+	-- immortals (27: its effect, treasure_time in seconds a level, shortens the timer chest's hour; TimerTreasure gives gold at its level-ups); mode = role_mode id; race_type = racetype_configs id; color = GoodsQuality (2..5, the exchange's colours); level-up costs goods 900003;
 	-- compos_goods = the immortal's token (70000x): compose_count of them give it, a drawn duplicate gives compose_count, star-ups cost them;
 	-- grow/max_grow in hundredths of the growth factors; grow_cost_id = the growth goods; level/count/g*/grow_*_c/tiger/star are the saved progress
 	[1]={id=1; name="imm_name_1"; desc="imm_desc_1"; mode=101; max_level=100; weight=100; race_type=1; cost_base=10; cost_factor=1.1; effect="EFFECT_ATTR_All_POWER"; effect_step=0.05; power_inc=0.01; change_immortal=10; color=2; level=0; count=0; global_attr=""; global_attr_value=0;
@@ -12,4 +12,6 @@ return {
 		s_h=1.8; s_a=1.6; s_d=1.5; b_h=1.5; b_a=1.6; b_d=1.5; gs_h=0; gs_a=0; gs_d=0; gb_h=0; gb_a=0; gb_d=0; grow=100; max_grow=300; grow_ok_c=0; grow_c=0; grow_cost_id=200003; max_tiger=100; star=0; star_max=5; star_factor=0.1; star_grow_factor=10; star_cost_step=1; compos_goods=700004; compose_count=50},
 	[5]={id=5; name="imm_name_5"; desc="imm_desc_5"; mode=105; max_level=100; weight=80; race_type=1; cost_base=20; cost_factor=1.1; effect="EFFECT_ATTR_EXP"; effect_step=0.03; power_inc=0.01; change_immortal=10; color=2; level=0; count=0; global_attr=""; global_attr_value=0;
 		s_h=1.1; s_a=1; s_d=1.1; b_h=1; b_a=1; b_d=1; gs_h=0; gs_a=0; gs_d=0; gb_h=0; gb_a=0; gb_d=0; grow=100; max_grow=300; grow_ok_c=0; grow_c=0; grow_cost_id=200001; max_tiger=100; star=0; star_max=5; star_factor=0.1; star_grow_factor=10; star_cost_step=1; compos_goods=700005; compose_count=10},
+	[27]={id=27; name="imm_name_27"; desc="imm_desc_27"; mode=103; max_level=100; weight=20; race_type=2; cost_base=100; cost_factor=1.12; effect="EFFECT_ATTR_TREASURE_TIME"; effect_step=30; power_inc=0.02; change_immortal=10; color=3; level=0; count=0; global_attr=""; global_attr_value=0;
+		s_h=1.2; s_a=1.1; s_d=1; b_h=1; b_a=1.2; b_d=1; gs_h=0; gs_a=0; gs_d=0; gb_h=0; gb_a=0; gb_d=0; grow=100; max_grow=300; grow_ok_c=0; grow_c=0; grow_cost_id=200002; max_tiger=100; star=0; star_max=5; star_factor=0.1; star_grow_factor=10; star_cost_step=1; compos_goods=700027; compose_count=20},
 }
