@@ -26,7 +26,9 @@ namespace GameHost
             var session = new GameSession();
             var camera = new GameObject("Main Camera").AddComponent<Camera>();
             camera.tag = "MainCamera";
-            camera.orthographicSize = 6.4f;
+            // The idle scene's ground line for flying dao (MainSceneView: four lanes 25 units wide at
+            // y -11) spans the 720 px screen's width: half a height of 25/2 * 1280/720 units.
+            camera.orthographicSize = 25f / 2 * 1280 / 720;
             new GameObject("XTimer").AddComponent<XTimer>();
             new GameObject("Game").AddComponent<Game>();
             new GameObject("GameAudioManager").AddComponent<GameAudioManager>();
