@@ -210,6 +210,21 @@ public static class Archive
 
     //===========云存档===========
     /// <summary>
+    /// On a cloud sign-in: reads the user slot (the backup the settings list) and tells the listeners.
+    /// </summary>
+    public static void OnCloudLogin()
+    {
+        CommonGameServer.ReadSavedGameData(CommonGameServer.SavedGameName.userSaved, (data, err) =>
+        {
+            UserSavedGameArchive = m_read<ArchiveConfig>(data);
+            if (OnReadUserArchive != null)
+                OnReadUserArchive();
+        }, AppliactionUtils.GetVersionCode());
+        if (OnUserLogin != null)
+            OnUserLogin();
+    }
+
+    /// <summary>
     /// Backs the current save up to the cloud's user slot.
     /// </summary>
     public static void WriteUserSavedGame()

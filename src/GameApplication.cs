@@ -54,7 +54,7 @@ public class GameApplication : MonoBehaviour
         MessageCenter.Instance.RegisterMessage("Screen_SimpleTap");
         MessageCenter.Instance.RegisterMessage("Screen_SimpleDrag");
         Singleton<GameCommands>.Instance.Init(null);
-        CommonGameServer.UserLoginSucceeded += () => { IsWebUserLogin = true; Game.OnWebUserLogin(true); };
+        CommonGameServer.UserLoginSucceeded += () => { IsWebUserLogin = true; Game.OnWebUserLogin(true); Archive.OnCloudLogin(); };
         CommonGameServer.UserLoginFailed += () => { IsWebUserLogin = false; Game.OnWebUserLogin(false); };
         CommonGameServer.Init();
         AnalyticsAgent.Instance.Init();

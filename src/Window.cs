@@ -237,11 +237,11 @@ public class Window : UIBehaviour {
 
             }
             m_canvas.enabled = value;
+            // Active before Refresh, so a reopened window refreshes with active children (as Open says).
+	        base.setActive ( value );
             if ( value ){
                 Refresh ();
             }
-            
-	        base.setActive ( value );
         }
 
     }
