@@ -185,6 +185,8 @@ namespace GameHost
             foreach (Transform child in t)
             {
                 if (!child.gameObject.activeSelf) continue;
+                var canvas = child.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled) continue;
                 string p = path == "" ? Name(child) : path + "/" + Name(child);
                 var text = child.GetComponent<Text>();
                 if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
