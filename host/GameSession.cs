@@ -36,6 +36,9 @@ namespace GameHost
             // The player window has the focus once the first frame ran, and again on each resume.
             Engine.Frame(FrameTime);
             Engine.Broadcast("OnApplicationFocus", true);
+            // The store's catalogue (EasyMobile's settings in the player): the charge table's products at its prices.
+            foreach (var cfg in Configs<ChargeConfigs, ChargeConfig>.Instance.GetAll())
+                EasyMobile.InAppPurchasing.Products.Add(new EasyMobile.IAPProduct(cfg.SID, cfg.SID, cfg.Get<string>("price")));
             for (float t = 0; t < maxStartSeconds && !(Game.Instance != null && Game.Instance.IsRunning); t += FrameTime)
                 Engine.Frame(FrameTime);
             session.Wait(1f);

@@ -38,5 +38,6 @@ public class ChargeConfig : Config
         this.Define<int>("gold", 1);
         this.Define<int>("immortal", 1);
         this.Define<float>("rate", 1);        
+        this.Define<string>("price", 1);
     }
 }

@@ -47,8 +47,14 @@ namespace EasyMobile
             return new ProductMetadata("$" + p.Price, price);
         }
 
-        // Nothing has ever been bought from this store.
-        public static IPurchaseReceipt GetPurchaseReceipt(string productName) { return null; }
+        // Only a purchase a test completed has a receipt: the last one of each product.
+        static readonly Dictionary<string, IPurchaseReceipt> s_receipts = new Dictionary<string, IPurchaseReceipt>();
+
+        public static IPurchaseReceipt GetPurchaseReceipt(string productName)
+        {
+            IPurchaseReceipt r;
+            return s_receipts.TryGetValue(productName, out r) ? r : null;
+        }
 
         public static void PurchaseWithId(string productId)
         {
@@ -62,11 +68,20 @@ namespace EasyMobile
             if (PurchaseFailed != null) PurchaseFailed(p);
         }
 
-        // Test hook: reports the purchase of productId as completed. Nothing in the game or host calls it.
-        public static void CompletePurchaseForTest(string productId)
+        // Test hook: reports the purchase of productId as completed, with a receipt of that transaction id.
+        // Nothing in the game or host calls it.
+        public static void CompletePurchaseForTest(string productId, string transactionId)
         {
             IAPProduct p = Products.Find(x => x.Id == productId);
-            if (p != null && PurchaseCompleted != null) PurchaseCompleted(p);
+            if (p == null) return;
+            s_receipts[p.Name] = new Receipt { transactionID = transactionId, purchaseDate = DateTime.Now };
+            if (PurchaseCompleted != null) PurchaseCompleted(p);
+        }
+
+        class Receipt : IPurchaseReceipt
+        {
+            public string transactionID { get; set; }
+            public DateTime purchaseDate { get; set; }
         }
     }
 }
