@@ -1,0 +1,2 @@
+return { -- gift codes that GiftCode.Use accepts (each must also pass its checksum); none are shipped
+}

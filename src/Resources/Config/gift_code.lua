@@ -1,0 +1,2 @@
+return { -- the goods a gift code id grants; none are shipped
+}
