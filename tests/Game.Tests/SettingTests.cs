@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
+using System.Threading;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
@@ -74,13 +77,35 @@ public class SettingTests
         });
         try
         {
-            // The check ends while the game loads; a save loaded from the list restarts it and shows the error.
-            string screen = HostRun.Run(HostRun.NewDataDir(), OpenSettings + "show\n" +
+            // The check ends in real time while the game loads; a save loaded from the list restarts it and
+            // shows the error.
+            string screen = m_runAfterAPause(OpenSettings + "show\n" +
                 "click TablePanel/Archive/SavedGames/List/Item(Clone)/Upload\nclick CloseBG\nclick TablePanel/Archive/AllSavedGame\nwait 2\nshow\nquit\n");
             Assert.Contains("TimeDiff: 时间差：-1799", screen);
             Assert.Contains("== UIDateTimeError", screen);
             Assert.Contains("Diff: 相差：-1799", screen);
         }
         finally { server.Stop(); }
+    }
+
+    // As HostRun.Run, with the commands sent two seconds (of wall time) after the start.
+    static string m_runAfterAPause(string commands)
+    {
+        var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+        };
+        info.Environment["GAME_DATA_DIR"] = HostRun.NewDataDir();
+        using (var host = Process.Start(info))
+        {
+            host.ErrorDataReceived += (s, e) => { };
+            host.BeginErrorReadLine();
+            Thread.Sleep(2000);
+            host.StandardInput.Write(commands);
+            host.StandardInput.Close();
+            string screen = host.StandardOutput.ReadToEnd();
+            Assert.True(host.WaitForExit(120000));
+            return screen;
+        }
     }
 }
