@@ -5,8 +5,17 @@ using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
 
-public class ChargeTests
+public class ChargeTests : IDisposable
 {
+    // The charges are kept in the process's save folder: the tests after these start without them.
+    public void Dispose() { m_deleteSaves(); }
+
+    static void m_deleteSaves()
+    {
+        foreach (string f in new[] { "save/GameArchive", "save/ArchiveSingleton" })
+            if (File.Exists(FileUtils.FilePath(f))) File.Delete(FileUtils.FilePath(f));
+    }
+
     static void m_newGame()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "charge-test-" + Guid.NewGuid()));
@@ -17,8 +26,7 @@ public class ChargeTests
             foreach (var cfg in Configs<ChargeConfigs, ChargeConfig>.Instance.GetAll())
                 InAppPurchasing.Products.Add(new IAPProduct(cfg.SID, cfg.SID, cfg.Get<string>("price")));
         // The data folder is the process's first one (FileUtils keeps it): start from no save.
-        foreach (string f in new[] { "save/GameArchive", "save/ArchiveSingleton" })
-            if (File.Exists(FileUtils.FilePath(f))) File.Delete(FileUtils.FilePath(f));
+        m_deleteSaves();
         Archive.StartLocalSavedGame(null);
         Player.Current.Clear();
         Archive.LoadData(Player.Current);
