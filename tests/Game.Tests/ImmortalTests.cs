@@ -5,14 +5,16 @@ using Xunit;
 /// <summary>
 /// 仙缘 through ImmortalCore: the recruit cost and free draw, compose, the exchange amounts.
 /// </summary>
-[Collection("Game")]
 public class ImmortalTests
 {
     static void m_newGame()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "imm-test-" + Guid.NewGuid()));
         Singleton<Lua>.Instance.Init(null);
+        LanguageConfigs.LanguageType = "zh_CN";
         DateTimeManager.Start();
+        if (UnityEngine.GameObject.Find("XTimer") == null)
+            new UnityEngine.GameObject("XTimer").AddComponent<XTimer>();
         Archive.StartLocalSavedGame(null);
         Player.Current.Clear();
         Archive.LoadData(Player.Current);
