@@ -518,7 +518,7 @@ return {
 	icon_word_2 = { zh_CN = "少女修士"; zh_TW = "少女修士"; zh_HK = "少女修士" },
 	icon_word_3 = { zh_CN = "青衫剑客"; zh_TW = "青衫劍客"; zh_HK = "青衫劍客" },
 	eff_name_effect_attr_all_power = { zh_CN = "全部修为"; zh_TW = "全部修為"; zh_HK = "全部修為" },
-	eff_desc_effect_attr_all_power = { zh_CN = "全部修为提升"; zh_TW = "全部修為提升"; zh_HK = "全部修為提升" },
+	eff_desc_effect_attr_all_power = { zh_CN = "全部修为提升{value}"; zh_TW = "全部修為提升{value}"; zh_HK = "全部修為提升{value}" },
 	eff_name_effect_attr_body_exp_inc = { zh_CN = "肉身经验"; zh_TW = "肉身經驗"; zh_HK = "肉身經驗" },
 	eff_desc_effect_attr_body_exp_inc = { zh_CN = "肉身经验提升"; zh_TW = "肉身經驗提升"; zh_HK = "肉身經驗提升" },
 	eff_name_effect_attr_dao_reward_inc = { zh_CN = "道行收益"; zh_TW = "道行收益"; zh_HK = "道行收益" },
