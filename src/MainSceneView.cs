@@ -186,9 +186,8 @@ public class SkillButton : UpdateBehaviour
             return;
         }
 
-        // Idle skills hide the whole button. Clicking is how an idle skill gets activated, so that
-        // happens through this state.
-        if (m_info.State == SkillState.Idle)
+        // Skills not learned yet hide the whole button; an idle one shows, and a click activates it.
+        if (m_info.State == SkillState.Lock)
         {
             m_root.gameObject.SetActive(false);
             return;
