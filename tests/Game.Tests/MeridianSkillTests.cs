@@ -109,9 +109,10 @@ public class MeridianSkillTests
         Assert.Same(m, core.RandomHurt());
         Assert.Equal(0, (double)core.TotalMeridianValue);
         Assert.Equal(24 * 12, core.GetRecoverCost(m.ID));
+        XNumber gold = p.Gold;
         core.Recover(m.ID, 0, null);
         Assert.False(m.IsHurt);
-        Assert.Equal(1000 - 24 * 12, (double)p.Gold);
+        Assert.Equal((double)gold - 24 * 12, (double)p.Gold);
         Assert.Equal((double)power, (double)core.TotalMeridianValue);
     }
 
@@ -160,9 +161,10 @@ public class MeridianSkillTests
         Assert.Equal(SkillState.CD, s.State);
         Assert.Equal(now - 1000, s.CDTS);
         Assert.Equal(5, skills.GetClearCDGoldCost(10005));
+        XNumber gold = Player.Current.Gold;
         skills.ClearCD(10005, 0, null);
         Assert.Equal(SkillState.Idle, s.State);
-        Assert.Equal(95, (double)Player.Current.Gold);
+        Assert.Equal((double)gold - 5, (double)Player.Current.Gold);
 
         skills.Active(10005, null);
         s.ActiveTS = now - s.ActiveTime - s.CD - 1000;
