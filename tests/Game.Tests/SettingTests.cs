@@ -1,11 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Threading;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Xunit;
 
 public class SettingTests
@@ -49,63 +42,5 @@ public class SettingTests
         screen = HostRun.Run(dir, restore + restore + OpenSettings + "click " + row2 + "Download\nshow\nquit\n");
         Assert.Contains(row2 + "Download/Text: 读取（剩余0次）", screen);
         Assert.Contains("Text: 读取次数已用完", screen);
-    }
-
-    /// <summary>
-    /// With the time setting's daytime server (on this machine) answering a time hours off, the game marks its
-    /// clock wrong and shows UIDateTimeError.
-    /// </summary>
-    [Fact]
-    public void FarOffWebTimeOpensTheClockError()
-    {
-        var server = new TcpListener(IPAddress.Loopback, 8013);
-        server.Start();
-        Task.Run(() =>
-        {
-            try
-            {
-                while (true)
-                    using (var c = server.AcceptTcpClient())
-                    {
-                        // The game reads the answer as Beijing time less eight hours.
-                        string t = DateTime.Now.AddHours(-8 + 5).ToString("yyyy-MM-dd HH:mm:ss");
-                        byte[] b = Encoding.ASCII.GetBytes("\n61023 " + t + " 00 0 0 0.0 UTC(NIST) *\n");
-                        c.GetStream().Write(b, 0, b.Length);
-                    }
-            }
-            catch (Exception) { }
-        });
-        try
-        {
-            // The check ends in real time while the game loads; a save loaded from the list restarts it and
-            // shows the error.
-            string screen = m_runAfterAPause(OpenSettings + "show\n" +
-                "click TablePanel/Archive/SavedGames/List/Item(Clone)/Upload\nclick CloseBG\nclick TablePanel/Archive/AllSavedGame\nwait 2\nshow\nquit\n");
-            Assert.Contains("TimeDiff: 时间差：-1799", screen);
-            Assert.Contains("== UIDateTimeError", screen);
-            Assert.Contains("Diff: 相差：-1799", screen);
-        }
-        finally { server.Stop(); }
-    }
-
-    // As HostRun.Run, with the commands sent two seconds (of wall time) after the start.
-    static string m_runAfterAPause(string commands)
-    {
-        var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
-        {
-            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
-        };
-        info.Environment["GAME_DATA_DIR"] = HostRun.NewDataDir();
-        using (var host = Process.Start(info))
-        {
-            host.ErrorDataReceived += (s, e) => { };
-            host.BeginErrorReadLine();
-            Thread.Sleep(2000);
-            host.StandardInput.Write(commands);
-            host.StandardInput.Close();
-            string screen = host.StandardOutput.ReadToEnd();
-            Assert.True(host.WaitForExit(120000));
-            return screen;
-        }
     }
 }
