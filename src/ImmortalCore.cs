@@ -48,8 +48,8 @@ public class ImmortalCore : Singleton<ImmortalCore>, IArchive
         for (int i = 0; i < m_configs.Length; i++)
         {
             ImmortalAgent a = new ImmortalAgent(m_configs[i]);
-            if (!a.IsLock)
-                a.InitAttr();
+            // Locked ones too: their info window shows the growth they would have.
+            a.InitAttr();
             m_agents.Add(a);
         }
         m_saveVersion = CoreArchive.Version(m_configs);
