@@ -23,6 +23,10 @@ class TimerTreasure
         m_initWord();
 
         DateTimeManager.OnNewMin += m_onTimerMin;
+        // A new game has never had a chest: its time starts now, not at 1970 (which made the first
+        // resume grant every chest since then).
+        if (Player.Current.Config.Get<long>("last_timer_treasure_ts") <= 0)
+            Player.Current.Config.Set("last_timer_treasure_ts", DateTimeManager.Now);
 
         MessageCenter.Instance.AddListener("Immortal_Level_Up", m_immUpHandle);
     }
