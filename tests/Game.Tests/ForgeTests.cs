@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -144,5 +145,24 @@ public class ForgeTests
         Assert.Equal(0f, core.LuckDayValue);
         Assert.Equal(0, core.GetDailyGift(out rwd));
         Assert.Equal(2, core.TotalDays);
+    }
+
+    // From the host: 玄铁 bought in the pill shop forges a piece; refining it takes a refine stone
+    // (GM-given here; decompose and divination give them) and raises its level by one.
+    [Fact]
+    public void AForgedPieceIsRefinedFromTheHost()
+    {
+        var cmd = new System.Text.StringBuilder("click PlayerInfo/Head\n");
+        foreach (string code in new[] { "@g#5000@", "@goods#900008#20@" })
+            cmd.Append("click Root/TablePanel/Soul/Setting\ntype TablePanel/Archive/InputField " + code + "\nclick TablePanel/Archive/OK\n");
+        cmd.Append("click Root/TableButton/Close\nclick Shop\nclick DanPanel/Items/Item(Clone)#5/UIButton\nclick Button/OK\nclick CloseBG\n");
+        cmd.Append("click Home\nclick Root/TableButton/DuanZao\nclick Root/Panel/DuanZao/BtnStrike\nclick Root/Panel/DuanZao/BtnDuanZao\n");
+        cmd.Append("click Root/TableButton/Refine\nclick Root/Panel/Refine/Target\nclick Root/Panel/Refine/EquipList/EquipList/Item(Clone)\nshow\n");
+        string[] s = HostRun.Run(HostRun.NewDataDir(), cmd + "click Root/Panel/Refine/BtnRefine\nshow\nquit\n").Split("== UIDuanZao").Skip(1).ToArray();
+        const string level = "AttrList/Item(Clone)/CurValue: ";
+        Assert.Contains("Refine/Cost/Count/Num: 20/1", s[0]);
+        Assert.Contains(level + "1\n", s[0]);
+        Assert.Contains("Refine/Cost/Count/Num: 19/1", s[1]);
+        Assert.Contains(level + "2\n", s[1]);
     }
 }
