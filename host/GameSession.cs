@@ -19,7 +19,6 @@ namespace GameHost
         public const float FrameTime = 0.1f;
 
         public GameApplication Application { get; private set; }
-        bool m_paused;
 
         /// <summary>Builds the first scene and runs frames until the game plays (or the start gives up).</summary>
         public static GameSession Start(float maxStartSeconds = 30f)
@@ -80,13 +79,9 @@ namespace GameHost
                     Wait(FrameTime);
                     return "";
                 }
-                case "wait":
-                    // A paused app runs no frames; only its device clock moves on.
-                    if (m_paused) Engine.Sleep(float.Parse(rest, CultureInfo.InvariantCulture));
-                    else Wait(float.Parse(rest, CultureInfo.InvariantCulture));
-                    return "";
-                case "pause": Engine.Broadcast("OnApplicationPause", true); m_paused = true; return "";
-                case "resume": m_paused = false; Engine.Broadcast("OnApplicationPause", false); Engine.Broadcast("OnApplicationFocus", true); Wait(FrameTime); return "";
+                case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return "";
+                case "pause": Engine.Broadcast("OnApplicationPause", true); Wait(FrameTime); return "";
+                case "resume": Engine.Broadcast("OnApplicationPause", false); Engine.Broadcast("OnApplicationFocus", true); Wait(FrameTime); return "";
                 case "quit": Engine.Broadcast("OnApplicationQuit"); return null;
                 default: return "unknown command: " + parts[0];
             }
