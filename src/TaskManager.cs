@@ -75,8 +75,8 @@ public class TaskManager : Singleton<TaskManager>, IArchive
     }
 
     /// <summary>
-    /// A task that goes from Finish to Over gives its rewards (a failed one gives none); it is
-    /// over for good, so they are given once.
+    /// A task that goes from Finish to Over gives its rewards (a failed one gives none) and sends
+    /// "Task_Over"; it is over for good, so they are given once.
     /// </summary>
     void m_onState(TaskInfo t)
     {
@@ -88,8 +88,11 @@ public class TaskManager : Singleton<TaskManager>, IArchive
             for (int i = 0; i < t.Rewards.Length; i++)
                 Player.Current.Warehouse.Add(t.Rewards[i].id, t.Rewards[i].count, t.Rewards[i].param);
         }
-        if (t.State == TaskState.Over)
+        if (t.State == TaskState.Over && last != TaskState.Over)
+        {
+            MessageCenter.Instance.SendMessage(t, "Task_Over");
             Setup();
+        }
         if (OnTaskEvent != null) OnTaskEvent(t);
     }
 
