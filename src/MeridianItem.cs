@@ -231,7 +231,8 @@ public class MeridianItem : ToBehaviour
             });
         }
 
-        m_list = this.transform.GetComponentInChildren<GridLayoutGroup>();
+        // true: the row may be set up while the functional panel is still hidden
+        m_list = this.transform.GetComponentInChildren<GridLayoutGroup>(true);
         if (m_list != null)
         {
             // The grid needs at least seven slots; when fewer exist, six copies of the "Temp"
