@@ -1,4 +1,5 @@
-// Stands in for Unity's Camera (orthographic; converts screen and world points around its position), Canvas, RenderMode and RectTransformUtility.
+// Stands in for Unity's Camera (orthographic; converts screen and world points around its position), Canvas (a
+// screen-space-camera canvas is sized and scaled to its camera's screen), RenderMode and RectTransformUtility.
 using UnityEngine.Host;
 
 namespace UnityEngine
@@ -53,7 +54,23 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
+        Camera m_WorldCamera;
+        // A screen-space-camera canvas fills the screen in front of its camera: its rect is the screen
+        // and its scale turns its pixels into world units (0.01 with the host's camera).
+        public Camera worldCamera
+        {
+            get { return m_WorldCamera; }
+            set
+            {
+                m_WorldCamera = value;
+                var rt = transform as RectTransform;
+                if (value == null || renderMode != RenderMode.ScreenSpaceCamera || rt == null) return;
+                rt.sizeDelta = new Vector2(value.pixelWidth, value.pixelHeight);
+                rt.localScale = Vector3.one * (2 * value.orthographicSize / value.pixelHeight);
+                var c = value.transform.position;
+                rt.position = new Vector3(c.x, c.y, rt.position.z);
+            }
+        }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
     }
