@@ -117,8 +117,7 @@ public class UIEquipInfo : Window
         for (int i = 0; attrs != null && i < attrs.Length; ++i)
         {
             BattleAttributeDesc desc = BattleAttributeDesc.GetEffectDesc(attrs[i].AttrID);
-            sb.AppendLine(desc != null ? desc.Desc(attrs[i].Value)
-                : string.Format("{0}{1}", attrs[i].AttrID, ShowNumber.ToString(attrs[i].Value, true)));
+            sb.AppendLine(string.Format("{0} {1}", desc.Name, desc.ValueString(attrs[i].Value, true)));
         }
         return sb.ToString().TrimEnd();
     }
