@@ -97,6 +97,21 @@ public class DuanZaoCore : Singleton<DuanZaoCore>, IArchive
     }
 
     EquipFormula[] m_formulas;
+
+    /// <summary>
+    /// Learns the formula numbered id (what a recipe good teaches); false when there is no such
+    /// formula or it is known already.
+    /// </summary>
+    public bool Learn(long id)
+    {
+        if (EquipFormulaConfigs.Instance.Get(id) == null || m_config.FormulaID.Contains(id))
+            return false;
+        m_config.FormulaID.Add(id);
+        // The set marks the config changed; the saved text is written from FormulaID.
+        m_config.Set<string>("formula", id.ToString());
+        m_formulas = null;
+        return true;
+    }
     /// <summary>
     /// The learned formulas (EquipFormulaConfigs rows of the saved formula ids).
     /// </summary>

@@ -88,4 +88,22 @@ public class ItemTests
         Assert.Equal(equips + 1, EquipManager.Instance.GetAll().Length);
         Assert.Equal(3, got.Length);
     }
+
+    /// <summary>
+    /// A 炼器图谱 teaches its equip formula to forging once; a second copy is refused and stays.
+    /// </summary>
+    [Fact]
+    public void RecipeTeachesItsFormulaOnce()
+    {
+        PlayerWarehouse wh = m_start();
+        Archive.LoadData(DuanZaoCore.Instance);
+        int known = DuanZaoCore.Instance.Formulas.Length;
+        wh.Add(500001, 2);
+        string err;
+        Assert.Equal(1L, (long)wh.Use(500001, 1, out err));
+        Assert.Equal(known + 1, DuanZaoCore.Instance.Formulas.Length);
+        Assert.Contains(DuanZaoCore.Instance.Formulas, (f) => f.ID == 3);
+        Assert.Equal(0L, (long)wh.Use(500001, 1, out err));
+        Assert.Equal(1L, (long)wh.Count(500001));
+    }
 }

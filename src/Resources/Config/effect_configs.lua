@@ -16,4 +16,5 @@ return {
 	{effect_id="EFFECT_GOODS_GIFT"; name="eff_name_effect_goods_gift"; desc="eff_desc_effect_goods_gift"; is_percent=0},
 	{effect_id="EFFECT_GOODS_BUFF"; name="eff_name_effect_goods_buff"; desc="eff_desc_effect_goods_buff"; is_percent=0},
 	{effect_id="EFFECT_GOODS_PHASE"; name="eff_name_effect_goods_phase"; desc="eff_desc_effect_goods_phase"; is_percent=0},
+	{effect_id="EFFECT_GOODS_FORMULA"; name="eff_name_effect_goods_formula"; desc="eff_desc_effect_goods_formula"; is_percent=0},
 }

@@ -26,8 +26,8 @@ return {
 	[200017]={id=200017; name="goods_name_200017"; desc="goods_desc_200017"; icon="Icon/Goods/phase_5"; type=5; quality=3; price=20; buy_cost=100; max_stack=999; effect_id="EFFECT_GOODS_PHASE"; effect_value="5;10"; batch_use=true},
 	[300001]={id=300001; name="goods_name_300001"; desc="goods_desc_300001"; icon="Icon/Goods/water"; type=7; quality=1; price=1; buy_cost=5; max_stack=9999},
 	[400001]={id=400001; name="goods_name_400001"; desc="goods_desc_400001"; icon="Icon/Goods/gift_1"; type=10; quality=3; price=0; buy_cost=0; max_stack=99; effect_id="EFFECT_GOODS_GIFT"; effect_value="1"; batch_use=true},
-	[500001]={id=500001; name="goods_name_500001"; desc="goods_desc_500001"; icon="Icon/Goods/formula_1"; type=8; quality=2; price=10; buy_cost=0; max_stack=1},
-	[500101]={id=500101; name="goods_name_500101"; desc="goods_desc_500101"; icon="Icon/Goods/formula_dan_1"; type=9; quality=2; price=10; buy_cost=0; max_stack=1},
+	[500001]={id=500001; name="goods_name_500001"; desc="goods_desc_500001"; icon="Icon/Goods/formula_1"; type=8; quality=2; price=10; buy_cost=0; max_stack=1; effect_id="EFFECT_GOODS_FORMULA"; effect_value="3"}, -- effect_value = the equip_formula it teaches
+	[500101]={id=500101; name="goods_name_500101"; desc="goods_desc_500101"; icon="Icon/Goods/formula_dan_1"; type=9; quality=2; price=10; buy_cost=0; max_stack=1; effect_id="EFFECT_GOODS_FORMULA"; effect_value="2"}, -- effect_value = the lianjin_formula it teaches
 	[600001]={id=600001; name="goods_name_600001"; desc="goods_desc_600001"; icon="Icon/Equip/weapon_1"; type=11; quality=2; price=30; buy_cost=0; max_stack=1; param="t=1;c=0;q=2;l=10;r=0.5"}, -- param = the EquipConfig it makes: t EquipType, c EquipTemplate, q GoodsQuality, l level, r make rate
 	[600101]={id=600101; name="goods_name_600101"; desc="goods_desc_600101"; icon="Icon/Equip/weapon_1"; type=11; quality=1; price=10; buy_cost=0; max_stack=1},
 	[600102]={id=600102; name="goods_name_600102"; desc="goods_desc_600102"; icon="Icon/Equip/armor_1"; type=11; quality=1; price=10; buy_cost=0; max_stack=1},

@@ -677,6 +677,8 @@ return {
 	goods_desc_200017 = { zh_CN = "土元神相性+10"; zh_TW = "土元神相性+10"; zh_HK = "土元神相性+10" },
 	eff_name_effect_goods_phase = { zh_CN = "元神相性"; zh_TW = "元神相性"; zh_HK = "元神相性" },
 	eff_desc_effect_goods_phase = { zh_CN = "提升元神相性"; zh_TW = "提升元神相性"; zh_HK = "提升元神相性" },
+	eff_name_effect_goods_formula = { zh_CN = "配方"; zh_TW = "配方"; zh_HK = "配方" },
+	eff_desc_effect_goods_formula = { zh_CN = "学会配方"; zh_TW = "學會配方"; zh_HK = "學會配方" },
 	sys_mrd_tips_new = { zh_CN = "打通了{0}"; zh_TW = "打通了{0}"; zh_HK = "打通了{0}" },
 	sys_mrd_box_recove = { zh_CN = "花费{0}元宝立即恢复{1}？"; zh_TW = "花費{0}元寶立即恢復{1}？"; zh_HK = "花費{0}元寶立即恢復{1}？" },
 	sys_mrd_box_recove_title = { zh_CN = "经脉恢复"; zh_TW = "經脈恢復"; zh_HK = "經脈恢復" },
