@@ -194,6 +194,9 @@ namespace GameHost
                 var slider = child.GetComponent<Slider>();
                 if (slider != null)
                     sb.Append("  ").Append(p).Append(" = ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append('\n');
+                var image = child.GetComponent<Image>();
+                if (image != null && image.type == Image.Type.Filled)
+                    sb.Append("  ").Append(p).Append(" = ").Append(image.fillAmount.ToString(CultureInfo.InvariantCulture)).Append('\n');
                 if (child.GetComponent<Button>() != null || child.GetComponent<IPointerClickHandler>() != null)
                     sb.Append("  [").Append(p).Append("]\n");
                 Describe(child, p, sb);

@@ -326,12 +326,12 @@ public class UIPlayer_WeaponPanel : UIPlayer_PanelBase {
 				if(proFill != null){
 					float v = 0;
 					// The bar shows full once the condition holds; otherwise it is CurProcess over
-					// MaxProcess, e.g. 3 of 10 gives 0.3.
+					// MaxProcess, e.g. 3 of 10 gives 0.3 (as a float: the two longs divided gave 0).
 					if(m_info.LockCondition.Value){
 						//如果满足解锁条件更新为满值
 						v = 1;
 					}else{
-						v = (m_info.LockCondition.CurProcess/m_info.LockCondition.MaxProcess);
+						v = ((float)m_info.LockCondition.CurProcess/m_info.LockCondition.MaxProcess);
 					}
 					proFill.fillAmount = v;
 				}

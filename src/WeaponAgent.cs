@@ -40,8 +40,10 @@ public class WeaponAgent:WeaponInfo
             string condition = m_config.Get<string>("condition");
             string param = m_config.Get<string>("condition_param");
             LockCondition = ConditionFactory.Create(condition);
-            // Verify runs only on locked weapons; unlocked ones keep a null LockCondition.
-            LockCondition.Verify(param);
+            // Verify runs only on locked weapons; unlocked ones keep a null LockCondition. An
+            // unknown condition leaves it null too, and Unlock refuses.
+            if (LockCondition != null)
+                LockCondition.Verify(param);
         }
 
         System.Collections.Generic.List<EffectAgent> lst = new System.Collections.Generic.List<EffectAgent>();
@@ -115,22 +117,22 @@ public class WeaponAgent:WeaponInfo
 
         int costSum = GradeCost;
 
-        // Fractions of the offered cost are dropped. The walk stops before MaxLevel, and if the
-        // cost covers only the first step, or every step, it returns 1.
+        // Fractions of the offered cost are dropped. The walk stops at the first level the cost
+        // does not cover, or at MaxLevel.
         int iCost = (int)cost;
 
         for (int i = Level + 1; i < MaxLevel; ++i)
         {
             int c = (int)(m_baseGradeCost * (0.9 + 0.1 * i));
             costSum += c;
-            if (costSum >= iCost)
+            if (costSum > iCost)
             {
                 return i - Level;
             }
             truthCost = costSum;
         }
 
-        return 1;
+        return MaxLevel - Level;
     }
 
     private void m_calcInfo()

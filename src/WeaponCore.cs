@@ -53,7 +53,18 @@ public class WeaponCore : Singleton<WeaponCore>, IArchive
 
     public WeaponInfo[] GetAllWeaponInfo()
     {
+        m_agents.ForEach(m_verify);
         return m_agents.ToArray();
+    }
+
+    /// <summary>
+    /// A locked weapon's condition is checked again, so its progress and whether it can be forged
+    /// are those of now.
+    /// </summary>
+    static void m_verify(WeaponAgent a)
+    {
+        if (a.IsLock && a.LockCondition != null)
+            a.LockCondition.Verify((object[])null);
     }
 
     public WeaponInfo Get(int id)
@@ -67,6 +78,8 @@ public class WeaponCore : Singleton<WeaponCore>, IArchive
     public void Unlock(int id, Action cb)
     {
         WeaponAgent a = m_agents.Find((w) => w.ID == id);
+        if (a != null)
+            m_verify(a);
         if (a == null || !a.Unlock())
             return;
         MessageCenter.Instance.SendMessage(a, "Weapon_Unlock", a);

@@ -106,4 +106,63 @@ public class ItemTests
         Assert.Equal(0L, (long)wh.Use(500001, 1, out err));
         Assert.Equal(1L, (long)wh.Count(500001));
     }
+
+    /// <summary>
+    /// 紫电剑 (weapon 2) asks for level 10: below it the unlock is refused and the progress is the
+    /// fraction reached; at it the weapon unlocks and its 10% all power applies.
+    /// </summary>
+    [Fact]
+    public void WeaponUnlocksOnlyWhenItsConditionHolds()
+    {
+        m_start();
+        Player.Current.Level = 1;
+        Archive.LoadData(WeaponCore.Instance);
+        WeaponInfo w = WeaponCore.Instance.Get(2);
+        AttributeGroup attrs = Player.Current.AttributeSet;
+        double before = (double)attrs.Get("all_power_inc");
+        bool done = false;
+
+        WeaponCore.Instance.Unlock(2, () => done = true);
+        Assert.False(done);
+        Assert.True(w.IsLock);
+        Assert.Equal(0.1, (double)w.LockCondition.CurProcess / w.LockCondition.MaxProcess, 6);
+
+        Player.Current.Level = 10;
+        WeaponCore.Instance.Unlock(2, () => done = true);
+        Assert.True(done);
+        Assert.False(w.IsLock);
+        Assert.Equal(before + 0.1, (double)attrs.Get("all_power_inc"), 6);
+    }
+
+    /// <summary>
+    /// 桃木剑 (weapon 1, base power 10) costs 10 玄铁 at level 1 and a tenth of 10 more each level;
+    /// short of it nothing changes. Each level re-applies its effect at 1.1 times (weapon_value_base);
+    /// LevelUpAll with 11 + 12 + 13 玄铁 raises three levels.
+    /// </summary>
+    [Fact]
+    public void WeaponLevelCostsItsGoodsAndGrowsItsEffect()
+    {
+        PlayerWarehouse wh = m_start();
+        Archive.LoadData(WeaponCore.Instance);
+        WeaponInfo w = WeaponCore.Instance.Get(1);
+        AttributeGroup attrs = Player.Current.AttributeSet;
+        double power = (double)attrs.Get("base_power_add");
+        wh.Del(200001, wh.Count(200001));
+        wh.Add(200001, 9);
+
+        WeaponCore.Instance.LevelUp(1, null);
+        Assert.Equal(1, w.Level);
+        Assert.Equal(9L, (long)wh.Count(200001));
+
+        wh.Add(200001, 1 + 11 + 12 + 13);
+        WeaponCore.Instance.LevelUp(1, null);
+        Assert.Equal(2, w.Level);
+        Assert.Equal(36L, (long)wh.Count(200001));
+        Assert.Equal(power + 10 * (1.1 - 1), (double)attrs.Get("base_power_add"), 4);
+
+        WeaponCore.Instance.LevelUpAll(1, null);
+        Assert.Equal(5, w.Level);
+        Assert.Equal(0L, (long)wh.Count(200001));
+        Assert.Equal(power + 10 * (Math.Pow(1.1, 4) - 1), (double)attrs.Get("base_power_add"), 4);
+    }
 }

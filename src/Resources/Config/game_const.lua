@@ -18,7 +18,7 @@ return {
 		thunder_defand_goods_phase_1=100101; thunder_defand_goods_phase_2=100102; thunder_defand_goods_phase_3=100103;
 		thunder_defand_goods_phase_4=100104; thunder_defand_goods_phase_5=100105;
 		feature_main_world_open_level=10; feature_main_Immortal_open_level=20;
-		weapon_value_base=1;
+		weapon_value_base=1.1; -- a weapon's first effect grows 10% a level (WeaponAgent)
 		bbs_url="";
 		web_time_url="http://127.0.0.1:8012/time5a.pr?a=1"; web_time_hosts="127.0.0.1:8013";
 		offline_gold_factor=2; offline_gold_cost=50;
