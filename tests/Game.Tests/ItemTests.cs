@@ -135,7 +135,7 @@ public class ItemTests
     }
 
     /// <summary>
-    /// 桃木剑 (weapon 1, base power 10) costs 10 玄铁 at level 1 and a tenth of 10 more each level;
+    /// 桃木剑 (weapon 1, base power 1) costs 10 玄铁 at level 1 and a tenth of 10 more each level;
     /// short of it nothing changes. Each level re-applies its effect at 1.1 times (weapon_value_base);
     /// LevelUpAll with 11 + 12 + 13 玄铁 raises three levels.
     /// </summary>
@@ -158,11 +158,11 @@ public class ItemTests
         WeaponCore.Instance.LevelUp(1, null);
         Assert.Equal(2, w.Level);
         Assert.Equal(36L, (long)wh.Count(200001));
-        Assert.Equal(power + 10 * (1.1 - 1), (double)attrs.Get("base_power_add"), 4);
+        Assert.Equal(power + (1.1 - 1), (double)attrs.Get("base_power_add"), 4);
 
         WeaponCore.Instance.LevelUpAll(1, null);
         Assert.Equal(5, w.Level);
         Assert.Equal(0L, (long)wh.Count(200001));
-        Assert.Equal(power + 10 * (Math.Pow(1.1, 4) - 1), (double)attrs.Get("base_power_add"), 4);
+        Assert.Equal(power + (Math.Pow(1.1, 4) - 1), (double)attrs.Get("base_power_add"), 4);
     }
 }
