@@ -160,11 +160,13 @@ public class MainScene : IScene
     }
 
     /// <summary>
-    /// Rebuilds the level from the player's level, e.g. after a GM code set it.
+    /// Rebuilds the level from the player's level, e.g. after a GM code set it; what listens for
+    /// Level_Up hears the new level.
     /// </summary>
     public void ReloadLevel()
     {
         m_newLevel(Player.Current.Level, 1, false, 0, 0);
+        m_levelUp();
         SceneView.ResetPracticeView();
         SceneView.OnNewLevel(m_level);
     }

@@ -296,6 +296,8 @@ public class UIPlayer_WeaponPanel : UIPlayer_PanelBase {
 			m_showOrder = win.Order;
 		}
 		m_initWeapon ();
+		// The list is filled once; a tab shown again shows its weapon as it is now.
+		m_refreshWeaponInfo ();
 	}
 
 	WeaponInfo m_info;

@@ -43,9 +43,16 @@ public class WeaponCore : Singleton<WeaponCore>, IArchive
     {
         m_configs = Configs<WeaponConfigs, WeaponConfig>.Instance.CloneAll() ?? new WeaponConfig[0];
         CoreArchive.Load(m_configs, data);
+        m_agents.ForEach((a) => { if (a.LockCondition != null) a.LockCondition.CancelListen(); });
         m_agents.Clear();
         for (int i = 0; i < m_configs.Length; i++)
-            m_agents.Add(new WeaponAgent(m_configs[i]));
+        {
+            WeaponAgent a = new WeaponAgent(m_configs[i]);
+            m_agents.Add(a);
+            // An unmet condition listens for the message of the core that owns it (Level_Up ...).
+            if (a.IsLock && a.LockCondition != null && !a.LockCondition.Value)
+                a.LockCondition.Listen(() => { });
+        }
         m_saveVersion = CoreArchive.Version(m_configs);
         return true;
     }

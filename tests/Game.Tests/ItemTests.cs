@@ -165,4 +165,51 @@ public class ItemTests
         Assert.Equal(0L, (long)wh.Count(200001));
         Assert.Equal(power + (Math.Pow(1.1, 4) - 1), (double)attrs.Get("base_power_add"), 4);
     }
+
+    static string m_gm(params string[] codes)
+    {
+        string s = "click PlayerInfo/Head\n";
+        foreach (string c in codes)
+            s += "click Root/TablePanel/Soul/Setting\ntype TablePanel/Archive/InputField " + c + "\nclick TablePanel/Archive/OK\nclick Close\n";
+        return s + "click Root/TableButton/Close\n";
+    }
+
+    /// <summary>
+    /// From the host: open a gift pack in UIHome (UIReward lists it, the pack is gone), try to
+    /// strengthen a weapon with too little silver (refused), sell the other (silver rises).
+    /// </summary>
+    [Fact]
+    public void HomeFromTheHost()
+    {
+        string[] shows = HostRun.Run(HostRun.NewDataDir(), m_gm("@goods#400001#1@", "@goods#600001#2@", "@s#100@") +
+            "click Home\nwait 0.1\nclick Root/Warehouse/List/Item(Clone)\nclick Actions/OK\nwait 1\nshow\n" +
+            "click CloseBG\nclick Root/Warehouse/TypeButton/Equip\nwait 0.1\nclick Root/Warehouse/List/Item(Clone)\n" +
+            "click Root/Buttons/Strength\nwait 0.1\nshow\nclick Root/Buttons/Sell\nclick Root/Warehouse/TypeButton/All\nwait 0.1\nshow\nquit\n").Split("== UIHome");
+        Assert.Equal(4, shows.Length);
+        Assert.Contains("== UIReward\n  Icons/Item(Clone)/Name:", shows[1]);
+        Assert.Contains("强化：+0", shows[2]);
+        Assert.Contains("银两不足", shows[2]);
+        Assert.Contains("List/Item(Clone)/Name: 灵石\n  Root/Warehouse/List/Item(Clone)/Count/Num: 140", shows[3]);
+        Assert.DoesNotContain("Name: 修仙礼包", shows[3]);
+    }
+
+    /// <summary>
+    /// From the host: 紫电剑 shows a tenth of its level-10 condition and sends to the world; at
+    /// level 10 (GM code) the tab shown again offers to forge it; it is forged, levelled once and
+    /// then three levels with all its goods.
+    /// </summary>
+    [Fact]
+    public void WeaponFromTheHost()
+    {
+        const string tab = "click PlayerInfo/Head\nclick Root/TableButton/Weapon\nwait 0.1\nclick Root/TablePanel/Weapon/Arrow/R\nwait 0.1\n";
+        string[] shows = HostRun.Run(HostRun.NewDataDir(), tab + "show\nclick Root/TableButton/Close\n" +
+            m_gm("@l#10@", "@goods#200002#46@") +
+            "click PlayerInfo/Head\nclick Root/TableButton/Weapon\nwait 0.1\nclick Root/TablePanel/Weapon/Buttons/Unlock\n" +
+            "click Root/TablePanel/Weapon/Buttons/LevelUp\nclick Root/TablePanel/Weapon/Buttons/LevelUpAll\nshow\nquit\n").Split("== UIPlayer1");
+        Assert.Equal(3, shows.Length);
+        Assert.Contains("UnLockInfo/Process/Fill = 0.1\n", shows[1]);
+        Assert.Contains("Buttons/Unlock/Text: 前往仙域", shows[1]);
+        Assert.Contains("Weapon/Info/Level: 等级：5", shows[2]);
+        Assert.Contains("Icon(Clone)/Count/Num: 0/14", shows[2]);
+    }
 }
