@@ -186,7 +186,7 @@ public class ItemTests
             "click CloseBG\nclick Root/Warehouse/TypeButton/Equip\nwait 0.1\nclick Root/Warehouse/List/Item(Clone)\n" +
             "click Root/Buttons/Strength\nwait 0.1\nshow\nclick Root/Buttons/Sell\nclick Root/Warehouse/TypeButton/All\nwait 0.1\nshow\nquit\n").Split("== UIHome");
         Assert.Equal(4, shows.Length);
-        Assert.Contains("== UIReward\n  Icons/Item(Clone)/Name:", shows[1]);
+        Assert.Contains("== UIReward\n  [Icons/Item(Clone)]\n  Icons/Item(Clone)/Name:", shows[1]);
         Assert.Contains("强化：+0", shows[2]);
         Assert.Contains("银两不足", shows[2]);
         Assert.Contains("List/Item(Clone)/Name: 灵石\n  Root/Warehouse/List/Item(Clone)/Count/Num: 140", shows[3]);
