@@ -43,9 +43,16 @@ public class WeaponCore : Singleton<WeaponCore>, IArchive
     {
         m_configs = Configs<WeaponConfigs, WeaponConfig>.Instance.CloneAll() ?? new WeaponConfig[0];
         CoreArchive.Load(m_configs, data);
+        m_agents.ForEach((a) => { if (a.LockCondition != null) a.LockCondition.CancelListen(); });
         m_agents.Clear();
         for (int i = 0; i < m_configs.Length; i++)
-            m_agents.Add(new WeaponAgent(m_configs[i]));
+        {
+            WeaponAgent a = new WeaponAgent(m_configs[i]);
+            m_agents.Add(a);
+            // An unmet condition listens for the message of the core that owns it (Level_Up ...).
+            if (a.IsLock && a.LockCondition != null && !a.LockCondition.Value)
+                a.LockCondition.Listen(() => { });
+        }
         m_saveVersion = CoreArchive.Version(m_configs);
         return true;
     }
@@ -53,7 +60,18 @@ public class WeaponCore : Singleton<WeaponCore>, IArchive
 
     public WeaponInfo[] GetAllWeaponInfo()
     {
+        m_agents.ForEach(m_verify);
         return m_agents.ToArray();
+    }
+
+    /// <summary>
+    /// A locked weapon's condition is checked again, so its progress and whether it can be forged
+    /// are those of now.
+    /// </summary>
+    static void m_verify(WeaponAgent a)
+    {
+        if (a.IsLock && a.LockCondition != null)
+            a.LockCondition.Verify((object[])null);
     }
 
     public WeaponInfo Get(int id)
@@ -67,6 +85,8 @@ public class WeaponCore : Singleton<WeaponCore>, IArchive
     public void Unlock(int id, Action cb)
     {
         WeaponAgent a = m_agents.Find((w) => w.ID == id);
+        if (a != null)
+            m_verify(a);
         if (a == null || !a.Unlock())
             return;
         MessageCenter.Instance.SendMessage(a, "Weapon_Unlock", a);
