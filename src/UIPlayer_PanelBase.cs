@@ -8,6 +8,9 @@ public class UIPlayer_PanelBase : UIBehaviour
 {
     protected Window m_win;
 
+    // A tab starts hidden (as in the window's prefab); Show opens the one chosen.
+    void Awake() { gameObject.SetActive(false); }
+
     protected override bool OnInit()
     {
         for (Transform t = transform.parent; t != null && m_win == null; t = t.parent)
