@@ -231,7 +231,7 @@ public class MeridianItem : ToBehaviour
             });
         }
 
-        m_list = this.transform.GetComponentInChildren<GridLayoutGroup>();
+        m_list = this.transform.GetComponentInChildren<GridLayoutGroup>(true);
         if (m_list != null)
         {
             // The grid needs at least seven slots; when fewer exist, six copies of the "Temp"

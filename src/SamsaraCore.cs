@@ -4,8 +4,8 @@ using System;
 /// 轮回 (rebirth): from the samsara level on (or when dead of old age) the player starts a new
 /// life at level 1, or 10 levels higher for each samsara pill (轮回丹) used. The dao, meridians,
 /// skills and the body's level start over; what the old life reached is carried into the new one
-/// as immortal points and the "pre_" attributes (base power, all power, life, body exp, thunder
-/// defence), as GetInfo shows.
+/// as immortal points and the "pre_" attributes (base power, all power, body exp, thunder
+/// defence), as GetInfo shows; the time the old life lasted becomes the new life's span.
 /// </summary>
 public class SamsaraCore : Singleton<SamsaraCore>
 {
@@ -64,7 +64,7 @@ public class SamsaraCore : Singleton<SamsaraCore>
         PlayerBodyCore body = PlayerBodyCore.Instance;
         info.BodyLevel = body.Level;
         info.BodyExp = body.Level * 0.01f;
-        info.Alive = body.Level * WorldClock.OneYear;
+        info.Alive = p.Age.Value;
         info.BodyThunderDef = body.ThunderDefend;
         return info;
     }
@@ -119,6 +119,11 @@ public class SamsaraCore : Singleton<SamsaraCore>
         PlayerSkillCore.Instance.loadSaveString(null);
         PlayerBodyCore.Instance.Samsara();
 
+        // the time this life lasted (存活的时间) is the survival record (max_alive) if longer, and the
+        // next life's own span (pre_life, which Role.Life reads)
+        if (info.Alive > p.MaxAlive.Value)
+            p.Config.Set<int>("max_alive", (int)info.Alive);
+        p.Config.Set<long>("pre_life", info.Alive);
         // a new life: born 5 years ago, as a new game
         p.Config.Set<long>("birthday", WorldClock.Instance.Now.Value - WorldClock.OneYear * 5);
         p.CheckLife();
@@ -126,7 +131,6 @@ public class SamsaraCore : Singleton<SamsaraCore>
         m_add("pre_base_power_add", info.BasePower);
         m_add("pre_all_power_inc", info.AllPowerInc);
         m_add("pre_body_exp_inc", info.BodyExp);
-        m_add("life_add", info.Alive / WorldClock.OneHour);
         m_add("pre_td_fd_phase_all", info.BodyThunderDef);
         p.AddImmortalPoint(info.TotalImmortalReward, this, "samsara");
         p.SamsaraCount += 1;
