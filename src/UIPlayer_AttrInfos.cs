@@ -122,7 +122,7 @@ public class UIPlayer_AttrInfos : Window
             MaxJingjie = strJinjie;
         }
         Dujie = (XNumber)cur.DujieCount;
-        MaxAge = (XNumber)cur.MaxAlive.Year;
+        MaxAge = (XNumber)cur.MaxAlive.YearCount;
         DaoLost = cur.DaoLost;
         Immortal = cur.TotalImmortalPoint;
         PracticeCount = (XNumber)cur.PracticeCount;

@@ -150,7 +150,7 @@ return {
 	sys_main_bl_thd_def = { zh_CN = "{0}挡住了天雷"; zh_TW = "{0}擋住了天雷"; zh_HK = "{0}擋住了天雷" },
 	sys_main_bl_thd_faild = { zh_CN = "渡劫失败"; zh_TW = "渡劫失敗"; zh_HK = "渡劫失敗" },
 	sys_main_bl_thd_good = { zh_CN = "{0}抵挡了天雷"; zh_TW = "{0}抵擋了天雷"; zh_HK = "{0}抵擋了天雷" },
-	sys_main_box_sam = { zh_CN = "可以轮回了"; zh_TW = "可以輪迴了"; zh_HK = "可以輪迴了" },
+	sys_main_box_sam = { zh_CN = "轮回成功，开始新的一世"; zh_TW = "輪迴成功，開始新的一世"; zh_HK = "輪迴成功，開始新的一世" },
 	sys_main_btn_choke_cancel = { zh_CN = "放弃"; zh_TW = "放棄"; zh_HK = "放棄" },
 	sys_main_exp_add = { zh_CN = "修炼速度+{0}%"; zh_TW = "修煉速度+{0}%"; zh_HK = "修煉速度+{0}%" },
 	sys_main_fly_exp1 = { zh_CN = "+{0}"; zh_TW = "+{0}"; zh_HK = "+{0}" },
