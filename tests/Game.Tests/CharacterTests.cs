@@ -23,6 +23,26 @@ public class CharacterTests
         Archive.LoadData(PlayerSkillCore.Instance);
     }
 
+    // From the host: UIPlayer1 opens on its Soul tab alone; on the Body tab a weapon from goods
+    // 600001 is worn from UISelectEquip and taken off, and the power shown follows.
+    [Fact]
+    public void BodyTabEquipsFromTheHost()
+    {
+        string[] shows = HostRun.Run(HostRun.NewDataDir(), "click PlayerInfo/Head\nshow\n" +
+            "click Root/TablePanel/Soul/Setting\ntype TablePanel/Archive/InputField @goods#600001#1@\nclick TablePanel/Archive/OK\n" +
+            "click Root/TableButton/Body\nshow\nclick Root/TablePanel/Body/Root/Weapon/W1\nclick Root/List/Item(Clone)/Select\nshow\n" +
+            "click Root/TablePanel/Body/Root/Weapon/W1\nclick Root/Buttons/PutOff\nshow\nquit\n").Split("== UIPlayer1");
+        Assert.Equal(5, shows.Length);
+        Assert.Contains("Soul/PlayerInfo/Level: 等级：1", shows[1]);
+        Assert.DoesNotContain("TablePanel/Body", shows[1]);
+        Assert.DoesNotContain("TablePanel/Soul", shows[2]);
+        Assert.Contains("Body/Root/Info/Level/Num: 金身等级1", shows[2]);
+        Assert.Contains("Body/Root/Power/Num: 战力0", shows[2]);
+        Assert.Contains("Weapon/W1/Name: 青锋剑 10级", shows[3]);
+        Assert.Contains("Body/Root/Power/Num: 战力4612", shows[3]);
+        Assert.Contains("Body/Root/Power/Num: 战力0", shows[4]);
+    }
+
     // A full bar of body exp is a body level; what is left over stays as exp.
     [Fact]
     public void BodyExpFillsLevels()
@@ -88,5 +108,7 @@ public class CharacterTests
         Assert.Equal(count + 1, p.SamsaraCount);
         Assert.Equal(1, PlayerBodyCore.Instance.Level);
         Assert.Equal(1, sent);
+        // the time the old life lasted is the next one's span
+        Assert.Equal(preview.Alive, p.Config.Get<long>("pre_life"));
     }
 }
