@@ -150,6 +150,9 @@ public class Player : IEntity, IRole, IBattleEntity, IBattleRole, IArchive
 
         m_sceneEntity = null;
         LastPlayTimeTS = m_config.Get<long>("lastPlayTruthTime", DateTimeManager.Now);
+        // A new save has no time in the config, which Game reads: the world clock would catch up since 1970.
+        if (m_config.Get<long>("lastPlayTruthTime") < 1)
+            m_config.Set<long>("lastPlayTruthTime", LastPlayTimeTS);
         m_adjustWorldTime();
         
         // A last-play time later than now means the device clock went backwards. The time is reset
