@@ -35,7 +35,8 @@ public class XueYuCore : Singleton<XueYuCore>, IArchive
 
     public bool loadSaveString(string data)
     {
-        m_configs = Configs<SceneConfigs, SceneConfig>.Instance.CloneAll() ?? new SceneConfig[0];
+        // The rows themselves, not clones: a clone goes through text, which drops eventsGroup.
+        m_configs = Configs<SceneConfigs, SceneConfig>.Instance.GetAll() ?? new SceneConfig[0];
         CoreArchive.Load(m_configs, data);
         m_worlds.Clear();
         m_saveVersion = CoreArchive.Version(m_configs);

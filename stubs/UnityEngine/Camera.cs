@@ -66,8 +66,10 @@ namespace UnityEngine
             localPoint = rect.InverseTransformPoint(new Vector3(w.x, w.y, rect.position.z));
             return true;
         }
+        // A null rect (an object without a RectTransform) contains nothing.
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
+            if (rect == null) return false;
             Vector2 local;
             return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
         }
