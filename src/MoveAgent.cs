@@ -48,7 +48,7 @@ public class MoveAgent
     }
 
     /// <summary>
-    /// A living role on the map that is not yet at its target.
+    /// A living role on the map that is not yet on its target.
     /// </summary>
     public bool CanMove
     {
@@ -57,7 +57,7 @@ public class MoveAgent
             if (m_over || role == null || m_world == null || role.RoleState == RoleState.Death)
                 return false;
             GroundPoint p = new GroundPoint(role.position);
-            return m_world.Ground.isValidGrid(p) && m_world.Ground.isValidGrid(m_target) && !m_arrived(p);
+            return m_world.Ground.isValidGrid(p) && m_world.Ground.isValidGrid(m_target) && !p.equal(m_target);
         }
     }
 
@@ -92,6 +92,13 @@ public class MoveAgent
             return false;
         if (m_paused)
             return true;
+        // Already `around` tiles from the target: the walk ends at once (a visit from next door).
+        if (m_arrived(m_from))
+        {
+            m_next = null;
+            m_finish(m_onEnd);
+            return false;
+        }
         m_walked += role.Speed * time;
         while (!m_over && !m_paused)
         {
