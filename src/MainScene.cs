@@ -11,9 +11,9 @@ public class MainScene : IScene
 {
     LevelCtrl m_level;
     PracticeAgent m_practice;
+    SpellsCore m_spells = new SpellsCore();
     bool m_pause;
     int m_baGua = -1;
-    float m_baGuaRate;
 
     public MainSceneView SceneView { get; private set; }
 
@@ -34,6 +34,9 @@ public class MainScene : IScene
         SceneView = new MainSceneView();
         m_practice.OnInfoUpdate = SceneView.OnUpdatePracticeInfo;
         m_practice.OnRun = SceneView.OnPracticeRun;
+        m_spells.OnAutoPractice = m_autoPractice;
+        // The timer treasure counts its minutes from the start of play, not from the first resume.
+        _ = TimerTreasure.Instance;
         return SceneView.Init(this, transform);
     }
 
@@ -45,13 +48,49 @@ public class MainScene : IScene
 
     void m_bindLevel()
     {
-        m_level.OnLevelEnd = SceneView.OnLevelEnd;
-        m_level.OnProcessEnd = SceneView.OnLevelProcessEnd;
+        m_level.OnLevelEnd = m_onLevelEnd;
+        m_level.OnProcessEnd = m_onProcessEnd;
         m_level.OnProcessCancel = SceneView.OnLevelCancel;
         m_level.OnProcessStart = SceneView.OnLevelProcess;
         m_level.OnProcessFaild = SceneView.OnLevelFaild;
         m_level.OnAddExp = SceneView.OnAddExp;
         m_level.OnThunder = SceneView.OnThunder;
+    }
+
+    // A stage's dao is the player's when the stage ends (the drops UIMain flies are its show).
+    void m_onProcessEnd(LevelInfo info)
+    {
+        Player.Current.AddDao(info.Dao, this, "LEVEL_PROCESS");
+        SceneView.OnLevelProcessEnd(info);
+    }
+
+    // The boss stage ends the level: its LevelReward is credited here, once, before the view shows it.
+    void m_onLevelEnd(LevelInfo info, LevelReward reward)
+    {
+        Player.Current.AddDao(reward.dao, this, "LEVEL_END");
+        m_credit(reward);
+        if (info.IsTianJie)
+            Player.Current.DujieCount += 1;
+        SceneView.OnLevelEnd(info, reward);
+    }
+
+    static void m_credit(LevelReward reward)
+    {
+        Player p = Player.Current;
+        p.AddGold((int)reward.gold, p, "LEVEL_END");
+        p.AddImmortalPoint((int)reward.immortal, p, "LEVEL_END");
+        for (int i = 0; reward.phase != null && i < reward.phase.Length; i++)
+        {
+            if (reward.phase[i] != 0)
+                p.AddPhase(i + 1, reward.phase[i]);
+        }
+    }
+
+    // Player.Level follows the level; Condition_PlayerLevel hears the new level.
+    void m_levelUp()
+    {
+        Player.Current.SaveMainSceneLevelInfo();
+        MessageCenter.Instance.SendMessage(this, "Level_Up", m_level.Level);
     }
 
     public override void Open()
@@ -63,6 +102,8 @@ public class MainScene : IScene
             Player.Current.SavedLevelPhase, Player.Current.SavedLevelExp);
         m_pause = false;
         MessageCenter.Instance.AddListener("Screen_SimpleTap", m_onTap);
+        MessageCenter.Instance.AddListener("Buff_OnStart", m_onBuff);
+        MessageCenter.Instance.AddListener("Buff_OnEnd", m_onBuff);
         SceneView.Show(true);
     }
 
@@ -71,6 +112,8 @@ public class MainScene : IScene
         if (!Inited)
             return;
         MessageCenter.Instance.RemoveListener("Screen_SimpleTap", m_onTap);
+        MessageCenter.Instance.RemoveListener("Buff_OnStart", m_onBuff);
+        MessageCenter.Instance.RemoveListener("Buff_OnEnd", m_onBuff);
         Player.Current.SaveMainSceneLevelInfo();
         SceneView.Show(false);
     }
@@ -95,7 +138,7 @@ public class MainScene : IScene
         LevelInfo info = m_level.NewLevel();
         if (info != null)
         {
-            Player.Current.SaveMainSceneLevelInfo();
+            m_levelUp();
             SceneView.OnNewLevel(info);
         }
         return info;
@@ -133,28 +176,40 @@ public class MainScene : IScene
     }
 
     /// <summary>
-    /// Offline play finished its own copy of the level; it becomes the current one.
+    /// Offline play finished its own copy of the level; it becomes the current one. The levels'
+    /// gold, immortal points and phases are credited here; the dao waits for UIOffLineExp.
     /// </summary>
     public void AddOfflineLevel(LevelCtrl level, LevelReward reward)
     {
+        bool up = level.Level > m_level.Level;
         m_level = level;
         m_bindLevel();
-        Player.Current.SaveMainSceneLevelInfo();
+        m_credit(reward);
+        if (up)
+            m_levelUp();
+        else
+            Player.Current.SaveMainSceneLevelInfo();
         SceneView.ResetPracticeView();
         SceneView.OnNewLevel(m_level);
     }
 
     /// <summary>
-    /// Each bagua tier lit by a fast practice adds a tenth more experience to each tap; the callback
-    /// hears whether a new tier was reached and the bonus it gives.
+    /// Fast practice lights the bagua: the taps of the last second speed up the meridians
+    /// (MeridianCore.RunRate = 1 / (1 + rate)), so the callback hears whether a new tier was
+    /// reached and that speed-up ("修炼速度+N%").
     /// </summary>
     public void SetBaGuaByTap(int idx, Action<bool, float> cb)
     {
         bool badd = idx > m_baGua;
         m_baGua = idx;
-        m_baGuaRate = (idx + 1) * 0.1f;
         if (cb != null)
-            cb(badd, m_baGuaRate);
+            cb(badd, 1f / MeridianCore.Instance.RunRate - 1f);
+    }
+
+    // A buff changes the practice power: the practice shows its new base.
+    void m_onBuff(GameMessage msg)
+    {
+        m_practice.UpdateInfo();
     }
 
     void m_onTap(GameMessage msg)
@@ -169,11 +224,33 @@ public class MainScene : IScene
             if (t.GetComponent<Button>() != null)
                 return;
         }
-        XNumber exp = m_practice.Run() * (XNumber)(1 + m_baGuaRate);
+        XNumber exp = m_practice.Run();
         Player.Current.PracticeCount += 1;
         Player.Current.TotalPracticeCount += 1;
         m_level.AddExp(exp);
         SceneView.OnTap((Vector2)msg.Sender, m_practice.CritType, false);
+    }
+
+    // The month card's auto taps (VipCore.AutoPractieSpeed, which holds auto_practice_rate_add
+    // that SetBasePracticeRate adds again) land on a random spot of the qi field.
+    void m_updateSpells()
+    {
+        int speed = VipCore.Instance.MoonLeftDay > 0 ? VipCore.Instance.AutoPractieSpeed : 0;
+        if (speed > 0 && !m_spells.IsRunning)
+        {
+            m_spells.SetBasePracticeRate(speed - (int)Player.Current.AttributeSet.Get("auto_practice_rate_add"));
+            m_spells.Start(Time.time);
+        }
+        else if (speed <= 0)
+            m_spells.End();
+        m_spells.Update(Time.deltaTime);
+    }
+
+    void m_autoPractice()
+    {
+        m_level.AddExp(m_practice.RunAuto());
+        Vector3 pos = Camera.main == null ? Vector3.zero : Camera.main.WorldToScreenPoint(SceneView.RandomQiPosition());
+        SceneView.OnTap(pos, m_practice.CritType, true);
     }
 
     void Update()
@@ -181,12 +258,10 @@ public class MainScene : IScene
         if (!Inited || m_pause)
             return;
         m_level.Update();
+        m_updateSpells();
         m_practice.UpdateRunRate();
         if (m_practice.RunSpeed < 5)
-        {
             m_baGua = -1;
-            m_baGuaRate = 0;
-        }
         SceneView.OnUpdate(Time.deltaTime);
     }
 }
