@@ -27,6 +27,9 @@ public class UIBuildingShop : Window
 
     protected override void OnRefresh()
     {
+        // Open shows the window (and refreshes it) before OnOpen names the shop.
+        if (m_shop == null)
+            return;
         Text title = transform.GetChild<Text>("Title");
         if (title != null)
             title.text = m_shop.Name;
