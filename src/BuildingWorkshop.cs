@@ -37,6 +37,28 @@ public class BuildingWorkshop : Building
         WorkshopProductionConfig cfg = WorkshopManager.Instance.Get(ConfigId);
         if (cfg != null)
             cfg.BUnlock = true;
+        m_work();
         return true;
+    }
+
+    protected override bool setLevel(long lv)
+    {
+        bool ret = base.setLevel(lv);
+        m_work();
+        return ret;
+    }
+
+    /// <summary>
+    /// An unlocked workshop works the productions its level opens (their unlock level).
+    /// </summary>
+    void m_work()
+    {
+        if (!BUnlock)
+            return;
+        foreach (WorkshopProductionAgent a in AllProdctionItem)
+        {
+            if (!a.isWorking && a.UnlockLevel <= Level)
+                a.setWorking(true);
+        }
     }
 }

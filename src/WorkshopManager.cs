@@ -140,16 +140,19 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
     }
 
     /// <summary>
-    /// ms between two productions.
+    /// Seconds between two productions (UIWorkshop shows the time left as "00:ss").
     /// </summary>
     public long ProductionDeltaTime
     {
-        get { return 3600000L; }
+        get { return 60L; }
     }
 
+    /// <summary>
+    /// Seconds to the next production.
+    /// </summary>
     public long ProductingTimeLeft
     {
-        get { return Math.Max(0, m_ts + ProductionDeltaTime - DateTimeManager.Now); }
+        get { return Math.Max(0, (m_ts + ProductionDeltaTime * 1000 - DateTimeManager.Now) / 1000); }
     }
 
     List<GoodsGroup> m_produce()
@@ -165,7 +168,7 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
                 got.Add(new GoodsGroup(a.Formula.Target.id, a.Formula.Target.count));
             }
         }
-        m_ts += ProductionDeltaTime;
+        m_ts += ProductionDeltaTime * 1000;
         m_version = ConfigValue.LastVersion;
         return got;
     }
@@ -175,7 +178,7 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
     /// </summary>
     public void Update()
     {
-        if (DateTimeManager.Now < m_ts + ProductionDeltaTime)
+        if (DateTimeManager.Now < m_ts + ProductionDeltaTime * 1000)
             return;
         m_produce();
         if (OnProducting != null) OnProducting();
@@ -187,7 +190,7 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
     public void GetProductionOffline(Action<GoodsGroup[]> cb)
     {
         List<GoodsGroup> got = new List<GoodsGroup>();
-        while (DateTimeManager.Now >= m_ts + ProductionDeltaTime)
+        while (DateTimeManager.Now >= m_ts + ProductionDeltaTime * 1000)
             got.AddRange(m_produce());
         if (cb != null) cb(GoodsGroup.Abs(got.ToArray()));
     }
