@@ -823,7 +823,6 @@ public class XScrollView : UIBehaviour, IDragHandler, IEndDragHandler, IBeginDra
 
     public void Clear()
     {
-
         for (int i = 0; i < m_items.Count; i++)
         {
             if (m_items[i].UI != null)
