@@ -448,8 +448,7 @@ public class DateTimeManager
             return false;
         }
 
-        IsDateTimeError = false;
-        return true;
+        return !IsDateTimeError; // a far-off web time (DiffWebDate) stays an error; clearing it here let the save through
     }
 
 }
