@@ -1,4 +1,11 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 public class SettingTests
@@ -42,5 +49,62 @@ public class SettingTests
         screen = HostRun.Run(dir, restore + restore + OpenSettings + "click " + row2 + "Download\nshow\nquit\n");
         Assert.Contains(row2 + "Download/Text: 读取（剩余0次）", screen);
         Assert.Contains("Text: 读取次数已用完", screen);
+    }
+
+    /// <summary>
+    /// The time setting's daytime server (on this machine) answers a time five hours off: UIDateTimeError opens
+    /// and neither the pause nor the quit writes a save. The host runs one frame a command until the server has
+    /// answered (the game reads it inside a frame), so the commands after it come when the check is done.
+    /// </summary>
+    [Fact]
+    public void FarOffWebTimeOpensTheClockErrorAndBlocksTheSave()
+    {
+        var answered = new ManualResetEventSlim();
+        var server = new TcpListener(IPAddress.Loopback, 8013);
+        server.Start();
+        Task.Run(() =>
+        {
+            try
+            {
+                while (true)
+                    using (var c = server.AcceptTcpClient())
+                    {
+                        // The game reads the answer as Beijing time less eight hours.
+                        string t = DateTime.Now.AddHours(-8 + 5).ToString("yyyy-MM-dd HH:mm:ss");
+                        byte[] b = Encoding.ASCII.GetBytes("\n61023 " + t + " 00 0 0 0.0 UTC(NIST) *\n");
+                        c.GetStream().Write(b, 0, b.Length);
+                        answered.Set();
+                    }
+            }
+            catch (Exception) { }
+        });
+        string dir = HostRun.NewDataDir();
+        var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+        };
+        info.Environment["GAME_DATA_DIR"] = dir;
+        try
+        {
+            using (var host = Process.Start(info))
+            {
+                host.ErrorDataReceived += (s, e) => { };
+                host.BeginErrorReadLine();
+                Task<string> screen = host.StandardOutput.ReadToEndAsync();
+                for (int i = 0; i < 600 && !answered.Wait(100); i++)
+                {
+                    host.StandardInput.Write("wait 0.1\n");
+                    host.StandardInput.Flush();
+                }
+                Assert.True(answered.IsSet);
+                host.StandardInput.Write("pause\nshow\nquit\n");
+                host.StandardInput.Close();
+                Assert.True(host.WaitForExit(120000));
+                Assert.Contains("== UIDateTimeError", screen.Result);
+                Assert.Contains("Diff: 相差：-1", screen.Result);
+            }
+            Assert.False(File.Exists(Path.Combine(dir, "save", "GameArchive")));
+        }
+        finally { server.Stop(); }
     }
 }
