@@ -56,13 +56,12 @@ public class SettingTests
     /// The time setting's daytime server (on this machine) answers a time five hours off: UIDateTimeError opens
     /// and neither the pause nor the quit writes a save. The host runs one frame a command until the server has
     /// answered it (the game reads the answer inside a frame), so the commands after that come when the check is
-    /// done. Other games started on this machine meanwhile get no answer.
+    /// done.
     /// </summary>
     [Fact]
     public void FarOffWebTimeOpensTheClockErrorAndBlocksTheSave()
     {
         var answered = new ManualResetEventSlim();
-        var hostId = new TaskCompletionSource<int>();
         var server = new TcpListener(IPAddress.Loopback, 8013);
         server.Start();
         Task.Run(() =>
@@ -72,8 +71,6 @@ public class SettingTests
                 while (true)
                     using (var c = server.AcceptTcpClient())
                     {
-                        if (!m_isFrom(hostId.Task.Result, ((IPEndPoint)c.Client.RemoteEndPoint).Port))
-                            continue;
                         // The game reads the answer as Beijing time less eight hours.
                         string t = DateTime.Now.AddHours(-8 + 5).ToString("yyyy-MM-dd HH:mm:ss");
                         byte[] b = Encoding.ASCII.GetBytes("\n61023 " + t + " 00 0 0 0.0 UTC(NIST) *\n");
@@ -93,7 +90,6 @@ public class SettingTests
         {
             using (var host = Process.Start(info))
             {
-                hostId.SetResult(host.Id);
                 host.ErrorDataReceived += (s, e) => { };
                 host.BeginErrorReadLine();
                 Task<string> screen = host.StandardOutput.ReadToEndAsync();
@@ -112,19 +108,5 @@ public class SettingTests
             Assert.False(File.Exists(Path.Combine(dir, "save", "GameArchive")));
         }
         finally { server.Stop(); }
-    }
-
-    // Whether the client end at this loopback port to 8013 is a socket of process pid (Linux's /proc).
-    static bool m_isFrom(int pid, int port)
-    {
-        string end = ":" + port.ToString("X4");
-        foreach (string table in new[] { "/proc/net/tcp", "/proc/net/tcp6" })
-            foreach (string line in File.ReadLines(table))
-            {
-                string[] f = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                if (f[1].EndsWith(end) && f[2].EndsWith(":1F4D"))
-                    return Directory.GetFiles("/proc/" + pid + "/fd").Any(fd => new FileInfo(fd).LinkTarget == "socket:[" + f[9] + "]");
-            }
-        return false;
     }
 }

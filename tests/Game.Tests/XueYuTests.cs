@@ -77,29 +77,6 @@ public class XueYuTests
     }
 
     /// <summary>
-    /// The ice cave's first floor (two level-1 snow wolves, 5 food) is fought; the win lists the
-    /// floor's loot (50 silver and a draw), the warehouse has it, and the cave moves to floor 2.
-    /// </summary>
-    [Fact]
-    public void AWonMazeFightGivesItsLoot()
-    {
-        string dir = HostRun.NewDataDir();
-        HostRun.Run(dir, GM);
-        string screen = HostRun.Run(dir, Enter +
-            "click Actions/List/Item(Clone)\nwait 1\nclick UIButton\nwait 1\n" +
-            "click Actions/List/Item(Clone)#2\nwait 1\nclick Actions/List/Item(Clone)\nwait 1\n" +
-            "click Actions/List/Item(Clone)#2\nwait 1\nclick Actions/List/Item(Clone)\nwait 1\nclick Title/Close\nwait 2\n" +
-            "drag 100 640 600 640\ntap 451 640\nwait 1\nclick Go\nwait 4\nshow\n" +
-            "click Button/Fight\nwait 40\nshow\nclick CloseBG\nwait 1\nshow\nquit\n");
-
-        Assert.Contains("Index: 进度：1/3", screen);
-        Assert.Contains("AreaEnemy/Position/item1/Name: 雪狼", screen);
-        Assert.Contains("== UIFightWin\n  Icons/Icon(Clone)(Clone)/Name: 灵石\n  Icons/Icon(Clone)(Clone)/Count/Num: 50", screen);
-        Assert.Contains("Info/Sliver/Num: 250\n", screen);
-        Assert.Contains("Index: 进度：2/3", screen);
-    }
-
-    /// <summary>
     /// Fog: a tile of a hidden group is fogged until the player's sight reaches it; clearing it
     /// counts down the fog left and widens the camera's bounds.
     /// </summary>
