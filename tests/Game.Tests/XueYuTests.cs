@@ -229,4 +229,58 @@ public class XueYuTests
         Assert.Equal(945L, (long)r.damage);
         Assert.Equal((long)hpBefore - 945, (long)(body ? it.BodyMaxHP - it.BodyDamage : it.SoulMaxHP - it.SoulDamage));
     }
+
+    /// <summary>
+    /// A strong player (always hits, never crits, 10 times the wolf's life as attack) against a
+    /// level-1 snow wolf that never hits: the rounds run by themselves until the wolf falls, the
+    /// fight ends with Result 1 and the player unhurt; the wolf's rewards (its silver among them)
+    /// reach the warehouse once.
+    /// </summary>
+    [Fact]
+    public void AWonBattleGivesItsRewardsOnce()
+    {
+        m_newGame();
+        Monster wolf = Monster.CreateMonster(0, 1, 1);
+        BattleCore battle = BattleCore.BattleWithPlayer(BattleCore.Type.Normal, new IBattleRole[] { wolf });
+        int ended = 0, rounds = 0;
+        battle.OnFightStart += () => { };
+        battle.OnRoundStart += () => rounds++;
+        battle.OnRoundEnd += () => { };
+        battle.OnWaitingAction += () => { };
+        battle.OnRoleAction += (a) => { };
+        battle.OnFightEnd += (r) => ended++;
+        BattleRole it = battle.RoleManager.SideRoles(BattleSide.B)[0];
+        it.FightAttr.Set("hit", 0);
+        XNumber life = it.HP;
+        foreach (BattleRole me in battle.RoleManager.SideRoles(BattleSide.A))
+        {
+            if (me == null) continue;
+            me.ActionByGame = true;
+            me.FightAttr.Set("hit", 10);
+            me.FightAttr.Set("crit", 0);
+            me.FightAttr.Set("at_body", life);
+            me.FightAttr.Set("at_soul", life);
+        }
+        BattleRole player = battle.RoleManager.SideRoles(BattleSide.A)[0];
+        XNumber playerHP = player.HP;
+        PlayerWarehouse wh = Player.Current.Warehouse;
+        long silver = GoodsManager.Instance.SilverID;
+        XNumber before = wh.Count(silver);
+
+        Assert.True(battle.Start());
+        while (!battle.bEnd && rounds < 100)
+        {
+            battle.Round();
+        }
+
+        Assert.Equal(1, battle.Result);
+        Assert.Equal(1, ended);
+        Assert.True(rounds >= 1);
+        Assert.True(it.IsDead);
+        Assert.Equal((long)playerHP, (long)player.HP);
+        RewardItem[] got = battle.Rewards();
+        RewardItem s = Array.Find(got, (r) => r.item.ID == silver);
+        Assert.True(s.count > 0);
+        Assert.Equal((long)(before + s.count), (long)wh.Count(silver));
+    }
 }
