@@ -59,7 +59,8 @@ public class BattleActionAttack : BattleAction
         }
         BattleAttributeSet sa = Source.FightAttr, ta = t.FightAttr;
         bool body = (rt.DamageType = GetRaceDamageType(Source.RoleInfo.RaceType)) == DamageType.Body;
-        rt.bhit = Random.value < (float)(sa.Get(BattleAttributeIDS.hit) - ta.Get(BattleAttributeIDS.doge));
+        // Ratings against ratings: equal ones hit 95% and crit 5% of the time, and each changes in proportion.
+        rt.bhit = Random.value < (float)(0.95f * sa.Get(BattleAttributeIDS.hit) / ta.Get(BattleAttributeIDS.doge));
         if (!rt.bhit)
         {
             return;
@@ -76,7 +77,7 @@ public class BattleActionAttack : BattleAction
         {
             dmg = at * 0.1f;
         }
-        rt.bcrit = Random.value < (float)(sa.Get(BattleAttributeIDS.crit) - ta.Get(BattleAttributeIDS.crit_def));
+        rt.bcrit = Random.value < (float)(0.05f * sa.Get(BattleAttributeIDS.crit) / ta.Get(BattleAttributeIDS.crit_def));
         if (rt.bcrit)
         {
             dmg = dmg * (1.5f + sa.Get(BattleAttributeIDS.crit_value_add));

@@ -84,10 +84,12 @@ public class BattleAttributeSet
         Set("hp_max", XNumber.Floor(Get(BattleAttributeIDS.hp_body) + Get(BattleAttributeIDS.hp_soul) + Get(BattleAttributeIDS.hp_add)));
         m_stat(BattleAttributeIDS.mp_max, BaseGrowupFormula(m_soulLevel, 100f, 15f), 1);
         m_stat(BattleAttributeIDS.act_speed, BaseGrowupFormula(m_bodyLevel, 30f, 1f), 1);
-        Set("hit", 0.95f + Get(BattleAttributeIDS.hit_add));
-        Set("doge", 0.05f + Get(BattleAttributeIDS.doge_add));
-        Set("crit", 0.05f + Get(BattleAttributeIDS.crit_add));
-        Set("crit_def", Get(BattleAttributeIDS.crit_def_add));
+        // hit, doge, crit and crit_def are whole ratings on the curve EquipAttributeTemplate gives
+        // their *_add bonuses; BattleActionAttack turns them into chances.
+        m_stat(BattleAttributeIDS.hit, BaseGrowupFormula(m_soulLevel, 100f, 3f), 1);
+        m_stat(BattleAttributeIDS.doge, BaseGrowupFormula(m_soulLevel, 100f, 3f), 1);
+        m_stat(BattleAttributeIDS.crit, BaseGrowupFormula(m_soulLevel, 100f, 3f), 1);
+        m_stat(BattleAttributeIDS.crit_def, BaseGrowupFormula(m_soulLevel, 100f, 3f), 1);
     }
 
     // stat = (base + its _add bonus) * rate, whole numbers
@@ -97,13 +99,14 @@ public class BattleAttributeSet
     }
 
     /// <summary>
-    /// 战力: life counts a tenth, attack and defence fully, speed double; hit, dodge and crit
-    /// above their base rates raise it.
+    /// 战力: life counts a tenth, attack and defence fully, speed double; the hit, dodge, crit and
+    /// crit defence ratings count by value.
     /// </summary>
     public XNumber GetPower()
     {
         XNumber p = Get(BattleAttributeIDS.hp_max) * 0.1f + Get(BattleAttributeIDS.at_body) + Get(BattleAttributeIDS.at_soul)
-            + Get(BattleAttributeIDS.df_body) + Get(BattleAttributeIDS.df_soul) + Get(BattleAttributeIDS.act_speed) * 2;
-        return XNumber.Floor(p * (XNumber)(1 + Get(BattleAttributeIDS.hit) + Get(BattleAttributeIDS.doge) + Get(BattleAttributeIDS.crit) - 1.05f));
+            + Get(BattleAttributeIDS.df_body) + Get(BattleAttributeIDS.df_soul) + Get(BattleAttributeIDS.act_speed) * 2
+            + Get(BattleAttributeIDS.hit) + Get(BattleAttributeIDS.doge) + Get(BattleAttributeIDS.crit) + Get(BattleAttributeIDS.crit_def);
+        return XNumber.Floor(p);
     }
 }

@@ -96,7 +96,7 @@ public class UIEquipInfo : Window
         if (m_icon != null)
             m_icon.Set(m_info);
         m_setText("Root/Level", string.Format(ui_eqp_info_level, m_info.Level, m_info.strength));
-        m_setText("Root/MakeRate", string.Format(ui_eqp_info_make_rate, ShowNumber.ToString(m_info.MakeRate * 100)));
+        m_setText("Root/MakeRate", string.Format(ui_eqp_info_make_rate, m_info.MakeRate));
         m_setText("Root/Power", string.Format(ui_eqp_info_power, ShowNumber.ToString(m_info.Power)));
         m_setText("Root/Attrs", m_attrText(m_info.BaseAttr));
         m_setText("Root/AddAttrs", m_attrText(m_info.Addttr));

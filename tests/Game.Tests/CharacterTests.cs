@@ -39,7 +39,7 @@ public class CharacterTests
         Assert.Contains("Body/Root/Info/Level/Num: 金身等级1", shows[2]);
         Assert.Contains("Body/Root/Power/Num: 战力0", shows[2]);
         Assert.Contains("Weapon/W1/Name: 青锋剑 10级", shows[3]);
-        Assert.Contains("Body/Root/Power/Num: 战力4612", shows[3]);
+        Assert.Contains("Body/Root/Power/Num: 战力1048", shows[3]);
         Assert.Contains("Body/Root/Power/Num: 战力0", shows[4]);
     }
 

@@ -211,6 +211,7 @@ public class XueYuTests
         bool body = BattleActionAttack.GetRaceDamageType(me.RoleInfo.RaceType) == DamageType.Body;
         BattleAttributeSet sa = me.FightAttr, ta = it.FightAttr;
         sa.Set("hit", 10);
+        ta.Set("doge", 1);
         sa.Set("crit", 0);
         sa.Set(body ? "at_body" : "at_soul", 1000);
         ta.Set(body ? "df_body" : "df_soul", 300);

@@ -279,7 +279,7 @@ return {
 	ui_ccd_desc = { zh_CN = "清除{0}的冷却"; zh_TW = "清除{0}的冷卻"; zh_HK = "清除{0}的冷卻" },
 	ui_ccd_nocost = { zh_CN = "数量不足"; zh_TW = "數量不足"; zh_HK = "數量不足" },
 	ui_ccd_title = { zh_CN = "清除冷却"; zh_TW = "清除冷卻"; zh_HK = "清除冷卻" },
-	ui_eqp_info_make_rate = { zh_CN = "品质：{0}"; zh_TW = "品質：{0}"; zh_HK = "品質：{0}" },
+	ui_eqp_info_make_rate = { zh_CN = "制作度：{0:0%}"; zh_TW = "製作度：{0:0%}"; zh_HK = "製作度：{0:0%}" },
 	ui_eqp_info_level = { zh_CN = "等级：{0}  强化：+{1}"; zh_TW = "等級：{0}  強化：+{1}"; zh_HK = "等級：{0}  強化：+{1}" },
 	ui_eqp_info_power = { zh_CN = "战力：{0}"; zh_TW = "戰力：{0}"; zh_HK = "戰力：{0}" },
 	ui_eqp_info_price = { zh_CN = "售价：{0}银两"; zh_TW = "售價：{0}銀兩"; zh_HK = "售價：{0}銀兩" },
