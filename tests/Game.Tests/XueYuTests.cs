@@ -252,6 +252,7 @@ public class XueYuTests
         battle.OnFightEnd += (r) => ended++;
         BattleRole it = battle.RoleManager.SideRoles(BattleSide.B)[0];
         it.FightAttr.Set("hit", 0);
+        it.FightAttr.Set("doge", 1);
         XNumber life = it.HP;
         foreach (BattleRole me in battle.RoleManager.SideRoles(BattleSide.A))
         {
@@ -259,6 +260,7 @@ public class XueYuTests
             me.ActionByGame = true;
             me.FightAttr.Set("hit", 10);
             me.FightAttr.Set("crit", 0);
+            me.FightAttr.Set("doge", 1);
             me.FightAttr.Set("at_body", life);
             me.FightAttr.Set("at_soul", life);
         }
