@@ -53,4 +53,16 @@ public static class CoreArchive
         }
         return v;
     }
+
+    /// <summary>
+    /// getSaveData of an archive at change version `version`: its save text when it changed since the
+    /// last save (or noVersion is set), else null.
+    /// </summary>
+    public static object SaveData(IArchive archive, int version, ref int savedVersion, bool noVersion)
+    {
+        if (savedVersion >= version && !noVersion)
+            return null;
+        savedVersion = version;
+        return archive.getSaveString();
+    }
 }

@@ -21,13 +21,7 @@ public class GuideCore : Singleton<GuideCore>, IArchive
 
     public object getSaveData(bool noVersion = false)
     {
-        int v = CoreArchive.Version(m_configs.ToArray());
-        if (m_saveVersion < v || noVersion)
-        {
-            m_saveVersion = v;
-            return getSaveString();
-        }
-        return null;
+        return CoreArchive.SaveData(this, CoreArchive.Version(m_configs.ToArray()), ref m_saveVersion, noVersion);
     }
 
     public bool loadSaveString(string data)

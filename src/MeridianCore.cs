@@ -36,13 +36,7 @@ public class MeridianCore : Singleton<MeridianCore>, IArchive
 
     public object getSaveData(bool noVersion = false)
     {
-        int v = CoreArchive.Version(m_configs);
-        if (m_saveVersion < v || noVersion)
-        {
-            m_saveVersion = v;
-            return getSaveString();
-        }
-        return null;
+        return CoreArchive.SaveData(this, CoreArchive.Version(m_configs), ref m_saveVersion, noVersion);
     }
 
     public bool loadSaveString(string data)

@@ -44,13 +44,7 @@ public class PlayerSkillCore : Singleton<PlayerSkillCore>, IArchive
     {
         for (int i = 0; i < m_skills.Count; i++)
             m_skills[i].Save();
-        int v = CoreArchive.Version(m_configs);
-        if (m_saveVersion < v || noVersion)
-        {
-            m_saveVersion = v;
-            return getSaveString();
-        }
-        return null;
+        return CoreArchive.SaveData(this, CoreArchive.Version(m_configs), ref m_saveVersion, noVersion);
     }
 
     public bool loadSaveString(string data)

@@ -44,13 +44,7 @@ public class WorkshopManager : Singleton<WorkshopManager>, IArchive
 
     public object getSaveData(bool noVersion = false)
     {
-        int v = Math.Max(Math.Max(m_version, CoreArchive.Version(m_items().ToArray())), CoreArchive.Version(m_configs));
-        if (m_saveVersion < v || noVersion)
-        {
-            m_saveVersion = v;
-            return getSaveString();
-        }
-        return null;
+        return CoreArchive.SaveData(this, Math.Max(Math.Max(m_version, CoreArchive.Version(m_items().ToArray())), CoreArchive.Version(m_configs)), ref m_saveVersion, noVersion);
     }
 
     public bool loadSaveString(string data)
