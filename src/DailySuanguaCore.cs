@@ -27,12 +27,7 @@ public class DailySuanguaCore : Singleton<DailySuanguaCore>, IArchive
 
     public object getSaveData(bool noVersion = false)
     {
-        if (m_saveVersion < Config.Version || noVersion)
-        {
-            m_saveVersion = Config.Version;
-            return getSaveString();
-        }
-        return null;
+        return CoreArchive.SaveData(this, Config.Version, ref m_saveVersion, noVersion);
     }
 
     /// <summary>

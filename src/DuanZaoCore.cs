@@ -29,12 +29,7 @@ public class DuanZaoCore : Singleton<DuanZaoCore>, IArchive
 
     public object getSaveData(bool noVersion = false)
     {
-        if (m_saveVersion < m_config.Version || noVersion)
-        {
-            m_saveVersion = m_config.Version;
-            return getSaveString();
-        }
-        return null;
+        return CoreArchive.SaveData(this, m_config.Version, ref m_saveVersion, noVersion);
     }
 
     public bool loadSaveString(string data)

@@ -23,12 +23,7 @@ public class LianJinCore : Singleton<LianJinCore>, IArchive
 
     public object getSaveData(bool noVersion = false)
     {
-        if (m_saveVersion < m_config.Version || noVersion)
-        {
-            m_saveVersion = m_config.Version;
-            return getSaveString();
-        }
-        return null;
+        return CoreArchive.SaveData(this, m_config.Version, ref m_saveVersion, noVersion);
     }
 
     public bool loadSaveString(string data)
