@@ -16,9 +16,11 @@ namespace GameHost
 {
     public class GameSession
     {
-        public const float FrameTime = 0.1f;
+        // A phone's frame (30 per second): the game's motion (the flying dao's bounce) settles as on the device.
+        public const float FrameTime = 1f / 30;
 
         public GameApplication Application { get; private set; }
+        bool m_paused;
 
         /// <summary>Builds the first scene and runs frames until the game plays (or the start gives up).</summary>
         public static GameSession Start(float maxStartSeconds = 30f)
@@ -49,8 +51,8 @@ namespace GameHost
 
         public void Wait(float seconds)
         {
-            for (float t = 0; t < seconds - 1e-4f; t += FrameTime)
-                Engine.Frame(Math.Min(FrameTime, seconds - t));
+            for (double t = 0; t < seconds - 1e-4; t += FrameTime)
+                Engine.Frame((float)Math.Min(FrameTime, seconds - t));
         }
 
         /// <summary>Carries out one command line; returns what it prints, or null for quit.</summary>
@@ -79,9 +81,13 @@ namespace GameHost
                     Wait(FrameTime);
                     return "";
                 }
-                case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return "";
-                case "pause": Engine.Broadcast("OnApplicationPause", true); Wait(FrameTime); return "";
-                case "resume": Engine.Broadcast("OnApplicationPause", false); Engine.Broadcast("OnApplicationFocus", true); Wait(FrameTime); return "";
+                case "wait":
+                    // A paused app runs no frames; only its device clock moves on.
+                    if (m_paused) Engine.Sleep(float.Parse(rest, CultureInfo.InvariantCulture));
+                    else Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+                    return "";
+                case "pause": Engine.Broadcast("OnApplicationPause", true); m_paused = true; return "";
+                case "resume": m_paused = false; Engine.Broadcast("OnApplicationPause", false); Engine.Broadcast("OnApplicationFocus", true); Wait(FrameTime); return "";
                 case "quit": Engine.Broadcast("OnApplicationQuit"); return null;
                 default: return "unknown command: " + parts[0];
             }

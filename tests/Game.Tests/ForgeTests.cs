@@ -160,9 +160,11 @@ public class ForgeTests
         cmd.Append("click Root/TableButton/Refine\nclick Root/Panel/Refine/Target\nclick Root/Panel/Refine/EquipList/EquipList/Item(Clone)\nshow\n");
         string[] s = HostRun.Run(HostRun.NewDataDir(), cmd + "click Root/Panel/Refine/BtnRefine\nshow\nquit\n").Split("== UIDuanZao").Skip(1).ToArray();
         const string level = "AttrList/Item(Clone)/CurValue: ";
-        Assert.Contains("Refine/Cost/Count/Num: 20/1", s[0]);
+        // The strike's grade (random) sets the piece's quality, and so the stones a refine takes.
+        var cost = System.Text.RegularExpressions.Regex.Match(s[0], @"Refine/Cost/Count/Num: 20/(\d+)\n");
+        Assert.True(cost.Success);
         Assert.Contains(level + "1\n", s[0]);
-        Assert.Contains("Refine/Cost/Count/Num: 19/1", s[1]);
+        Assert.Contains("Refine/Cost/Count/Num: " + (20 - int.Parse(cost.Groups[1].Value)) + "/", s[1]);
         Assert.Contains(level + "2\n", s[1]);
     }
 }

@@ -53,9 +53,9 @@ public class PracticeTests
     [Fact]
     public void AnHourOfflineIsOfferedAndGranted()
     {
-        string output = HostRun.Run(HostRun.NewDataDir(), "pause\nwait 3600\nresume\nshow\nclick Root/Get1\nshow\nquit\n");
+        string output = HostRun.Run(HostRun.NewDataDir(), "pause\nwait 3600\nresume\nshow\nclick Root/Get1\nwait 1\nshow\nquit\n");
         string offer = output.Substring(output.IndexOf("== UIOffLineExp"));
-        Assert.Contains("离线00:59:5", offer);
+        Assert.Contains("离线01:00:00", offer);
         double dao = m_num(offer, "获得道行：");
         Assert.True(dao > 0);
         string[] s = m_screens(output);
@@ -63,5 +63,25 @@ public class PracticeTests
         Assert.Equal(0, m_num(s[0], "Dao/Num: "));
         Assert.Equal(dao, m_num(s[1], "Dao/Num: "));
         Assert.True(m_num(s[1], "PlayerInfo/Level: 第") > 1);
+    }
+
+    // Immortal 27 (composed from its tokens; immortals open at level 20) takes 30 s off the chest's
+    // hour a level: an hour's pause grants the chest that came due, shown on resume.
+    [Fact]
+    public void TheTreasureImmortalsChestComesDueInAPause()
+    {
+        string dir = HostRun.NewDataDir();
+        var gm = new StringBuilder("click PlayerInfo/Head\n");
+        foreach (string code in new[] { "@l#20@", "@goods#700027#20@" })
+            gm.Append("click Root/TablePanel/Soul/Setting\ntype TablePanel/Archive/InputField " + code + "\nclick TablePanel/Archive/OK\n");
+        HostRun.Run(dir, gm + "quit\n");
+        var cmd = new StringBuilder("click FunctionalList/Immortal\n");
+        for (int i = 1; i <= 6; i++)
+            cmd.Append("click FunctionalPanel/Immortal/ScrollView/Item(Clone)#" + i + "\n");
+        string output = HostRun.Run(dir, cmd + "show\npause\nwait 3600\nresume\nshow\nquit\n");
+        string[] s = output.Split("== UIMain");
+        Assert.Contains("Card/Name: 聚宝童子", s[1]);
+        Assert.DoesNotContain("== UIReward", s[1]);
+        Assert.Contains("== UIReward\n  Title: 天降宝物", s[2]);
     }
 }

@@ -78,6 +78,10 @@ namespace UnityEngine.Host
             s_KeysDown.Clear(); s_MouseUp.Clear();
         }
 
+        // Time passing while the player loop is stopped (the app paused): the device's clock and
+        // realtimeSinceStartup move on, no frame runs.
+        public static void Sleep(float seconds) { s_RealTime += seconds; }
+
         // Sends a message (e.g. "OnApplicationPause", true) to every live MonoBehaviour that has it.
         public static void Broadcast(string message, params object[] args)
         {
