@@ -63,7 +63,7 @@ return {
 	sys_charge_txt_author = { zh_CN = "充值后元宝即时到账，如有问题请联系作者。"; zh_TW = "充值後元寶即時到賬，如有問題請聯繫作者。"; zh_HK = "充值後元寶即時到賬，如有問題請聯繫作者。" },
 	sys_charge_txt_author_title = { zh_CN = "说明"; zh_TW = "說明"; zh_HK = "説明" },
 	sys_charge_txt_total_gold = { zh_CN = "累计充值：{0}"; zh_TW = "累計充值：{0}"; zh_HK = "累計充值：{0}" },
-	sys_charge_txt_vip_gold_rate = { zh_CN = "VIP{0}额外赠送{1}%"; zh_TW = "VIP{0}額外贈送{1}%"; zh_HK = "VIP{0}額外贈送{1}%" },
+	sys_charge_txt_vip_gold_rate = { zh_CN = "VIP{0}商店{1:0.#}折"; zh_TW = "VIP{0}商店{1:0.#}折"; zh_HK = "VIP{0}商店{1:0.#}折" },
 	sys_charge_txt_vip_gold_rate_tips = { zh_CN = "提升VIP等级可获额外赠送"; zh_TW = "提升VIP等級可獲額外贈送"; zh_HK = "提升VIP等級可獲額外贈送" },
 	sys_charge_txt_waiting = { zh_CN = "请稍候…{0}"; zh_TW = "請稍候…{0}"; zh_HK = "請稍候…{0}" },
 	sys_chargerecode_tips_no_recode = { zh_CN = "暂无充值记录"; zh_TW = "暫無充值記錄"; zh_HK = "暫無充值記錄" },
