@@ -69,8 +69,8 @@ public class MeridianSkillTests
     [Fact]
     public void SkillFromTheHost()
     {
-        string row = "FunctionalPanel/Player/ScrollView/Item(Clone)#5";
-        string button = "SkillButtonList/Item(Clone)#5/Root";
+        string row = "FunctionalPanel/Player/ScrollView/Item(Clone)";
+        string button = "SkillButtonList/Item(Clone)/Root";
         string[] shows = HostRun.Run(m_level10("@d#1000@", "@g#100@"),
             "click FunctionalList/Player\nclick " + row + "/UIButton\nclick " + row + "/UIButton\nshow\n" +
             "click FunctionalPanel/Player/Close\nclick " + button + "\nshow\nwait 31\nshow\n" +

@@ -1,9 +1,9 @@
 return {
 	-- active skills; ids 10001-10006 pick their scene views (PlayerSkillView.GetSkillView); cost_type is a goods id; state is a SkillState name
+	[10005]={id=10005; name="skill_name_10005"; desc="skill_desc_10005"; icon="Icon/Skill/base_power"; effect_id="EFFECT_ATTR_INC_BASE_POWER"; effect_value=1; effect_upgrade=0.1; unlock_level=1; active_time=30; cool_down=300; cost_base=5; cost_factor=1; cost_type=900002; state="Lock"},
 	[10001]={id=10001; name="skill_name_10001"; desc="skill_desc_10001"; icon="Icon/Skill/multy_power"; effect_id="EFFECT_ATTR_All_POWER"; effect_value=1; effect_upgrade=0.1; unlock_level=5; active_time=30; cool_down=600; cost_base=10; cost_factor=1; cost_type=900002; state="Lock"},
 	[10002]={id=10002; name="skill_name_10002"; desc="skill_desc_10002"; icon="Icon/Skill/multy_clone"; effect_id="EFFECT_ATTR_EXP"; effect_value=1; effect_upgrade=0.1; unlock_level=10; active_time=30; cool_down=900; cost_base=20; cost_factor=1; cost_type=900002; state="Lock"},
 	[10003]={id=10003; name="skill_name_10003"; desc="skill_desc_10003"; icon="Icon/Skill/crit"; effect_id="EFFECT_ATTR_INC_BASE_POWER"; effect_value=0.5; effect_upgrade=0.05; unlock_level=15; active_time=30; cool_down=900; cost_base=30; cost_factor=1; cost_type=900002; state="Lock"},
 	[10004]={id=10004; name="skill_name_10004"; desc="skill_desc_10004"; icon="Icon/Skill/skill_speed"; effect_id="EFFECT_ATTR_EXP"; effect_value=0.5; effect_upgrade=0.05; unlock_level=20; active_time=60; cool_down=1200; cost_base=40; cost_factor=1; cost_type=900002; state="Lock"},
-	[10005]={id=10005; name="skill_name_10005"; desc="skill_desc_10005"; icon="Icon/Skill/base_power"; effect_id="EFFECT_ATTR_INC_BASE_POWER"; effect_value=1; effect_upgrade=0.1; unlock_level=1; active_time=30; cool_down=300; cost_base=5; cost_factor=1; cost_type=900002; state="Lock"},
 	[10006]={id=10006; name="skill_name_10006"; desc="skill_desc_10006"; icon="Icon/Skill/tap_dao"; effect_id="EFFECT_ATTR_DAO_REWARD_INC"; effect_value=0.2; effect_upgrade=0.02; unlock_level=30; active_time=30; cool_down=1800; cost_base=50; cost_factor=1; cost_type=900002; state="Lock"},
 }
