@@ -8,4 +8,5 @@ return {
 	[6]={id=6; goods_id=100004; price=100; count=1; buy_cost=900001; auto_use=1},
 	[7]={id=7; goods_id=100005; price=100; count=1; buy_cost=900001; auto_use=1},
 	[8]={id=8; goods_id=100006; price=100; count=1; buy_cost=900001; auto_use=1},
+	[9]={id=9; goods_id=100007; price=500; count=1; buy_cost=900001; auto_use=0},
 }
