@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// 金身 (the body): its level and exp and the equipment worn (armour, weapons, jewelry), kept in
@@ -189,16 +190,19 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
 
     //---------------------------------battle
     /// <summary>
-    /// The player's battle attributes: the growth of the player's race.
+    /// The player's battle attributes: the growth of the player's race, with the base and added
+    /// attributes of the equipment worn in their *_add values.
     /// </summary>
     public BattleAttributeSetPlayer TotalAttr
     {
         get
         {
             BattleAttributeSetPlayer attrs = new BattleAttributeSetPlayer();
+            foreach (EquipInfo e in m_all())
+                foreach (EquipAttrInfo a in e.BaseAttr.Concat(e.Addttr))
+                    attrs.Set(a.AttrID.ToString(), attrs.Get(a.AttrID) + a.Value);
             RaceTypeConfig race = Configs<RaceTypeConfigs, RaceTypeConfig>.Instance.Get((long)Player.Current.RaceType);
-            if (race != null)
-                attrs.SetGrow(race.Grow);
+            attrs.SetGrow(race != null ? race.Grow : attrs.GrowFactor);
             return attrs;
         }
     }

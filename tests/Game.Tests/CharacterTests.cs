@@ -74,6 +74,21 @@ public class CharacterTests
         Assert.Equal(before, body.Power);
     }
 
+    // A worn weapon's attack goes into the body attack of the battle attributes; taken off, it goes.
+    [Fact]
+    public void WornPieceRaisesTheBattleAttributes()
+    {
+        m_newGame();
+        PlayerBodyCore body = PlayerBodyCore.Instance;
+        EquipInfo e = EquipManager.Instance.AddEquip(EquipType.Wepon, GoodsQuality.Green, 1, EquipTemplate.Temp0);
+        Assert.Equal(BattleAttributeIDS.at_body_add, e.BaseAttr[0].AttrID);
+        XNumber before = body.TotalAttr.Get(BattleAttributeIDS.at_body);
+        body.WareEquip((int)e.ID, 0);
+        Assert.Equal(XNumber.Floor(before + e.BaseAttr[0].Value), body.TotalAttr.Get(BattleAttributeIDS.at_body));
+        body.PutOffEquip(e, 0);
+        Assert.Equal(before, body.TotalAttr.Get(BattleAttributeIDS.at_body));
+    }
+
     // Below the samsara level a rebirth is refused; at it the level falls back to 1, the immortal
     // points rise by the SamsaraInfo amount, the count rises and "Samsara" is sent.
     [Fact]
