@@ -10,6 +10,8 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
 {
     PlayerBodyConfig m_config = new PlayerBodyConfig();
     int m_saveVersion = -1;
+    // the weapon or jewelry slot the last put-off left empty
+    int m_freed = -1;
 
     public PlayerBodyCore()
     {
@@ -114,13 +116,16 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
     }
 
     //---------------------------------equipment
-    EquipInfo[] m_list(int[] uids)
+    /// <summary>
+    /// The pieces of a slot list; with slots, an empty slot (0) is a null at its position.
+    /// </summary>
+    EquipInfo[] m_list(int[] uids, bool slots = false)
     {
         List<EquipInfo> list = new List<EquipInfo>();
         for (int i = 0; uids != null && i < uids.Length; i++)
         {
             EquipInfo e = EquipManager.Instance.GetEquip(uids[i]);
-            if (e != null) list.Add(e);
+            if (e != null || slots) list.Add(e);
         }
         return list.ToArray();
     }
@@ -130,12 +135,13 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
         List<EquipInfo> all = new List<EquipInfo>(EquipList);
         all.AddRange(WeaponList);
         all.AddRange(JewelryList);
+        all.RemoveAll((e) => e == null);
         return all;
     }
 
     public EquipInfo[] EquipList { get { return m_list(m_config.EquipList); } }
-    public EquipInfo[] WeaponList { get { return m_list(m_config.WeaponList); } }
-    public EquipInfo[] JewelryList { get { return m_list(m_config.JewelryList); } }
+    public EquipInfo[] WeaponList { get { return m_list(m_config.WeaponList, true); } }
+    public EquipInfo[] JewelryList { get { return m_list(m_config.JewelryList, true); } }
 
     int[] m_slots(EquipType t)
     {
@@ -151,7 +157,8 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
 
     /// <summary>
     /// Wears an equipment: armour takes the place of the piece of its type, a weapon or jewelry
-    /// goes into slot index (taking the place of what was there).
+    /// goes into the empty slot index; where index holds a piece (a recast puts its source off,
+    /// then the new piece on at 0), into the slot the put-off left.
     /// </summary>
     public void WareEquip(long id, int index)
     {
@@ -161,7 +168,10 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
         List<int> uids = new List<int>(m_slots(e.Type) ?? new int[0]);
         int at = -1;
         if (e.Type == EquipType.Wepon || e.Type == EquipType.Jewelry)
-            at = index < uids.Count ? index : -1;
+        {
+            at = index < uids.Count && uids[index] != 0 ? m_freed : index;
+            while (at >= uids.Count) uids.Add(0);
+        }
         else
             at = uids.FindIndex((u) => { EquipInfo o = EquipManager.Instance.GetEquip(u); return o != null && o.Type == e.Type; });
         if (EquipManager.Instance.WareEquip(id) == null)
@@ -183,8 +193,13 @@ public class PlayerBodyCore : Singleton<PlayerBodyCore>, IArchive
         if (e == null)
             return;
         List<int> uids = new List<int>(m_slots(e.Type) ?? new int[0]);
-        if (uids.Remove((int)e.ID))
-            m_setSlots(e.Type, uids);
+        // weapons and jewelry keep their slots' positions: the piece leaves its slot empty
+        m_freed = uids.IndexOf((int)e.ID);
+        if (m_freed >= 0 && (e.Type == EquipType.Wepon || e.Type == EquipType.Jewelry))
+            uids[m_freed] = 0;
+        else
+            uids.Remove((int)e.ID);
+        m_setSlots(e.Type, uids);
         EquipManager.Instance.PutOffEquip(e.ID);
     }
 

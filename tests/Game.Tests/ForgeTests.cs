@@ -111,6 +111,25 @@ public class ForgeTests
         Assert.True(core.Exp > exp || core.MaxExp == long.MaxValue);
     }
 
+    // Recasting the weapon worn in W2 puts the new piece in W2; W1's weapon stays on.
+    [Fact]
+    public void RecastKeepsTheWornSlots()
+    {
+        m_start();
+        Archive.LoadData(PlayerBodyCore.Instance);
+        EquipManager em = EquipManager.Instance;
+        PlayerBodyCore body = PlayerBodyCore.Instance;
+        EquipInfo w1 = em.AddEquip(EquipType.Wepon, GoodsQuality.Green, 1, EquipTemplate.Temp0);
+        EquipInfo w2 = em.AddEquip(EquipType.Wepon, GoodsQuality.Green, 1, EquipTemplate.Temp0);
+        body.WareEquip(w1.ID, 0);
+        body.WareEquip(w2.ID, 1);
+        EquipInfo[] cost = Enumerable.Range(0, 4).Select((i) => em.AddEquip(EquipType.Wepon, GoodsQuality.Green, 1, EquipTemplate.Temp0)).ToArray();
+        EquipInfo made = null;
+        Assert.Equal(0, em.Recast(w2.ID, cost, (e) => made = e));
+        Assert.True(w1.IsEquiped);
+        Assert.Equal(new[] { w1.ID, made.ID }, body.WeaponList.Select((e) => e.ID));
+    }
+
     // The login gift is claimed once a day, the free divination is used once, then the paid ones
     // cost gold; the next day gives the gift, the free one and the count back.
     [Fact]
