@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A tab panel of UIDuanZao: Show shows it, inits it once and calls OnShow; Refresh shows its
-/// data again; Close hides it and calls OnClose.
+/// A tab panel of UIDuanZao: Show shows it, inits it once and calls OnShow (the tab's first show,
+/// which may reset it); Refresh (a window above closed) calls OnRefresh, which keeps what is shown;
+/// Close hides it and calls OnClose.
 /// </summary>
 public class UIDuanZao_PanelBase : UIBehaviour
 {
@@ -31,7 +32,7 @@ public class UIDuanZao_PanelBase : UIBehaviour
     public void Refresh()
     {
         if (Inited && gameObject.activeSelf)
-            OnShow();
+            OnRefresh();
     }
 
     public void Close()
@@ -43,5 +44,6 @@ public class UIDuanZao_PanelBase : UIBehaviour
     }
 
     protected virtual void OnShow() { }
+    protected virtual void OnRefresh() { }
     protected virtual void OnClose() { }
 }
