@@ -29,6 +29,9 @@ public class LianJinCore : Singleton<LianJinCore>, IArchive
     public bool loadSaveString(string data)
     {
         m_config = new LianJinConfig();
+        // The brew under way is saved with the config: its formula id and end time.
+        foreach (string k in new[] { "brew", "brew_end" })
+            m_config.Add(new ConfigValue(k, typeof(long), (v) => ConfigValue.ConvertScriptValue<long>(v), null, ConfigValueFlag.CanSave));
         // The constructor stores the default formula text without parsing it; a new game parses
         // it, so that formula is known.
         if (!m_config.FromString(data))
@@ -40,6 +43,8 @@ public class LianJinCore : Singleton<LianJinCore>, IArchive
         if (Level < 1)
             m_config.Set<int>("level", 1);
         m_formulas = null;
+        Brewing = System.Array.Find(Formulas, (f) => f.ID == m_config.Get<long>("brew"));
+        BrewEndTS = m_config.Get<long>("brew_end");
         m_saveVersion = m_config.Version;
         return true;
     }
@@ -144,6 +149,8 @@ public class LianJinCore : Singleton<LianJinCore>, IArchive
             wh.Del(r.id, r.count);
         Brewing = f;
         BrewEndTS = DateTimeManager.Now + f.Time;
+        m_config.Set<long>("brew", f.ID);
+        m_config.Set<long>("brew_end", BrewEndTS);
         return 0;
     }
 
@@ -157,6 +164,7 @@ public class LianJinCore : Singleton<LianJinCore>, IArchive
             return -1;
         LianJinFormula f = Brewing;
         Brewing = null;
+        m_config.Set<long>("brew", 0);
         if (Random.Range(0, 10000) >= SuccessRate(f))
             return 0;
         Player.Current.Warehouse.Add(f.Target.id, f.Target.count);

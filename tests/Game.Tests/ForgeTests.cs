@@ -76,7 +76,7 @@ public class ForgeTests
 
     // The success rate is the formula's rate plus its level rate for each alchemy level above the
     // formula's, at most 100%; the materials go in at once, the product comes only after the
-    // formula's time, with its exp.
+    // formula's time, with its exp; the brew under way is saved.
     [Fact]
     public void AlchemySucceedsByRateAfterItsTime()
     {
@@ -101,6 +101,8 @@ public class ForgeTests
         Assert.Equal(0, core.Brew(f));
         Assert.Equal(0L, (long)wh.Count(mat));
         Assert.Equal(1, core.Brew(f));
+        core.loadSaveString(core.getSaveString());
+        Assert.Equal(f.ID, core.Brewing.ID);
 
         Engine.Frame(f.Time / 1000f - 1f);
         Assert.Equal(-1, core.Collect());
