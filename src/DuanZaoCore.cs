@@ -29,18 +29,22 @@ public class DuanZaoCore : Singleton<DuanZaoCore>, IArchive
 
     public object getSaveData(bool noVersion = false)
     {
-        return CoreArchive.SaveData(this, m_config.Version, ref m_saveVersion, noVersion);
+        return CoreArchive.SaveData(this, System.Math.Max(m_config.Version, EquipFormulaConfigs.Instance.Version), ref m_saveVersion, noVersion);
     }
 
     public bool loadSaveString(string data)
     {
         m_config = new DuanZaoConfig();
+        // The formulas' proficiency (cexp of their EquipFormulaConfigs rows) is saved with the config.
+        m_config.Add(new ConfigValue("cexp", typeof(string), (v) => { CoreArchive.Load(EquipFormulaConfigs.Instance.GetAll(), v as SLua.LuaTable); return string.Empty; },
+            (v) => EquipFormulaConfigs.Instance.ToString(ConfigValueFlag.CanSave), ConfigValueFlag.CanSave));
         if (!m_config.FromString(data) && DuanZaoConfigs.Instance.Data() != null)
             DuanZaoConfigs.Instance.Data().CloneTo(m_config);
         // The formula parser adds to the list the constructor already began.
         List<long> ids = new List<long>();
         m_config.FormulaID.ForEach((id) => { if (!ids.Contains(id)) ids.Add(id); });
         m_config.FormulaID = ids;
+        m_config.Set<string>("cexp", string.Empty);
         m_saveVersion = m_config.Version;
         m_formulas = null;
         return true;

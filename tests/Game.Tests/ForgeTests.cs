@@ -72,6 +72,12 @@ public class ForgeTests
         }
         Assert.Equal(0L, (long)wh.Count(mat));
         Assert.True(core.Exp > 0 || core.Level > 1);
+        // the formula's proficiency is saved: after a restart (the row read anew) it comes back
+        int cexp = f.CurExp;
+        string save = core.getSaveString();
+        EquipFormulaConfigs.Instance.Get(f.ID).Set<int>("cexp", 0);
+        core.loadSaveString(save);
+        Assert.Equal(cexp, core.Formulas[0].CurExp);
     }
 
     // The success rate is the formula's rate plus its level rate for each alchemy level above the
