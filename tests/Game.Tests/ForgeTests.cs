@@ -72,11 +72,17 @@ public class ForgeTests
         }
         Assert.Equal(0L, (long)wh.Count(mat));
         Assert.True(core.Exp > 0 || core.Level > 1);
+        // the formula's proficiency is saved: after a restart (the row read anew) it comes back
+        int cexp = f.CurExp;
+        string save = core.getSaveString();
+        EquipFormulaConfigs.Instance.Get(f.ID).Set<int>("cexp", 0);
+        core.loadSaveString(save);
+        Assert.Equal(cexp, core.Formulas[0].CurExp);
     }
 
     // The success rate is the formula's rate plus its level rate for each alchemy level above the
     // formula's, at most 100%; the materials go in at once, the product comes only after the
-    // formula's time, with its exp.
+    // formula's time, with its exp; the brew under way is saved.
     [Fact]
     public void AlchemySucceedsByRateAfterItsTime()
     {
@@ -101,6 +107,8 @@ public class ForgeTests
         Assert.Equal(0, core.Brew(f));
         Assert.Equal(0L, (long)wh.Count(mat));
         Assert.Equal(1, core.Brew(f));
+        core.loadSaveString(core.getSaveString());
+        Assert.Equal(f.ID, core.Brewing.ID);
 
         Engine.Frame(f.Time / 1000f - 1f);
         Assert.Equal(-1, core.Collect());
@@ -109,6 +117,25 @@ public class ForgeTests
         Assert.Null(core.Brewing);
         Assert.Equal((long)had + 1, (long)wh.Count(f.Target.id));
         Assert.True(core.Exp > exp || core.MaxExp == long.MaxValue);
+    }
+
+    // Recasting the weapon worn in W2 puts the new piece in W2; W1's weapon stays on.
+    [Fact]
+    public void RecastKeepsTheWornSlots()
+    {
+        m_start();
+        Archive.LoadData(PlayerBodyCore.Instance);
+        EquipManager em = EquipManager.Instance;
+        PlayerBodyCore body = PlayerBodyCore.Instance;
+        EquipInfo w1 = em.AddEquip(EquipType.Wepon, GoodsQuality.Green, 1, EquipTemplate.Temp0);
+        EquipInfo w2 = em.AddEquip(EquipType.Wepon, GoodsQuality.Green, 1, EquipTemplate.Temp0);
+        body.WareEquip(w1.ID, 0);
+        body.WareEquip(w2.ID, 1);
+        EquipInfo[] cost = Enumerable.Range(0, 4).Select((i) => em.AddEquip(EquipType.Wepon, GoodsQuality.Green, 1, EquipTemplate.Temp0)).ToArray();
+        EquipInfo made = null;
+        Assert.Equal(0, em.Recast(w2.ID, cost, (e) => made = e));
+        Assert.True(w1.IsEquiped);
+        Assert.Equal(new[] { w1.ID, made.ID }, body.WeaponList.Select((e) => e.ID));
     }
 
     // The login gift is claimed once a day, the free divination is used once, then the paid ones
