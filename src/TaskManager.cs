@@ -142,10 +142,16 @@ public class TaskManager : Singleton<TaskManager>, IArchive
         if (t != null) t.Begin();
     }
 
+    /// <summary>
+    /// Ends a task as its callers expect: one still begun is finished first (Finish passes over
+    /// the others), so it is over, rewarded and the next one opened.
+    /// </summary>
     public void Over(string id)
     {
         TaskAgent t = Get(id);
-        if (t != null) t.Over();
+        if (t == null) return;
+        t.Finish();
+        t.Over();
     }
 
     public void CheckTaskAction(string id)

@@ -30,8 +30,7 @@ public class GuideTaskTests
     /// M001 goes CanAccept, Begin, Finish, Over; its reward (10 of goods 200001) comes once, a
     /// second Over gives nothing, "Task_Over" is sent, M002 opens, and the states load back.
     /// </summary>
-    [Fact]
-    public void ATaskGoesFromBeginToOverAndRewardsOnce()
+    static TaskManager m_newTasks()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "task-test-" + Guid.NewGuid()));
         Singleton<Lua>.Instance.Init(null);
@@ -43,6 +42,13 @@ public class GuideTaskTests
         TaskManager tm = TaskManager.Instance;
         tm.loadSaveString(null);
         tm.Setup();
+        return tm;
+    }
+
+    [Fact]
+    public void ATaskGoesFromBeginToOverAndRewardsOnce()
+    {
+        TaskManager tm = m_newTasks();
         int overs = 0;
         MessageCenter.MessageHandle h = (msg) => { if ((msg.Sender as TaskInfo).ID == "M001") overs++; };
         MessageCenter.Instance.AddListener("Task_Over", h);
@@ -66,5 +72,30 @@ public class GuideTaskTests
         tm.loadSaveString(tm.getSaveString());
         Assert.Equal(TaskState.Over, tm.CheckTaskState("M001"));
         Assert.Equal(TaskState.CanAccept, tm.CheckTaskState("M002"));
+    }
+
+    /// <summary>
+    /// M001's reward holds the blacksmith's key (300001); the well's box takes it and ends M002,
+    /// still begun (as its 打开 does): M002 is over with its 50 辟谷丹, and M003 opens and begins.
+    /// </summary>
+    [Fact]
+    public void TheKeyFromM001EndsABegunM002()
+    {
+        TaskManager tm = m_newTasks();
+        PlayerWarehouse wh = Player.Current.Warehouse;
+        tm.Begin("M001");
+        tm.Get("M001").Finish();
+        tm.Over("M001");
+        tm.Begin("M002");
+        XNumber food = wh.Count(900005);
+
+        Assert.True(wh.Del(300001, 1));
+        tm.Over("M002");
+
+        Assert.Equal(TaskState.Over, tm.CheckTaskState("M002"));
+        Assert.Equal((double)food + 50, (double)wh.Count(900005));
+        Assert.Equal(TaskState.CanAccept, tm.CheckTaskState("M003"));
+        tm.Begin("M003");
+        Assert.Equal(TaskState.Begin, tm.CheckTaskState("M003"));
     }
 }

@@ -155,7 +155,7 @@ public class XueYuTests
 
         RewardItem got = well.GetProcdutionToBuilding(home);
         Assert.Equal(10, (long)got.count);
-        Assert.Equal(10, (long)wh.Count(300001));
+        Assert.Equal(10, (long)wh.Count(300002));
         Assert.Equal(0, well.ProductionCount);
 
         WorldClock.Instance.Pass(5 * WorldClock.OneHour);
@@ -174,7 +174,7 @@ public class XueYuTests
         PlayerWarehouse wh = Player.Current.Warehouse;
         wh.Add(200001, 1);
         wh.Add(GoodsManager.Instance.SilverID, 10);
-        wh.Add(300001, 12);
+        wh.Add(300002, 12);
         wh.Add(800001, 1);
         Assert.Equal(1, WorkshopManager.Instance.PeopleIdleCount);
         BuildingWorkshop ws = m_entity<BuildingWorkshop>(1005);
@@ -193,7 +193,7 @@ public class XueYuTests
         }
 
         Assert.Equal(before + 2, (long)wh.Count(GoodsManager.Instance.FoodID));
-        Assert.Equal(2, (long)wh.Count(300001));
+        Assert.Equal(2, (long)wh.Count(300002));
     }
 
     /// <summary>

@@ -24,7 +24,8 @@ return {
 	[200015]={id=200015; name="goods_name_200015"; desc="goods_desc_200015"; icon="Icon/Goods/phase_1"; type=5; quality=3; price=20; buy_cost=100; max_stack=999; effect_id="EFFECT_GOODS_PHASE"; effect_value="1;10"; batch_use=true},
 	[200016]={id=200016; name="goods_name_200016"; desc="goods_desc_200016"; icon="Icon/Goods/phase_2"; type=5; quality=3; price=20; buy_cost=100; max_stack=999; effect_id="EFFECT_GOODS_PHASE"; effect_value="2;10"; batch_use=true},
 	[200017]={id=200017; name="goods_name_200017"; desc="goods_desc_200017"; icon="Icon/Goods/phase_5"; type=5; quality=3; price=20; buy_cost=100; max_stack=999; effect_id="EFFECT_GOODS_PHASE"; effect_value="5;10"; batch_use=true},
-	[300001]={id=300001; name="goods_name_300001"; desc="goods_desc_300001"; icon="Icon/Goods/water"; type=7; quality=1; price=1; buy_cost=5; max_stack=9999},
+	[300001]={id=300001; name="goods_name_300001"; desc="goods_desc_300001"; icon="Icon/Goods/key"; type=7; quality=1; price=0; buy_cost=0; max_stack=1},
+	[300002]={id=300002; name="goods_name_300002"; desc="goods_desc_300002"; icon="Icon/Goods/water"; type=7; quality=1; price=1; buy_cost=5; max_stack=9999},
 	[100000]={id=100000; name="goods_name_100000"; desc="goods_desc_100000"; icon="Icon/Goods/gift_1"; type=10; quality=4; price=0; buy_cost=0; max_stack=1; effect_id="EFFECT_GOODS_GIFT"; effect_value="100000"; batch_use=false},
 	[400001]={id=400001; name="goods_name_400001"; desc="goods_desc_400001"; icon="Icon/Goods/gift_1"; type=10; quality=3; price=0; buy_cost=0; max_stack=99; effect_id="EFFECT_GOODS_GIFT"; effect_value="1"; batch_use=true},
 	[500001]={id=500001; name="goods_name_500001"; desc="goods_desc_500001"; icon="Icon/Goods/formula_1"; type=8; quality=2; price=10; buy_cost=0; max_stack=1; effect_id="EFFECT_GOODS_FORMULA"; effect_value="3"}, -- effect_value = the equip_formula it teaches
