@@ -91,7 +91,20 @@ public class GameApplication : MonoBehaviour
         MessageCenter.Instance.SendMessage(pos, "Screen_SimpleTap", go);
         if (OnScreenTap != null)
             OnScreenTap(pos);
-        HedgehogTeam.EasyTouch.EasyTouch.RaiseTap(pos);
+        if (!m_covered())
+            HedgehogTeam.EasyTouch.EasyTouch.RaiseTap(pos);
+    }
+
+    /// <summary>
+    /// Whether an open window covers the scene: a full window, or one over the shared close
+    /// background. On a device the touch lands on it, so the scene's gestures (EasyTouch) don't get
+    /// it; a scene's own window (UIScene over the XueYu map, UIFight over the tap fight) is neither.
+    /// </summary>
+    static bool m_covered()
+    {
+        bool covered = false;
+        WindowsRoot.TraverseWindows(win => !(covered = win.FullWindow || win.CloseBg != Window.CloseBgMode.None), true);
+        return covered;
     }
 
     /// <summary>

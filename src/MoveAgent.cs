@@ -48,13 +48,13 @@ public class MoveAgent
     }
 
     /// <summary>
-    /// A living role on the map that is not yet on its target.
+    /// A living role on the map, not in a fight, that is not yet on its target.
     /// </summary>
     public bool CanMove
     {
         get
         {
-            if (m_over || role == null || m_world == null || role.RoleState == RoleState.Death)
+            if (m_over || role == null || m_world == null || role.RoleState == RoleState.Death || role.RoleState == RoleState.Fight)
                 return false;
             GroundPoint p = new GroundPoint(role.position);
             return m_world.Ground.isValidGrid(p) && m_world.Ground.isValidGrid(m_target) && !p.equal(m_target);
