@@ -673,7 +673,8 @@ public class SceneMonsterManager
         //连续遇怪的冷却
         m_cd = 5;
 
-        List<MonsterInfo> listMInfo = m_monsterList[areaInfo.id];
+        // The draw's own copy of the area's list: its pruning below leaves the world's list whole.
+        List<MonsterInfo> listMInfo = new List<MonsterInfo>(m_monsterList[areaInfo.id]);
         if (listMInfo == null || listMInfo.Count == 0 || areaInfo.maxMonsterCount == 0)
         {
             return null;
