@@ -147,6 +147,9 @@ public class Player : IEntity, IRole, IBattleEntity, IBattleRole, IArchive
                 m_config.Set("firstPlayTruthTime", DateTimeManager.Now);
             }
         }
+        // A game without a race rolls it once here; the config keeps it, so every start has the same one.
+        if (m_config.Race == default(RaceType))
+            m_config.Set<int>("race_type", (int)Role.RandomRace());
 
         m_sceneEntity = null;
         LastPlayTimeTS = m_config.Get<long>("lastPlayTruthTime", DateTimeManager.Now);

@@ -43,6 +43,20 @@ public class CharacterTests
         Assert.Contains("Body/Root/Power/Num: 战力0", shows[4]);
     }
 
+    // The race rolled for a new game is saved with it: a restart brings the same race back.
+    [Fact]
+    public void RaceSurvivesARestart()
+    {
+        m_newGame();
+        RaceType race = Player.Current.RaceType;
+        Archive.SaveAll(false);
+        Player.Current.Clear();
+        Archive.StartLocalSavedGame(null);
+        Archive.LoadData(Player.Current);
+        Assert.Equal(race, Player.Current.Config.Race);
+        Assert.Equal(race, Player.Current.RaceType);
+    }
+
     // A full bar of body exp is a body level; what is left over stays as exp.
     [Fact]
     public void BodyExpFillsLevels()
