@@ -14,6 +14,9 @@ public class MainScene : IScene
     SpellsCore m_spells = new SpellsCore();
     bool m_pause;
     int m_baGua = -1;
+    // What changes the practice power; on each the practice shows its new base.
+    static readonly string[] s_powerMessages = { "Buff_OnStart", "Buff_OnEnd", "Weapon_Unlock", "Weapon_Level_Up",
+        "World_Process", "Immortal_GetNew", "Immortal_Level_Up", "Skill_Level_Up", "Samsara", "Level_Up" };
 
     public MainSceneView SceneView { get; private set; }
 
@@ -102,8 +105,8 @@ public class MainScene : IScene
             Player.Current.SavedLevelPhase, Player.Current.SavedLevelExp);
         m_pause = false;
         MessageCenter.Instance.AddListener("Screen_SimpleTap", m_onTap);
-        MessageCenter.Instance.AddListener("Buff_OnStart", m_onBuff);
-        MessageCenter.Instance.AddListener("Buff_OnEnd", m_onBuff);
+        foreach (string m in s_powerMessages)
+            MessageCenter.Instance.AddListener(m, m_onPower);
         SceneView.Show(true);
     }
 
@@ -112,8 +115,8 @@ public class MainScene : IScene
         if (!Inited)
             return;
         MessageCenter.Instance.RemoveListener("Screen_SimpleTap", m_onTap);
-        MessageCenter.Instance.RemoveListener("Buff_OnStart", m_onBuff);
-        MessageCenter.Instance.RemoveListener("Buff_OnEnd", m_onBuff);
+        foreach (string m in s_powerMessages)
+            MessageCenter.Instance.RemoveListener(m, m_onPower);
         Player.Current.SaveMainSceneLevelInfo();
         SceneView.Show(false);
     }
@@ -208,8 +211,7 @@ public class MainScene : IScene
             cb(badd, 1f / MeridianCore.Instance.RunRate - 1f);
     }
 
-    // A buff changes the practice power: the practice shows its new base.
-    void m_onBuff(GameMessage msg)
+    void m_onPower(GameMessage msg)
     {
         m_practice.UpdateInfo();
     }
