@@ -285,7 +285,9 @@ public class ImmortalCore : Singleton<ImmortalCore>, IArchive
             add[i] = Math.Min(((int)(UnityEngine.Random.value * 16) - 5) * 0.01f, Math.Max(0, max - now[i]));
         BaseAttributeGrow grow = new BaseAttributeGrow { Values = add };
         m_growRolls[id] = grow;
+        XNumber power = a.NowPowerIncValue;
         a.GrowRandom();
+        m_powerChanged(a, power);
         if (cb != null) cb(grow);
         return 0;
     }
@@ -316,9 +318,20 @@ public class ImmortalCore : Singleton<ImmortalCore>, IArchive
             return 2;
         if (!Player.Current.Warehouse.Del(a.ComposeGoodsID, a.StarUpCostNum))
             return 1;
+        XNumber power = a.NowPowerIncValue;
         a.StarUp();
+        m_powerChanged(a, power);
         if (cb != null) cb();
         return 0;
+    }
+
+    // GrowRandom and StarUp recompute the immortal's power bonus; the player's all power takes the
+    // change now, as the agent's constructor takes the whole bonus at load.
+    static void m_powerChanged(ImmortalAgent a, XNumber before)
+    {
+        EffectAgent e = EffectManager.GetAgent(EFFECTIDS.EFFECT_ATTR_All_POWER);
+        e.SetValue(a.NowPowerIncValue - before);
+        e.Do();
     }
 
     //---------------------------------兑换
