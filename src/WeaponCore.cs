@@ -15,6 +15,18 @@ public class WeaponCore : Singleton<WeaponCore>, IArchive
     {
         MessageCenter.Instance.RegisterMessage("Weapon_Unlock");
         MessageCenter.Instance.RegisterMessage("Weapon_Level_Up");
+        MessageCenter.Instance.AddListener("GameLogic_Playing", m_onPlaying);
+    }
+
+    // A condition on an immortal's, meridian's or skill's level finds its target only in its core,
+    // loaded after this one: the conditions are parsed again once every core is loaded.
+    void m_onPlaying(GameMessage msg)
+    {
+        for (int i = 0; i < m_agents.Count; i++)
+        {
+            if (m_agents[i].LockCondition != null)
+                m_agents[i].LockCondition.Verify(m_configs[i].Get<string>("condition_param"));
+        }
     }
 
     //---------------------------------archive
