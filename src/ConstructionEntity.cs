@@ -387,6 +387,8 @@ public abstract class ConstructionEntity : Entity
 			lv = MaxLevel;
 		}
 		Level = lv;
+		// The level's items may have changed with it: parsed again on the next call.
+		m_updateItems = null;
 		return true;
 	}
 

@@ -104,7 +104,7 @@ public class XueYuTests
     /// <summary>
     /// A ruin's repair costs a tenth of its upgrade goods, less as it is less damaged, at least
     /// one; it refills durability and makes it normal. The upgrade pays the whole list and takes
-    /// the next level's row.
+    /// the next level's row, whose goods the next upgrade asks.
     /// </summary>
     [Fact]
     public void RepairAndUpgradeCosts()
@@ -134,6 +134,8 @@ public class XueYuTests
         Assert.Equal(40, (long)wh.Count(food));
         Assert.Equal(2, smithy.Level);
         Assert.Equal(150, smithy.MaxDurable);
+        GoodsGroup[] up = smithy.GetUpdateItems();
+        Assert.Equal(new[] { "200001;20", "900004;200" }, Array.ConvertAll(up, (g) => g.id + ";" + (long)g.count));
         Assert.False(smithy.LevelUp());
     }
 
