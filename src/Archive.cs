@@ -98,6 +98,8 @@ public static class Archive
         ArchiveSingleton.LoadGameTS = DateTimeManager.Now;
         SaveArchiveSingleton(MessageBoxID.NONE);
         m_startGame(cfg);
+        // The windows built for the game before (UIMain's gold is set when it is built) go with it.
+        WindowsRoot.Clear();
         Game.Instance.RestartGame();
     }
 
