@@ -70,7 +70,8 @@ public class SamsaraCore : Singleton<SamsaraCore>
     }
 
     /// <summary>
-    /// Gold for more life; a player dead of old age lives again.
+    /// Gold for more life; a player dead of old age lives again if it is now longer than his age.
+    /// True when the player lives after it.
     /// </summary>
     public bool BuyLife()
     {
@@ -79,7 +80,7 @@ public class SamsaraCore : Singleton<SamsaraCore>
             return false;
         m_add("life_add", BuyLifeYears * WorldClock.OneYear / WorldClock.OneHour);
         p.CheckLife();
-        return true;
+        return !p.IsDead;
     }
 
     void m_add(string attr, XNumber v)

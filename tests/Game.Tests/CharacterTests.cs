@@ -57,6 +57,24 @@ public class CharacterTests
         Assert.Equal(race, Player.Current.RaceType);
     }
 
+    // Dead of old age 15 years past his life, the player buys 10 years: still dead, BuyLife
+    // answers false (the death panel stays open); the next 10 years make him live.
+    [Fact]
+    public void BuyingLifeAnswersWhetherThePlayerLives()
+    {
+        m_newGame();
+        WorldClock.Instance.Begin(1000 * WorldClock.OneYear);
+        Player p = Player.Current;
+        p.Config.Set<long>("birthday", WorldClock.Instance.Now.Value - p.Life.Value - 15 * WorldClock.OneYear);
+        p.CheckLife();
+        Assert.True(p.IsDead);
+        p.AddGold(2 * SamsaraCore.BuyLifeGold, this, "TEST");
+        Assert.False(SamsaraCore.Instance.BuyLife());
+        Assert.True(p.IsDead);
+        Assert.True(SamsaraCore.Instance.BuyLife());
+        Assert.False(p.IsDead);
+    }
+
     // A full bar of body exp is a body level; what is left over stays as exp.
     [Fact]
     public void BodyExpFillsLevels()
