@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A tab panel of UIDuanZao: Show shows it, inits it once and calls OnShow (the tab's first show,
-/// which may reset it); Refresh (a window above closed) calls OnRefresh, which keeps what is shown;
+/// which may reset it); Refresh (a window above closed) keeps what is shown;
 /// Close hides it and calls OnClose.
 /// </summary>
 public class UIDuanZao_PanelBase : UIBehaviour
@@ -31,8 +31,7 @@ public class UIDuanZao_PanelBase : UIBehaviour
 
     public void Refresh()
     {
-        if (Inited && gameObject.activeSelf)
-            OnRefresh();
+        // Nothing to redo: each tab redraws as its actions happen, so what it shows is current.
     }
 
     public void Close()
@@ -44,6 +43,5 @@ public class UIDuanZao_PanelBase : UIBehaviour
     }
 
     protected virtual void OnShow() { }
-    protected virtual void OnRefresh() { }
     protected virtual void OnClose() { }
 }

@@ -26,10 +26,7 @@ public class GuideTaskTests
         Assert.DoesNotContain("点击开始修炼", HostRun.Run(dir, "show\nquit\n"));
     }
 
-    /// <summary>
-    /// M001 goes CanAccept, Begin, Finish, Over; its reward (10 of goods 200001) comes once, a
-    /// second Over gives nothing, "Task_Over" is sent, M002 opens, and the states load back.
-    /// </summary>
+    // A new game's tasks, set up as the game does.
     static TaskManager m_newTasks()
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "task-test-" + Guid.NewGuid()));
@@ -45,6 +42,10 @@ public class GuideTaskTests
         return tm;
     }
 
+    /// <summary>
+    /// M001 goes CanAccept, Begin, Finish, Over; its reward (10 of goods 200001) comes once, a
+    /// second Over gives nothing, "Task_Over" is sent, M002 opens, and the states load back.
+    /// </summary>
     [Fact]
     public void ATaskGoesFromBeginToOverAndRewardsOnce()
     {
