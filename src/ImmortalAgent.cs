@@ -294,11 +294,11 @@ public class ImmortalAgent : ImmortalInfo
 
 		m_calcInfo();
 
-		// Agents take a delta, so one level adds a single step of power_base rather than the new
-		// total.
+		// Agents take a delta, so one level adds a single step of LevelPowerIncValue (stars
+		// included) rather than the new total.
 		if( m_powerAgent != null )
 		{
-			m_powerAgent.SetValue(power_base);
+			m_powerAgent.SetValue(LevelPowerIncValue);
 			m_powerAgent.Do ();
 		}
 

@@ -326,12 +326,14 @@ public class ImmortalCore : Singleton<ImmortalCore>, IArchive
     }
 
     // GrowRandom and StarUp recompute the immortal's power bonus; the player's all power takes the
-    // change now, as the agent's constructor takes the whole bonus at load.
+    // change now, as the agent's constructor takes the whole bonus at load, and the main scene's
+    // power hears of it.
     static void m_powerChanged(ImmortalAgent a, XNumber before)
     {
         EffectAgent e = EffectManager.GetAgent(EFFECTIDS.EFFECT_ATTR_All_POWER);
         e.SetValue(a.NowPowerIncValue - before);
         e.Do();
+        MessageCenter.Instance.SendMessage(a, "Immortal_GetNew", a);
     }
 
     //---------------------------------兑换

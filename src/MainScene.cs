@@ -14,7 +14,8 @@ public class MainScene : IScene
     SpellsCore m_spells = new SpellsCore();
     bool m_pause;
     int m_baGua = -1;
-    // What changes the practice power; on each the practice shows its new base.
+    // What changes the practice power; on each the meridians recompute their values and the practice
+    // shows its new base.
     static readonly string[] s_powerMessages = { "Buff_OnStart", "Buff_OnEnd", "Weapon_Unlock", "Weapon_Level_Up",
         "World_Process", "Immortal_GetNew", "Immortal_Level_Up", "Skill_Level_Up", "Samsara", "Level_Up" };
 
@@ -107,6 +108,8 @@ public class MainScene : IScene
         MessageCenter.Instance.AddListener("Screen_SimpleTap", m_onTap);
         foreach (string m in s_powerMessages)
             MessageCenter.Instance.AddListener(m, m_onPower);
+        // What was loaded, or changed while the scene was closed, counts as a power message.
+        m_onPower(null);
         SceneView.Show(true);
     }
 
@@ -213,6 +216,8 @@ public class MainScene : IScene
 
     void m_onPower(GameMessage msg)
     {
+        foreach (MeridianAgent a in MeridianCore.Instance.GetAllMeridianInfo())
+            a.Update();
         m_practice.UpdateInfo();
     }
 

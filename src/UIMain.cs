@@ -953,6 +953,7 @@ public partial class UIMain : Window
         m_pracitceInfo = info;
 
         BasePower = info.BaseValue;
+        MeridianPower = MeridianCore.Instance.TotalMeridianValue;
     }
 
     public void OnLevelEnd(LevelInfo info)

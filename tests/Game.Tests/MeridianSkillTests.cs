@@ -64,6 +64,22 @@ public class MeridianSkillTests
         Assert.Contains(row + "#2/Level: LV0", shows[4]);
     }
 
+    // From the host: composing 九天玄女 raises the all power rate by 18% (her first level's 8% and her
+    // effect's 10%); the learned meridian (LV10, 25 at a rate of 0) and UIMain's total follow at once.
+    [Fact]
+    public void AllPowerRateMovesTheMeridiansTotal()
+    {
+        string dir = HostRun.NewDataDir();
+        HostRun.Run(dir, Gm + m_gm("@l#20@") + m_gm("@d#1000@") + m_gm("@goods#700004#50@") + "quit\n");
+        string[] shows = HostRun.Run(dir, "click FunctionalList/Meridian\nclick FunctionalPanel/Meridian/ScrollView/Item(Clone)/UIButton\n" +
+            "click FunctionalPanel/Meridian/Head/UIButtonUp\nshow\nclick FunctionalList/Immortal\n" +
+            "click FunctionalPanel/Immortal/ScrollView/Item(Clone)\nshow\nquit\n").Split("== UIMain");
+        Assert.Equal(3, shows.Length);
+        Assert.Contains("PowerInfo/Skill/Num: 25\n", shows[1]);
+        Assert.Contains("== UIGetImmortal", shows[2]);
+        Assert.Contains("PowerInfo/Skill/Num: 27\n", shows[2]);
+    }
+
     // From the host: learn 灵力基础 and level it, activate it from the skill bar (30 s), it goes to
     // its 300 s cooldown, and 5 gold (a gold a started minute) clears the cooldown.
     [Fact]
