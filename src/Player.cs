@@ -276,7 +276,7 @@ public class Player : IEntity, IRole, IBattleEntity, IBattleRole, IArchive
 
     public string Name
     {
-        get { return m_config == null ? string.Empty : m_config.Get<string>("name", "某道友"); }
+        get { return m_config == null ? string.Empty : string.IsNullOrEmpty(m_config.Get<string>("name")) ? "某道友" : m_config.Get<string>("name"); }
         set { if (m_config != null) m_config.Set<string>("name", value); }
     }
 

@@ -70,17 +70,18 @@ public class SamsaraCore : Singleton<SamsaraCore>
     }
 
     /// <summary>
-    /// Gold for more life; a player dead of old age lives again if it is now longer than his age.
-    /// True when the player lives after it.
+    /// Gold for more life: the years a player dead of old age lacks, and BuyLifeYears beyond, so
+    /// he lives again. False only without the gold.
     /// </summary>
     public bool BuyLife()
     {
         Player p = Player.Current;
         if (!p.CostGold(BuyLifeGold, this, "buy_life"))
             return false;
-        m_add("life_add", BuyLifeYears * WorldClock.OneYear / WorldClock.OneHour);
+        long lack = Math.Max(0, p.Age.Value - p.Life.Value);
+        m_add("life_add", (lack + BuyLifeYears * WorldClock.OneYear) / WorldClock.OneHour);
         p.CheckLife();
-        return !p.IsDead;
+        return true;
     }
 
     void m_add(string attr, XNumber v)

@@ -323,8 +323,8 @@ public class UIScene: Window
         BuffCore.Instance.OnBuffStop -= m_delBuff;
 	}
     /// <summary>
-    /// Applies a single pushed count without a full refresh. The message must carry exactly
-    /// [GoodsItem, count], and the count is parsed from its string form.
+    /// Shows the count of the goods a Player_GoodsCount message names, without a full refresh.
+    /// The message must carry exactly [GoodsItem, change]; the counter shows the count, not the change.
     /// </summary>
     void myMessageHandle(GameMessage msg)
     {
@@ -343,11 +343,7 @@ public class UIScene: Window
             {
                 return;
             }
-            int num;
-            if (!int.TryParse(msg.Param[1].ToString(), out num))
-            {
-                return;
-            }
+            int num = goods.ID == GoodsManager.Instance.GoldID ? (int)Player.Current.Gold : (int)Player.Current.Warehouse.Count(goods.ID);
             if (goods.ID == GoodsManager.Instance.FoodID)
             {
                 Food = num;

@@ -57,10 +57,10 @@ public class CharacterTests
         Assert.Equal(race, Player.Current.RaceType);
     }
 
-    // Dead of old age 15 years past his life, the player buys 10 years: still dead, BuyLife
-    // answers false (the death panel stays open); the next 10 years make him live.
+    // Dead of old age 15 years past his life, the player buys life: false and still dead without
+    // the gold; with it one purchase revives him, with BuyLifeYears of life left.
     [Fact]
-    public void BuyingLifeAnswersWhetherThePlayerLives()
+    public void BuyingLifeRevivesTheDeadPlayer()
     {
         m_newGame();
         WorldClock.Instance.Begin(1000 * WorldClock.OneYear);
@@ -68,11 +68,12 @@ public class CharacterTests
         p.Config.Set<long>("birthday", WorldClock.Instance.Now.Value - p.Life.Value - 15 * WorldClock.OneYear);
         p.CheckLife();
         Assert.True(p.IsDead);
-        p.AddGold(2 * SamsaraCore.BuyLifeGold, this, "TEST");
         Assert.False(SamsaraCore.Instance.BuyLife());
         Assert.True(p.IsDead);
+        p.AddGold(SamsaraCore.BuyLifeGold, this, "TEST");
         Assert.True(SamsaraCore.Instance.BuyLife());
         Assert.False(p.IsDead);
+        Assert.Equal(SamsaraCore.BuyLifeYears, (p.Life.Value - p.Age.Value) / WorldClock.OneYear);
     }
 
     // A full bar of body exp is a body level; what is left over stays as exp.
