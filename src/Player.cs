@@ -276,7 +276,12 @@ public class Player : IEntity, IRole, IBattleEntity, IBattleRole, IArchive
 
     public string Name
     {
-        get { return m_config == null ? string.Empty : string.IsNullOrEmpty(m_config.Get<string>("name")) ? "某道友" : m_config.Get<string>("name"); }
+        get
+        {
+            if (m_config == null) return string.Empty;
+            string name = m_config.Get<string>("name");
+            return string.IsNullOrEmpty(name) ? "某道友" : name;
+        }
         set { if (m_config != null) m_config.Set<string>("name", value); }
     }
 
