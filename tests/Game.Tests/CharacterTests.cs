@@ -15,8 +15,7 @@ public class CharacterTests
         if (GameObject.Find("XTimer") == null)
             new GameObject("XTimer").AddComponent<XTimer>();
         // The data folder is the process's first one (FileUtils keeps it): start from no save.
-        foreach (string f in new[] { "save/GameArchive", "save/ArchiveSingleton" })
-            if (File.Exists(FileUtils.FilePath(f))) File.Delete(FileUtils.FilePath(f));
+        ChargeTests.m_deleteSaves();
         Archive.StartLocalSavedGame(null);
         Player.Current.Clear();
         Archive.LoadData(Player.Current);

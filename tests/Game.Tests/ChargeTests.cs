@@ -10,7 +10,7 @@ public class ChargeTests : IDisposable
     // The charges are kept in the process's save folder: the tests after these start without them.
     public void Dispose() { m_deleteSaves(); }
 
-    static void m_deleteSaves()
+    internal static void m_deleteSaves()
     {
         foreach (string f in new[] { "save/GameArchive", "save/ArchiveSingleton" })
             if (File.Exists(FileUtils.FilePath(f))) File.Delete(FileUtils.FilePath(f));
