@@ -146,7 +146,7 @@ public class ConditionBase
 	/// <param name="param">Parameter.</param>
 	public bool Verify(params object[] param){
 		// With null parameters the previously parsed ones stay in effect.
-		if(param != null)
+		if(param != null && param.Length > 0)
 			ParseParam(param);
 		Value = OnVerify();
 		return Value;
