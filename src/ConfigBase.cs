@@ -149,6 +149,11 @@ public class ConfigsBase
             }
 
             LuaTable cfg = o_value as LuaTable;
+            if (cfg == null)
+            {
+                Debug.LogWarningFormat("value is not valid table for:{0}!", kv.key);
+                continue;
+            }
             Config c = null;
             // A table with no "id" field falls back to its key in the outer Lua table; for
             // example, key 12 gives SID "12".
