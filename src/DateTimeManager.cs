@@ -380,12 +380,17 @@ public class DateTimeManager
                 hostname = hosts[ii].Split(':')[0];
                 port = int.Parse(hosts[ii].Split(':')[1]);
                 TcpClient info = new TcpClient();
-                // Only the send timeout is set, so Connect and Read can still block the calling
-                // thread.
+                // Connect, send and read are each bounded by a timeout.
                 info.SendTimeout = 3 * 1000;
+                info.ReceiveTimeout = 3 * 1000;
                 try
                 {
-                    info.Connect(hostname, port);
+                    IAsyncResult connectResult = info.BeginConnect(hostname, port, null, null);
+                    if (!connectResult.AsyncWaitHandle.WaitOne(3 * 1000, false))
+                    {
+                        throw new TimeoutException();
+                    }
+                    info.EndConnect(connectResult);
                     NetworkStream stream = info.GetStream();
                     bytes = stream.Read(data, 0, data.Length);
                     info.Close();
@@ -394,9 +399,9 @@ public class DateTimeManager
                     if (rawtimelist.Length >= 3)
                     {
                         datetime = DateTime.Parse(rawtimelist[1] + " " + rawtimelist[2]);
-                        // The parsed time is shifted by eight hours before conversion to a
+                        // The parsed time is UTC and is marked as such before conversion to a
                         // timestamp.
-                        datetime = datetime.AddHours(8);//北京时间+8
+                        datetime = DateTime.SpecifyKind(datetime, DateTimeKind.Utc);//服务器返回UTC时间
                         long ts = DateTime2Ts(datetime);
                         DiffWebDate(ts);
                         return;

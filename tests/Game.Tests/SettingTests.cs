@@ -71,8 +71,8 @@ public class SettingTests
                 while (true)
                     using (var c = server.AcceptTcpClient())
                     {
-                        // The game reads the answer as Beijing time less eight hours.
-                        string t = DateTime.Now.AddHours(-8 + 5).ToString("yyyy-MM-dd HH:mm:ss");
+                        // A daytime server answers in UTC.
+                        string t = DateTime.UtcNow.AddHours(5).ToString("yyyy-MM-dd HH:mm:ss");
                         byte[] b = Encoding.ASCII.GetBytes("\n61023 " + t + " 00 0 0 0.0 UTC(NIST) *\n");
                         c.GetStream().Write(b, 0, b.Length);
                         answered.Set();
