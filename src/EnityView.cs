@@ -95,6 +95,8 @@ public class EnityView : ToBehaviour
 		// An inactive object runs no animation, so the callback completes immediately.
 		if(gameObject.activeSelf == false)
 		{
+			if(State == EnityState.ATTACK || State == EnityState.UNDERATTACK)
+				State = isDead ? EnityState.DEAD : EnityState.IDLE;
 			if(endcall != null)
 				endcall();
 			return;
@@ -138,8 +140,10 @@ public class EnityView : ToBehaviour
 			m_curAni.Ani.gameObject.SetActive(true);
 			// When it ends, the animation runs the callback and then picks the next state.
 			next.OnEndCallback = () => {
-				if(endcall != null)
-					endcall();
+				Action call = m_curAni.EndCall;
+				m_curAni.EndCall = null;
+				if(call != null)
+					call();
 				m_nextAni();
 			};
 			
@@ -183,7 +187,7 @@ public class EnityView : ToBehaviour
 		}
 		// Zeroes the current animation so the idle below counts as a change and starts playing.
 		m_curAni = new StateAni();
-		State = EnityState.IDLE;
+		State = EnityState.NO;
 		isDead = false;
 		PlayStateAni(EnityState.IDLE);
 	}
