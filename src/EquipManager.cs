@@ -460,11 +460,12 @@ public class EquipManager : IArchive
                 {
                     arr[i] = 1;
                 }
+                silver -= EquipAgent.GetStrengthCost(info.Quality, info.UseLevel, info.strength, arr[i]);
             }
         }
         // Each pass costs one level from the level the item will already reach and adds one level
         // per item that can still afford it. The passes stop when none can.
-        for (var i = 1; i < 100-max; ++i)
+        for (var i = 0; i < 100-max; ++i)
         {
             var count = 0;
             for (var j=0;j<list.Count;++j)
@@ -764,9 +765,16 @@ public class EquipManager : IArchive
         for (var i = 0; i < cost.Length; ++i)
         {
             var info = cost[i];
-            if (info == null || info.ID <= 0)
+            if (info == null || info.ID <= 0 || m_getAgent(info.ID) == null)
             {
                 return 2;
+            }
+            for (var j = 0; j < i; ++j)
+            {
+                if (cost[j].ID == info.ID)
+                {
+                    return 2;
+                }
             }
 
             if (info.IsEquiped)
