@@ -234,10 +234,12 @@ public class FightLogic
     private XNumber m_calcDamage(FightAgent a, FightAgent d, XNumber dmg)
     {
         var damage = dmg;
-        // A zero or negative damage argument means "use attack minus defence".
+        // A zero or negative damage argument means "use attack minus defence", at least 10% of the
+        // attack.
         if (dmg <= XNumber.Zero)
         {
             damage = a.at - d.def;
+            if (damage < a.at * 0.1) damage = a.at * 0.1;
         }
         // Damage is floored at 10% of itself and capped at the defender's max hp divided by 1.7,
         // so one hit never exceeds about 59% of max hp. A critical hit, rolled against crit_rate,
@@ -319,6 +321,7 @@ public class FightLogic
     public void Start()
     {
         m_running = m_initFighter();
+        if (m_running) m_fightStart();
         m_resultFlag = -1;
     }
 
