@@ -125,12 +125,11 @@ public class FightSceneView
 
 			//设置自己的样貌
             RoleModeView mode = Player.Current.Mode;
-            if (mode == null)
+            if (mode != null)
             {
-                return;
+                RoleModeView curMode = mode.Instantiate(m_selfBody) as RoleModeView;
+                curMode.ModePrefab.transform.localScale = Vector3.one * 0.5f;
             }
-            RoleModeView curMode = mode.Instantiate(m_selfBody) as RoleModeView;
-            curMode.ModePrefab.transform.localScale = Vector3.one * 0.5f;
 
             //设置敌人的样貌
             if (enemy != null && enemy.modeView != null)
@@ -308,8 +307,8 @@ public class FightSceneView
                 {
                     m_checkDead(b, (b.hp <= 0));
                 }
+				showNum();
 			}
-			showNum();
 		});
 	}
 
@@ -360,8 +359,8 @@ public class FightSceneView
                 {
                     m_checkDead(b, (b.hp <= 0));
                 }
+				showNum();
 			}
-			showNum();
 		});
 
 		//自己加速
