@@ -20,8 +20,10 @@ public class FileUtils {
                     _path = Application.persistentDataPath;
                 } else if (Application.platform == RuntimePlatform.IPhonePlayer) {
                     _path = Application.dataPath;
-                } else if (Application.platform == RuntimePlatform.WindowsEditor) {
+                } else if (Application.isEditor) {
                     _path = Application.dataPath;
+                } else {
+                    _path = Application.persistentDataPath;
                 }
             }
             return _path;

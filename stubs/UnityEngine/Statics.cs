@@ -36,6 +36,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isPlaying { get { return true; } }
+        public static bool isEditor { get { return false; } }
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/'); } }
         public static string persistentDataPath
         {
