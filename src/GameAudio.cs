@@ -11,6 +11,7 @@ class GameAudio : MonoBehaviour {
 	bool m_binited = false;
 	public AudioType Type = AudioType.Normal;
 	float m_volume = 1;
+	bool m_bvolumeset = false;
 	
 	/// <summary>
 	/// Lazy init, retried on each call until the manager and AudioSource both exist, so Play or
@@ -32,8 +33,9 @@ class GameAudio : MonoBehaviour {
 		m_audioResource = gameObject.GetComponent<AudioSource>();
 		if(m_audioResource == null)
 			return false;
-		// The inspector volume becomes the base; later scaling never overwrites it.
-		m_volume = m_audioResource.volume;
+		// The inspector volume becomes the base unless SetVolume already gave one; later scaling never overwrites it.
+		if(!m_bvolumeset)
+			m_volume = m_audioResource.volume;
 		
 		// Must be set before m_setvolume, which calls m_init again and would recurse otherwise.
 		m_binited = true;
@@ -75,6 +77,7 @@ class GameAudio : MonoBehaviour {
 	{
 		// Sets the base volume, not the final one; the current scale is still applied.
 		m_volume = v;
+		m_bvolumeset = true;
 		m_setvolume();
 	}
 	
