@@ -180,7 +180,7 @@ public class GameFormula
 				if (endLevel > pass)
 				{
 					Int64 over = (long)((endLevel - pass - 1) * growFactor);
-					passCost = passCost * baseFactor * (XNumber.Pow(player_skill_cost_base, over) - 1) / (player_skill_cost_base - 1);
+					passCost = passCost * XNumber.Pow(player_skill_cost_base, (double)(float)growFactor) * (XNumber.Pow(player_skill_cost_base, over) - 1) / (player_skill_cost_base - 1);
 					cost += passCost;
 				}
 			}
