@@ -186,9 +186,9 @@ public class GuideAgent
 
         m_curFrameCount++;
 
-        // The handler detaches only when this list is empty. The opposite list is not checked, and
-        // m_addMessage reattaches only when both lists are empty.
-        if (list.Count == 0)
+        // The handler detaches only when both lists are empty, matching m_addMessage, which
+        // reattaches only when both lists are empty.
+        if (m_messageforAwake.Count == 0 && m_messageforSleep.Count == 0)
         {
             OnUpdate -= m_update;
         }
