@@ -123,7 +123,7 @@ public class ConfigValue : ValueCell
 		if(vs[0] == '"' && vs[vs.Length-1] == '"'){
 			return vs;
 		}
-		return '"' + vs + '"';
+		return '"' + vs.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r") + '"';
 		
 	}
 	

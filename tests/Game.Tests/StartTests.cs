@@ -32,4 +32,17 @@ public class StartTests
 
         Assert.Contains("Gold/Num: 500", HostRun.Run(dir, "show\nquit\n"));
     }
+
+    /// <summary>
+    /// A name set in the heads tab, a quote in it, is saved on quit and shown on the next start.
+    /// </summary>
+    [Fact]
+    public void ANameWithAQuoteSurvivesARestart()
+    {
+        string dir = HostRun.NewDataDir();
+        HostRun.Run(dir, "click PlayerInfo/Head\nclick Root/TableButton/Heads\n" +
+            "type Root/TablePanel/Heads/Name/InputField 李\"四\nclick Root/TablePanel/Heads/Buttons/OK\nquit\n");
+
+        Assert.Contains("PlayerInfo/Name: 李\"四\n", HostRun.Run(dir, "show\nquit\n"));
+    }
 }
