@@ -323,7 +323,7 @@ public class LevelCtrl : LevelInfo
         }
 
         UsedTime += Time.deltaTime;
-        if (IsBoss && UsedTime > LimitTime)
+        if (IsBoss && !IsFaild && !IsFinished && UsedTime > LimitTime)
         {
             m_copeFaild();
             return;
