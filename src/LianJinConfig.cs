@@ -4,8 +4,7 @@ using System.Collections.Generic;
 public class LianJinConfig : Config
 {
     /// <summary>
-    /// The formula parser appends to this list without clearing it, so parsing again accumulates
-    /// duplicates.
+    /// The formula parser clears this list and refills it each time the formula is parsed.
     /// </summary>
     public List<long> FormulaID = new List<long>();
 
@@ -19,6 +18,7 @@ public class LianJinConfig : Config
             // Non-numeric segments are dropped, so "1;x;3" gives [1,3]. The parser returns empty,
             // so the IDs live only in FormulaID.
             string[] ss = str.Split(';');            
+            FormulaID.Clear();
             long fID = 0;
             for (int i = 0; i < ss.Length; i++)
             {
