@@ -133,9 +133,9 @@ public class Maze : Entity
 
 	public void StartBattle(Action<bool> callback){
 
-		// Battles stop once the current stage reaches the stage count, so the last stage is never
+		// Battles stop once the current stage passes the stage count, so the last stage is still
 		// fought.
-		if (CurProcess >= MaxProcess) {
+		if (CurProcess > MaxProcess) {
 			return ;
 		}
 
@@ -151,7 +151,7 @@ public class Maze : Entity
 			var win = WindowsRoot.Open<UIBattle>(f);
 			win.OnCloseAction += () => {
 				if (f.Result == 1) {
-					if (Config != null && CurProcess < MaxProcess) {
+					if (Config != null && CurProcess <= MaxProcess) {
 						Config.Set<long>("win_ts", DateTimeManager.Now);
 						// Advancing drops the cached stage and reward, so the next stage's
 						// monsters and reward load straight away.

@@ -207,7 +207,7 @@ public class UIMazeInfo : Window
         }
         if (btnFight != null)
         {
-            btnFight.gameObject.SetActive(m_maze.CurProcess < m_maze.MaxProcess);
+            btnFight.gameObject.SetActive(m_maze.CurProcess <= m_maze.MaxProcess);
             Text txtCost = btnFight.transform.GetChild<Text>("Cost/Num");
             if (txtCost != null)
             {
