@@ -152,7 +152,7 @@ public class MeridianAgent : MeridianInfo
     public XNumber GetCostEvolve()
     {
         XNumber cost = 0;
-        cost = getCostByLevel((evolve_count + 1) * m_evolve_level, 10);
+        cost = GameFormula.Meridian_Cost((evolve_count + 1) * m_evolve_level, 10, cost_base, evolve_count);
         AttributeGroup att = Player.Current.AttributeSet;
         XNumber dao = (XNumber)(1.0f + Math.Abs((float)att.Get("all_dao_cost_inc")) + Math.Abs((float)att.Get("meridian_dao_cost_inc")));
         cost = cost / dao;
@@ -461,6 +461,12 @@ public class MeridianAgent : MeridianInfo
         this.IsLock = true;
         this.IsHurt = false;
         this.lockSkillIndex = 0;
+        this.evolve_count = 0;
+        this.EvolveLevel = m_evolve_level;
+        for (int i = 0; i < this.Skills.Count; i++)
+        {
+            this.Skills[i].IsLock = true;
+        }
         this.m_config.Set<long>("hurtTS", 0);
         this.m_config.Set<int>("lock_skill_index", 0);
         this.m_config.Set<int>("evolve_count", 0);
