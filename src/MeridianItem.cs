@@ -304,9 +304,9 @@ public class MeridianItem : ToBehaviour
         int addLv2 = 100;
         XNumber cost1 = m_info.LevelUp10Cost;
         XNumber cost2 = m_info.LevelUp100Cost;
-        // With at least 500 levels left and funds for 1000, the pair moves up to 100 and 1000
+        // With at least 1000 levels left and funds for 1000, the pair moves up to 100 and 1000
         // instead of 10 and 100.
-        if (evolvecheck >= 500 && daoCost >= m_info.LevelUp1000Cost)
+        if (evolvecheck >= 1000 && daoCost >= m_info.LevelUp1000Cost)
         {
             addLv1 = 100;
             addLv2 = 1000;
@@ -616,7 +616,7 @@ public class MeridianItem : ToBehaviour
         }
         // All slots after the first locked skill are hidden, leaving just one locked slot as the
         // next goal.
-        for (int i = lockIndex + 1; i < m_list.transform.childCount; ++i)
+        for (int i = Math.Min(lockIndex + 1, m_skills.Length); i < m_list.transform.childCount; ++i)
         {
             Transform temp = m_list.transform.GetChild(i);
             temp.gameObject.SetActive(false);
