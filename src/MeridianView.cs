@@ -310,15 +310,15 @@ public class MeridianView : UpdateBehaviour
     }
 
     /// <summary>
-    /// The color is set on the icon root's SpriteRenderer, which is not the one on the "Icon" child
-    /// that m_addIconView tints.
+    /// The color is set on the SpriteRenderer of the "Icon" child, the same one that m_addIconView
+    /// tints.
     /// </summary>
     public void MeridainHurt(MeridianInfo meridian)
     {
         Transform iconView = m_getMeridianView (meridian.ID);
         if (iconView == null)
             return;
-        SpriteRenderer sr = iconView.GetComponent<SpriteRenderer>();
+        SpriteRenderer sr = iconView.GetChild<SpriteRenderer>("Icon");
         if (sr == null)
             return;
 
@@ -329,7 +329,7 @@ public class MeridianView : UpdateBehaviour
         Transform iconView = m_getMeridianView(meridian.ID);
         if (iconView == null)
             return;
-        SpriteRenderer sr = iconView.GetComponent<SpriteRenderer>();
+        SpriteRenderer sr = iconView.GetChild<SpriteRenderer>("Icon");
         if (sr == null)
             return;
 
