@@ -896,6 +896,7 @@ public class Player : IEntity, IRole, IBattleEntity, IBattleRole, IArchive
 
     private void m_onBattleEnd(GameMessage MSG)
     {
+        if (m_current != this) return;
         BattleCore _battleCore = MSG.Sender as BattleCore;
         if (_battleCore == null || m_battlePositionCfg == null) return;
         // The line-up is saved under the id used by the last GetBattleRoles call.
@@ -928,6 +929,7 @@ public class Player : IEntity, IRole, IBattleEntity, IBattleRole, IArchive
 
     private void m_onGameRunning(GameMessage MSG)
     {
+        if (m_current != this) return;
         m_initPhaseEffect();
     }
 
