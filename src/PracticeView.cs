@@ -198,15 +198,16 @@ public class PracticeView : UpdateBehaviour {
 				v1 = (int)info.RunSpeed;
 			}
 		}
-		// Bagua tiers start at a run speed of 5, and each full step above that lights one more
-		// tier. Because v1 is an int, cur is always 0 here, so the half-lit step never applies.
-		if(v1 >= 5) {
-			float cur = (float)(v1 - 5);
+		// Bagua tiers start at a run speed of 5 (below it all are unlit), and each full step above
+		// that lights one more tier. Because v1 is an int, cur is always 0 here, so the half-lit step never applies.
+		{
+			float cur = (float)Mathf.Max(v1 - 5, 0);
 			int index = (int)cur;
 			cur -= index;
 			
 			
-			this.m_sceneView.SetBaGuaByTap(index);
+			if(v1 >= 5)
+				this.m_sceneView.SetBaGuaByTap(index);
 			for(int i = 0; i < index && i < this.m_bagua.Length; i++) {
 				UnityEngine.SpriteRenderer bagua = m_bagua[i];
 				UnityEngine.Color color = bagua.color;
