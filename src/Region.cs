@@ -54,6 +54,8 @@ public partial class Region : MonoBehaviour
 
     private int lastWidthSegments = 0;
     private int lastLengthSegments = 0;
+    private int prevWidthSegments = 0;
+    private int prevLengthSegments = 0;
     private Mesh mesh;
     private Renderer m_plane;
     public static Material m_material;
@@ -98,6 +100,8 @@ public partial class Region : MonoBehaviour
     private bool SetSize(int width, int len)
     {
         bool ret = false;
+        prevWidthSegments = lastWidthSegments;
+        prevLengthSegments = lastLengthSegments;
         if (lastWidthSegments != widthSegments)
         {
             lastWidthSegments = widthSegments;
@@ -433,17 +437,19 @@ public partial class Region : MonoBehaviour
         }
         else
         {
-            // Ratio of old to new segment count. lastWidthSegments already holds the new count
-            // here, because SetSize ran earlier in Create, so the ratio works out to 1.
-            float offRatio_width = (float)lastWidthSegments / widthSegments; // 原来的宽 是现在宽的几倍
-            float offRatio_length = (float)lastLengthSegments / lengthSegments;
+            // Ratio of old to new segment count. SetSize keeps the counts from before this Create;
+            // when none are known the current counts are used, so the ratio works out to 1.
+            int oldWidthSegments = prevWidthSegments > 0 ? prevWidthSegments : widthSegments;
+            int oldLengthSegments = prevLengthSegments > 0 ? prevLengthSegments : lengthSegments;
+            float offRatio_width = (float)oldWidthSegments / widthSegments; // 原来的宽 是现在宽的几倍
+            float offRatio_length = (float)oldLengthSegments / lengthSegments;
             RegionType[] _flags = new RegionType[widthSegments * lengthSegments];
             int count = 0;
             for (int j = 0; j < lengthSegments; ++j)
             {
                 for (int i = 0; i < widthSegments; ++i)
                 {
-                    int _index = (int)(j * offRatio_length) * lastWidthSegments + (int)(i * offRatio_width);
+                    int _index = (int)(j * offRatio_length) * oldWidthSegments + (int)(i * offRatio_width);
                     // Source cells past the end are skipped without advancing count, which leaves
                     // Default in the trailing target cells.
                     if (_index < flags.Length)
