@@ -331,18 +331,18 @@ public abstract class Role : Entity, IEntity, IRole, IBattleEntity, IBattleRole
 	protected void m_checkLife()
 	{
 		// Old-age death is checked first; m_curAge starts at 0, so the first call only records the
-		// lifespan in years without firing GrowUp.
+		// current age in years without firing GrowUp.
 		if (Age >= Life)
 		{
 			m_dead(DeathBy.Old);
 		}
 		else if (m_curAge == 0)
 		{
-			m_curAge = Life.YearCount;
+			m_curAge = Age.YearCount;
 		}
-		else if (Life.YearCount > m_curAge)
+		else if (Age.YearCount > m_curAge)
 		{
-			m_curAge = Life.YearCount;
+			m_curAge = Age.YearCount;
 			GrowUp();
 			if (OnBirthDay != null)
 			{
