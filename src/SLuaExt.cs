@@ -353,11 +353,10 @@ public static class SLuaExt
             else if (vv.GetType() == typeof(string))
             {
                 v = vv.ToString();
-                // An empty string value makes v[0] throw IndexOutOfRangeException, which is not
-                // caught here.
-                if (v[0] != '"' || v[v.Length - 1] != '"')
+                // An empty string value is quoted as well.
+                if (v.Length == 0 || v[0] != '"' || v[v.Length - 1] != '"')
                 {
-                    v = "\"" + vv.ToString() + "\"";
+                    v = "\"" + vv.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r") + "\"";
                 }
             }
             else
