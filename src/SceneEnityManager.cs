@@ -700,6 +700,7 @@ public class SceneEnityManager
                     if (needCreate)
                     {
                         m_createSceneEntity(e, p);
+                        entitys = GetSceneEntitys(p);
                     }
                 }
             }
