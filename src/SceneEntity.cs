@@ -426,6 +426,8 @@ public class SceneEntityBuilding :TSceneEntity<Building>
 	private void on_OnInvasionWin()
 	{
 		// 侵略建筑物成功 ， 建筑被侵略之后立即发生访问动作
+		if(m_scene == null)
+			return;
 		m_scene.World.OnVistitEntity( entity);
 	}
 
