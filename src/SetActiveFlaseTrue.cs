@@ -2,8 +2,8 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Waits delayFrame frames, then toggles the object off and on. The component removes itself on its
-/// first Update.
+/// Waits delayFrame frames, then toggles the object off and on. The component removes itself on the
+/// first Update after the toggle.
 /// </summary>
 public class SetActiveFlaseTrue : MonoBehaviour
 {
@@ -20,6 +20,7 @@ public class SetActiveFlaseTrue : MonoBehaviour
     }
     void Update()
     {
-        Destroy(this);
+        if (delayFrame < 0)
+            Destroy(this);
     }
 }
