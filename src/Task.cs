@@ -626,6 +626,13 @@ class TaskConstructionCount : TaskAgent
     {
         m_checkEntity();
 
+        if (ga != null)
+        {
+            ga.Retired();
+            ga = null;
+        }
+
+        Entity target = null;
         if (entitys != null)
         {
             for (int i = 0; i < entitys.Length; i++)
@@ -643,9 +650,14 @@ class TaskConstructionCount : TaskAgent
                     && ce.State != ConstructionState.Normal
                     && ce.State != ConstructionState.Idle)
                 {
-                    ga = new SceneEnityGuideAgent(e.ID, false);
+                    target = e;
                 }
             }
+        }
+
+        if (target != null)
+        {
+            ga = new SceneEnityGuideAgent(target.ID, false);
         }
 
         if (ga == null)
