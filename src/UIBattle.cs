@@ -298,6 +298,8 @@ public class UIBattle : Window
                 {
                     if (m_behaviourAttack != null)
                     {
+                        if (m_behaviour != null) m_behaviour.Cancel();
+                        if (BtnChangePos != null) BtnChangePos.CurState = "n";
                         m_behaviourAttack.Start();
                         m_behaviour = m_behaviourAttack;
                         BtnAttack.CurState = "cancel";
@@ -539,6 +541,7 @@ public class UIBattle : Window
 
         if (!m_battle.Start())
         {
+            OnClose();
             return false;
         }
 
@@ -1364,7 +1367,7 @@ public class UIBattle : Window
 
             string ss = string.Empty;
             string sm = string.Empty;
-            if (s.side == BattleSide.A)
+            if (s != null && s.side == BattleSide.A)
             { 
                 ss = string.Format("<color=#00cc00ff>{0}</color>" , s.RoleInfo.Name);
                 if(mt != null)
@@ -1374,7 +1377,7 @@ public class UIBattle : Window
             }
             else
             {
-                ss = string.Format("<color=#cc0000ff>{0}</color>" , s.RoleInfo.Name);
+                if (s != null) ss = string.Format("<color=#cc0000ff>{0}</color>" , s.RoleInfo.Name);
                 if (mt != null)
                 {
                     sm = string.Format("<color=#00cc00ff>{0}</color>", mt.RoleInfo.Name);
