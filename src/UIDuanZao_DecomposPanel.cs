@@ -316,7 +316,7 @@ public class UIDuanZao_DecomposPanel : UIDuanZao_PanelBase
 		// filter is stored and the current picks are kept.
 		if (m_selectCount == m_equipList.Length)
 		{
-			if (m_colorIndex < color || m_levelIndex < level)
+			if (m_colorIndex < color || m_levelIndex > level)
 			{
 				m_colorIndex = color;
 				m_levelIndex = level;
