@@ -387,6 +387,7 @@ public class UIDuanZao_RefinePanel : UIDuanZao_PanelBase
     {
         m_closeEquipList();
         // Reset to the empty prompt state each time the panel opens; no equip is shown as chosen.
+        m_curEquip = null;
         m_target.Icon = string.Empty;
         m_target.Name = sys_dzao_label_refine_select;
         m_target.Quality = 1;
