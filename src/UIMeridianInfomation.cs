@@ -143,6 +143,7 @@ public class UIMeridianInfomation : Window
                 if (text != null)
                 {
                     text.text = skillInfo.UnlockLevel.ToString();
+                    text.transform.parent.gameObject.SetActive(true);
                 }
 
                 if (bg2 != null)
@@ -195,6 +196,7 @@ public class UIMeridianInfomation : Window
                 if (text != null)
                 {
                     text.text = m_meridian.EvolveLevel.ToString();
+                    text.transform.parent.gameObject.SetActive(true);
                 }
 
                 if (bg2 != null)
