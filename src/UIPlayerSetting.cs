@@ -190,7 +190,9 @@ public class UIPlayerSetting : Window
                 UIFlyTips.ShowTips( sys_set_tips_no_cost );
             }
         }
-        m_setMode( m_select );
+        PlayerModeInfo current = m_select;
+        m_select = null;
+        m_setMode( current );
     }
 
     void Update()
@@ -319,8 +321,9 @@ public class UIPlayerSetting : Window
 
         int modeID = m_select.id;
 
-        if ( Player.Current.Mode.id != modeID ) {
+        if ( Player.Current.Mode.id != modeID && cd <= 0 ) {
             Player.Current.Mode = m_select;
+            Player.Current.LastSetIconTS = DateTimeManager.Now;
 
             MainScene mainScene = SceneMgr.Instance.Current as MainScene;
             if ( null != mainScene ) {
@@ -328,13 +331,14 @@ public class UIPlayerSetting : Window
                 view.SetPlayerMode( m_select );
             }
             UIFlyTips.ShowTips( sys_set_tips_ok );
+        } else if ( Player.Current.Mode.id != modeID ) {
+            UIFlyTips.ShowTips( sys_set_tips_faild );
         }
 
         // m_name is empty when the input was rejected as too long, so such input never renames the
         // player.
         if ( false == string.IsNullOrEmpty( m_name ) && 0 != string.Compare( Player.Current.Name,  m_name ) ) {
             Player.Current.Name = m_name;
-            Player.Current.LastSetIconTS = DateTimeManager.Now;
             UIFlyTips.ShowTips( sys_set_tips_name_ok );
         }
     }
@@ -422,7 +426,7 @@ public class UIPlayerSetting : Window
                 frame.color = Color.white;
             }
         }
-        else if ( m_curSelectItem == rtransform ) {
+        else if ( m_curSelectItem == rtransform && m_select == idata ) {
             return;
         }
 
