@@ -79,9 +79,10 @@ public class UIPlayer_AttrInfos : Window
         Age = cur.Age.YearCount;
         CurMaxAge = cur.Life.YearCount;
 
-        // practiceInfo stays null when no MainScene is found, and this line then throws; only the
-        // player and attribute-set checks above end the method quietly.
-        PracticePower = practiceInfo.BaseValue;
+        // practiceInfo stays null when no MainScene is found, and the practice power label then
+        // keeps its previous text; only the player and attribute-set checks above end the method quietly.
+        if (practiceInfo != null)
+            PracticePower = practiceInfo.BaseValue;
         MeridianPower = MeridianCore.Instance.TotalMeridianValue;
         {
             // Meridian level is the sum of every meridian's Level, skipping null slots, e.g.
