@@ -142,9 +142,10 @@ public class UIPlayer_headsPanel : UIPlayer_PanelBase
                 UIFlyTips.ShowTips(sys_set_tips_no_cost);
             }
         }
-        // m_setMode returns early when given the current selection, so this call does not redraw
-        // the buttons or bubble.
-        m_setMode(m_select);
+        // m_select is cleared first so m_setMode redraws the buttons and bubble for the same look.
+        PlayerModeInfo selected = m_select;
+        m_select = null;
+        m_setMode(selected);
     }
     private void Update()
     {
@@ -263,6 +264,7 @@ public class UIPlayer_headsPanel : UIPlayer_PanelBase
         if (Player.Current.Mode.id != id)
         {
             Player.Current.Mode = m_select;
+            Player.Current.LastSetIconTS = DateTimeManager.Now;
             var mainScene = SceneMgr.Instance.Current as MainScene;
             if (mainScene != null)
             {
@@ -277,8 +279,6 @@ public class UIPlayer_headsPanel : UIPlayer_PanelBase
         if (!string.IsNullOrEmpty(m_name) &&  string.Compare(Player.Current.Name, m_name) != 0)
         {
             Player.Current.Name = m_name;
-            // The cooldown timestamp is set here, on a name change, and not on a look change.
-            Player.Current.LastSetIconTS = DateTimeManager.Now;
             UIFlyTips.ShowTips(sys_set_tips_name_ok);
         }
     }
@@ -410,7 +410,7 @@ public class UIPlayer_headsPanel : UIPlayer_PanelBase
                 border.color = Color.white;
             }
         }
-        else if (m_curSelectItem == rtransform)
+        else if (m_curSelectItem == rtransform && m_select == idata)
         {
             return;
         }
