@@ -253,17 +253,6 @@ public class UIScene: Window
                     });
             }
         }
-
-        // These lambdas cannot be unsubscribed, and they duplicate m_addBuff and m_delBuff. Each
-        // buff change therefore redraws the icons twice while the window is open.
-        BuffCore.Instance.OnBuffStart += (BuffInfo b) =>
-            {
-                m_updateBuffIconsCount(true);
-            };
-        BuffCore.Instance.OnBuffStop += (BuffInfo b) =>
-            {
-                m_updateBuffIconsCount(false);
-            };
     }
     void m_addBuff(BuffInfo b)
     {
