@@ -413,7 +413,7 @@ internal class UISettingAndArchive : Window
 		}
 		string text2 = text.Substring(0, 1);
 		string text3 = text.Substring(text.Length - 1);
-		if (text2 == "@" && text3 == "@" && text.Length > 1)
+		if (Debug.isDebugBuild && text2 == "@" && text3 == "@" && text.Length > 1)
 		{
 			text = text.Substring(1, text.Length - 2);
 			string[] array = text.Split('#');

@@ -6,7 +6,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
+        // The host runs the game as a development build, as the editor does.
+        public static bool isDebugBuild { get { return true; } }
         static void Write(string kind, object message) { Engine.Log.WriteLine(kind + message); }
         public static void Log(object message) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
