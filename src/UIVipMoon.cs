@@ -201,7 +201,11 @@ public class UIVipMoon : UIActivityPanelBase {
                         reward.count = 1;
                         WindowsRoot.Open<UIReward>(new RewardItem[] { reward });
                     } else {
-                        m_showTips(m_giftYear.CurState);
+                        if (m_giftYear.CurState == "not" && !VipCore.Instance.IsYearVip) {
+                            UIFlyTips.ShowTips(sys_vipmoon_no_year, Color.red);
+                        } else {
+                            m_showTips(m_giftYear.CurState);
+                        }
                         WindowsRoot.Open<UIDefItemInfo>(new object[] { gift });
                     }
                 });
