@@ -12,7 +12,7 @@ public class UIWaitTimer
 	private Text m_label;
 	private Action m_onTimeout;
 	private uint m_waitTime;
-	private WaitForSeconds m_waiter = new WaitForSeconds(1.0f);
+	private Coroutine m_routine;
 
 	public UIWaitTimer(Text label , uint time , Action onTimeout)
 	{
@@ -36,13 +36,14 @@ public class UIWaitTimer
 
 	private uint WaitTime { set { 
 			m_waitTime = value;
-			// A fresh iterator is passed here, not the running one.
-			m_label.StopCoroutine(UpdateTimer());
+			// The running coroutine is stopped before any new one starts.
+			if(m_routine != null)
+				m_label.StopCoroutine(m_routine);
 			if(value != 0)
 			{
 				m_label.text = value.ToString();
 				m_label.gameObject.SetActive(true);
-				m_label.StartCoroutine(UpdateTimer());
+				m_routine = m_label.StartCoroutine(UpdateTimer());
 			}
 			else
 			{
@@ -56,8 +57,17 @@ public class UIWaitTimer
 		if(m_label == null)
 			yield break;
 
-		// One shared WaitForSeconds is reused for every tick.
-		yield return m_waiter;
+		// Waits one second, checking for a mouse release every frame.
+		float tickEnd = Time.time + 1.0f;
+		do
+		{
+			yield return null;
+			if(Input.GetMouseButtonUp(0))
+			{
+				this.Stop();
+				yield break;
+			}
+		} while(Time.time < tickEnd);
 
 		// Ticks by restarting itself as a new coroutine rather than looping.
 		if( -- m_waitTime <= 0)
@@ -78,6 +88,6 @@ public class UIWaitTimer
 			yield break;
 		}
 
-		m_label.StartCoroutine( UpdateTimer());
+		m_routine = m_label.StartCoroutine( UpdateTimer());
 	}
 }
