@@ -7,6 +7,7 @@ public class View_DaHuanDan : IGoodsEffectView
 	private Transform[] m_qiAnis;
 	private View_UseGoods m_view;
 	private int show_count = 20;
+	private System.Action m_cb;
 
 	/// <summary>
 	/// The scene object is reused across instances. Orbs created earlier are found again by their
@@ -73,6 +74,10 @@ public class View_DaHuanDan : IGoodsEffectView
 			posTarget = scene.SceneView.GetElixirPos(1);
 		if (m_view != null)
 			m_view.gameObject.SetActive(false);
+		System.Action cb = m_cb;
+		m_cb = null;
+		if (cb != null)
+			cb();
 		// 气团往目标位置飞
 		if (m_qiAnis == null)
 			return;
@@ -109,11 +114,16 @@ public class View_DaHuanDan : IGoodsEffectView
 	public void Play(GoodsItem goods, EffectInfo eff, System.Action cb)
 	{
 		if (m_view == null || m_transform == null)
+		{
+			if (cb != null)
+				cb();
 			return;
+		}
 		MainScene scene = SceneMgr.Instance.Current as MainScene;
 		// Assumes the current scene is a MainScene.
 		Vector3 posTarget = scene.SceneView.GetElixirPos(1);
 		Vector3 selfpos = m_transform.transform.position;
+		m_cb = cb;
 		m_view.Show(goods);
 		for (int i=0; i< show_count; i++)
 		{
