@@ -69,6 +69,7 @@ public class View_MultyPower : PlayerSkillView {
 				m_root = o.transform;
 				m_root.SetParent(main.transform);
 			}
+			m_inited = false;
 			// Counts reused ExpFly children so that only the missing ones are instantiated below.
 			int i = 0;
 			for(int child = 0; child < m_root.childCount; child++) {
@@ -192,9 +193,10 @@ public class View_MultyPower : PlayerSkillView {
 			}
 		}
 		if(m_ani != null) {
-			// Cleared before Stop so stopping cannot trigger the chained stage; m_init does not
-			// wire them again because m_inited stays true.
+			// Cleared before Stop so stopping cannot trigger the chained stage; m_init wires them
+			// again on the next Start because m_inited is reset.
 			m_ani.OnEndCallback = null;
+			m_inited = false;
 			m_ani.Stop();
 		}
 		if(m_ani2 != null) {
