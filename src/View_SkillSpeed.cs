@@ -50,6 +50,7 @@ public class View_SkillSpeed : PlayerSkillView {
 			}
 			// Kept hidden until it is positioned, so it never flashes at its old place.
 			m_root.gameObject.SetActive(false);
+			m_inited = false;
 		}
 		if(m_root == null) {
 			return ;
