@@ -10,8 +10,8 @@ public class Warehouse
     protected WarehouseConfig m_config = null;
     protected List<List<WarehouseItem>> m_list = new List<List<WarehouseItem> >();
     /// <summary>
-    /// Instanced UIDs start at 10000 and grow by one per new instance; they are not rebuilt from
-    /// the loaded config.
+    /// Instanced UIDs start at 10000 and grow by one per new instance; loading moves the start
+    /// past the loaded instances' UIDs.
     /// </summary>
     private int m_maxID = 10000;
     protected XNumber m_itemCount = 0;
@@ -66,6 +66,16 @@ public class Warehouse
 
         for(int i = 0; i < arrConf.Length; ++i)
         {
+            long loadedID = arrConf[i].ID;
+            // A stacked entry's ID is its goods ID, not an instance UID.
+            if (loadedID != arrConf[i].Get<long>("goods_id") && loadedID >= m_maxID && loadedID < int.MaxValue)
+            {
+                m_maxID = (int)loadedID + 1;
+            }
+        }
+
+        for(int i = 0; i < arrConf.Length; ++i)
+        {
             WarehouseItemConfig c = arrConf[i];
 
             WarehouseItem w = new WarehouseItem(c);
@@ -79,6 +89,7 @@ public class Warehouse
             // instances.
             if (w.UID == w.ID && IsNeedInstante(w.Goods))
             {
+                m_config.Del(w.UID);
                 w = m_newItem(w.Goods, w.Count, true);
             }
             else
@@ -186,7 +197,7 @@ public class Warehouse
         }
         else
         {
-            // The stacked path bypasses m_add, so m_itemCount is not raised here.
+            // The stacked path bypasses m_add, so m_itemCount is raised here.
             if (list.Count == 0)
             {
                 w = m_newItem(g, count, false);
@@ -197,6 +208,11 @@ public class Warehouse
             {
                 w = list[0];
                 w.Count = w.Count + count;
+            }
+
+            if (m_showInWarehouse(g))
+            {
+                m_itemCount += count;
             }
         }
 
@@ -428,9 +444,8 @@ public class Warehouse
 
     public WarehouseItem FindByUID(long UID)
     {
-        // Looks up the list by the UID as if it were a goods ID, so only entries whose goods ID
-        // equals that UID are found.
-        List<WarehouseItem> list = m_findAllByID(UID, -1);
+        // Searches every entry for the given UID.
+        List<WarehouseItem> list = All;
 
         if (list == null)
         {
