@@ -60,9 +60,9 @@ public class WeightRandom<T>
         {
             return default(T);
         }
-        // This reseeds Unity's shared generator from the clock, which also affects other users of
+        // This reseeds Unity's shared generator with a fresh seed, which also affects other users of
         // UnityEngine.Random.
-        UnityEngine.Random.InitState((int)(Time.realtimeSinceStartup * 1000));
+        UnityEngine.Random.InitState(Guid.NewGuid().GetHashCode());
         float rValue = UnityEngine.Random.value;
         for (int i = 0; i < m_rates.Length; i++)
         {
@@ -95,7 +95,7 @@ public class WeightRandom<T>
 
 
 
-        UnityEngine.Random.InitState((int)(Time.realtimeSinceStartup * 1000));
+        UnityEngine.Random.InitState(Guid.NewGuid().GetHashCode());
 
         T[] ret = new T[count];
 

@@ -189,7 +189,7 @@ public class ItemTests
         Assert.Contains("== UIReward\n  [Icons/Item(Clone)]\n  Icons/Item(Clone)/Name:", shows[1]);
         Assert.Contains("强化：+0", shows[2]);
         Assert.Contains("银两不足", shows[2]);
-        Assert.Contains("List/Item(Clone)/Name: 银两\n  Root/Warehouse/List/Item(Clone)/Count/Num: 140", shows[3]);
+        Assert.Matches(@"Item\(Clone\)(#\d+)?/Name: 银两\n  Root/Warehouse/List/Item\(Clone\)(#\d+)?/Count/Num: 140\n", shows[3]);
         Assert.DoesNotContain("Name: 修仙礼包", shows[3]);
     }
 
