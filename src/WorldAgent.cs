@@ -170,6 +170,7 @@ public class WorldAgent : WorldInfo {
 
 	public void Reset() {
 		Process = 0;
+		Level = level_base + level_step * Process;
 		m_config.Set<int>("process", Process);
 		m_updateInfo();
 		visit_count = 0;
@@ -185,6 +186,7 @@ public class WorldAgent : WorldInfo {
 		m_config.Set<long>("last_visit_time", LastVisitTime);
 		if (BUnlimited) {
 			Process = 0;
+			Level = level_base + level_step * Process;
 			m_config.Set<int>("process", Process);
 		}
 		
