@@ -233,7 +233,7 @@ public class WorldClock {
 		// Any unit not listed falls back to one hour.
 		if ( tm ==	TimeMeasurement.Hour ) return OneHour;
 		else if ( tm == TimeMeasurement.Day ) return OneDay;
-		else if ( tm == TimeMeasurement.Max ) return OneMonth;
+		else if ( tm == TimeMeasurement.Month ) return OneMonth;
 		else if ( tm == TimeMeasurement.Year ) return OneYear;
 		else if ( tm == TimeMeasurement.Century ) return OneCentury;
 		else if ( tm == TimeMeasurement.KalpaYin ) return OneKalpaYin;
