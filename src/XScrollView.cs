@@ -242,6 +242,8 @@ public class XScrollView : UIBehaviour, IDragHandler, IEndDragHandler, IBeginDra
         _showColCount = (int)(_viewSize.x / CellSize.x) + ShowBufferCount * 2;
         if(_showColCount > _maxCol)
             _showColCount = _maxCol;
+        m_rowsInView = Mathf.Max(1, (int)(_viewSize.y / (CellSize.y + Spacing.y)));
+        m_colsInView = Mathf.Max(1, (int)(_viewSize.x / (CellSize.x + Spacing.x)));
         return true;
     }
 
@@ -721,7 +723,7 @@ public class XScrollView : UIBehaviour, IDragHandler, IEndDragHandler, IBeginDra
             {
                 for (int er2 = 0; er2 < _nowGridSize.x; er2++)
                 {
-                    int i = m_index(er1, er2);
+                    int i = m_index((int)(er1 + _nowGridStart.y + _bufferOffset.y), (int)(er2 + _nowGridStart.x + _bufferOffset.x));
                     if(i < 0 || i >= m_items.Count){
                         continue;
                     }
@@ -809,6 +811,7 @@ public class XScrollView : UIBehaviour, IDragHandler, IEndDragHandler, IBeginDra
         {
             m_items[i].SetIndex(m_items[i].Index - 1);
         }
+        m_setItemVisable(m_items[index], false);
         m_items.RemoveAt(index);
 
         if (_inited)
@@ -889,7 +892,7 @@ public class XScrollView : UIBehaviour, IDragHandler, IEndDragHandler, IBeginDra
     {
         Vector2 grid = m_index2grid(index);
         grid = _nowGridStart - grid;
-        Vector2 offset = new Vector2(grid.x * (CellSize.x + Spacing.x), grid.y * (CellSize.y + Spacing.y));
+        Vector2 offset = new Vector2(grid.x * (CellSize.x + Spacing.x), -grid.y * (CellSize.y + Spacing.y));
         m_updateItemPos(offset);
     }
 
