@@ -100,7 +100,7 @@ public class XTimeToDoBehaviour : MonoBehaviour
                 // passed.
                 waitTime = Interval;
             }
-            else if (Interval > 0)
+            else
             {
                 if (BFrameType)
                 {
