@@ -222,7 +222,10 @@ public class XTimer : MonoBehaviour
         }
         if (after > 0)
         {
-            yield return after;
+            for (int i = 0; i < after; i++)
+            {
+                yield return null;
+            }
         }
 
         if (repeat > 0)
@@ -235,7 +238,10 @@ public class XTimer : MonoBehaviour
             while (runFrame <= totalFrame && runTime <= totalTime && action != null && action.Action!=null)
             {
                 action.Action();
-                yield return repeat;
+                for (int i = 0; i < repeat; i++)
+                {
+                    yield return null;
+                }
                 runTime = Time.realtimeSinceStartup - nowTime;
                 runFrame++;
             }
