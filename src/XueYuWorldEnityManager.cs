@@ -75,6 +75,7 @@ public class XueYuWorldEnityManager
 			} else if (ce.OwnerID > 0) {
 				Role r = GetEntity (ce.OwnerID) as Role;
 				if (r != null) {
+					deleteEntityPos (r);
 					r.position = ce.position;
 					r.OwnBuilding = ce;
 					ce.Owner = r;
