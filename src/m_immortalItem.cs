@@ -222,7 +222,7 @@ class m_immortalItem
             return;
         }
 
-        text.text = string.Empty;
+        text.text = desc;
     }
 
     void SetStar(int c)
