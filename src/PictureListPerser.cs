@@ -1,4 +1,4 @@
-using Sim_System.Xml;
+using System.Xml;
 using System;
 using System.Collections.Generic;
 using System.IO;
