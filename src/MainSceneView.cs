@@ -1,540 +1,647 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
-using UnityEngine.Events;
-using System;
 
-/// <summary>
-/// Floating experience label that shrinks and then hides. The pool holds one Text, so each new gain
-/// restarts the same label.
-/// </summary>
-public class PracticeExpFly
+public class MainSceneView
 {
-    RectTransform transform;
-    Text m_text;
-    Text[] m_textList;
-    Vector2 m_startPos;
-    int m_index;
-    float m_flyTime = 1f;
-    float m_flyDis = 100f;
-    float m_deltaMoveY;
-    float m_deltaFade;
+    private static string sys_main_exp_add = "sys_main_exp_add";
 
-    static bool s_initedWord = false;
-    static string sys_main_fly_exp = "sys_main_fly_exp";
-    static string sys_main_fly_exp1 = "sys_main_fly_exp1";
-    static string sys_main_fly_exp2 = "sys_main_fly_exp2";
-    static string sys_main_fly_exp3 = "sys_main_fly_exp3";
+    private UIMain m_ui;
 
-    bool m_needUpdate = false;
-    /// <summary>
-    /// The transform must be a RectTransform with a child Text named "Num". The pool is built from
-    /// that child and starts hidden.
-    /// </summary>
-    public PracticeExpFly(Transform t)
+    private PracticeView m_practiceView;
+    private MeridianView m_meridianView;
+
+    private Transform transform;
+    private MainScene m_scene;
+
+    private Transform m_QiField;
+    private Rect[] m_qiFieldRect;
+
+    private long m_tapCount = 0;
+    private XYZAnimation[] m_tapAni = new XYZAnimation[5];
+
+    private Transform m_elixirUp;
+    private Transform m_elixirMid;
+    private Transform m_elixirLow;
+    private Transform m_playerModeRoot;
+    private RoleModeView m_playerMode;
+
+    private XYZAnimation m_aniLevelUp;
+    private FlyExpView m_flyExpView;
+    public static Color CritExpColor1 = new Color(1, 0, 1);
+    public static Color CritExpColor2 = new Color(1, (float)0.95, 0);
+    public static Color CritExpColor3 = new Color(1, 0, 0);
+
+    private GameAudio m_bgm;
+
+    public MainSceneView()
     {
-        m_initWord();
-        transform = t as RectTransform;
-        m_text = UnityEx.GetChild<Text>(t, "Num");
-        m_startPos = m_text.rectTransform.anchoredPosition;
-        // The fly distance is taken from the container height, so the layout decides how far the
-        // label travels.
-        m_flyDis = transform.sizeDelta.y;
-        m_deltaMoveY = m_flyDis / m_flyTime;
-        m_deltaFade = m_flyTime * 3f;
+    }
 
-        int aNum = 1;
-        m_textList = new Text[aNum];
-        // The loop starts at 1 because slot 0 is the original Text, which is assigned after the
-        // loop. With a pool size of 1 the loop never runs.
-        for (int i = 1; i < aNum; ++i)
+    public MainScene Scene
+    {
+        get { return m_scene; }
+    }
+
+    public RoleModeView PlayerMode
+    {
+        get
         {
-            Text ave = UnityEngine.Object.Instantiate<Text>(m_text, t);
-            ave.gameObject.SetActive(false);
-            ave.name = i.ToString();
-            m_textList[i] = ave;
+            return m_playerMode;
         }
-        m_textList[0] = m_text;
-        m_text.gameObject.SetActive(false);
     }
 
     /// <summary>
-    /// Runs once per process. The static fields start as language keys and are swapped for their
-    /// localised format strings, which take the number as {0}.
+    /// Removes each handler before adding it, so calling this again after Samsara leaves one
+    /// subscription per event rather than two. Removing a delegate that was never added does
+    /// nothing.
     /// </summary>
-    void m_initWord()
+    private void m_onViewEvents()
     {
-        if (s_initedWord)
-        {
-            return;
-        }
+        if(MeridianCore.Instance.OnMeridianUnlock != null)
+            MeridianCore.Instance.OnMeridianUnlock -= m_meridianView.AddMeridain;
+        if (MeridianCore.Instance.OnMeridianDoEffect != null)
+            MeridianCore.Instance.OnMeridianDoEffect -= m_meridianView.MeridainDoEffect;
+        if (MeridianCore.Instance.OnMeridianHurt != null)
+            MeridianCore.Instance.OnMeridianHurt -= m_meridianView.MeridainHurt;
+        if (MeridianCore.Instance.OnMeridianRecover != null)
+            MeridianCore.Instance.OnMeridianRecover -= m_meridianView.MeridainRecover;
 
-        s_initedWord = true;
-        sys_main_fly_exp = Configs<LanguageConfigs, LanguageConfig>.Instance.Text(sys_main_fly_exp);
-        sys_main_fly_exp1 = Configs<LanguageConfigs, LanguageConfig>.Instance.Text(sys_main_fly_exp1);
-        sys_main_fly_exp2 = Configs<LanguageConfigs, LanguageConfig>.Instance.Text(sys_main_fly_exp2);
-        sys_main_fly_exp3 = Configs<LanguageConfigs, LanguageConfig>.Instance.Text(sys_main_fly_exp3);
+        MeridianCore.Instance.OnMeridianUnlock += m_meridianView.AddMeridain;
+        MeridianCore.Instance.OnMeridianDoEffect += m_meridianView.MeridainDoEffect;
+        MeridianCore.Instance.OnMeridianHurt += m_meridianView.MeridainHurt;
+        MeridianCore.Instance.OnMeridianRecover += m_meridianView.MeridainRecover;
     }
 
     /// <summary>
-    /// ctype 1 to 3 picks a crit text and colour. Any other value, including 0 or a negative, falls
-    /// back to the plain green text.
+    /// Must run before Show(true): it sets transform, the elixir anchors, the qi field rectangles
+    /// and the level-up animation that the other methods use without null checks.
     /// </summary>
-    public void Add(XNumber dao, int ctype)
+    public bool Init(MainScene scene, Transform t)
     {
-        m_index = m_index % m_textList.Length;
-        Text dv = m_textList[m_index];
-        if (ctype == 3)
-        {
-            dv.text = string.Format(sys_main_fly_exp3, ShowNumber.ToString(dao, true));
-            dv.color = MainSceneView.CritExpColor3;
-        }
-        else if (ctype == 2)
-        {
-            dv.text = string.Format(sys_main_fly_exp2, ShowNumber.ToString(dao, true));
-            dv.color = MainSceneView.CritExpColor2;
-        }
-        else if (ctype == 1)
-        {
-            dv.text = string.Format(sys_main_fly_exp1, ShowNumber.ToString(dao, true));
-            dv.color = MainSceneView.CritExpColor1;
-        }
-        else
-        {
-            dv.text = string.Format(sys_main_fly_exp, ShowNumber.ToString(dao, true));
-            dv.color = Color.green;
-        }
-        // Position and scale are reset so that a label reused in the middle of its animation
-        // starts over from full size.
-        dv.rectTransform.anchoredPosition = m_startPos;
-        dv.transform.localScale = Vector3.one;
-        dv.rectTransform.localScale = Vector3.one;
-        dv.gameObject.SetActive(true);
-        m_needUpdate = true;
-    }
+        LanguageConfigs LanguageCfg = Configs<LanguageConfigs, LanguageConfig>.Instance;
+        // Replaces the key with its localized format string. The static field is overwritten, so a
+        // second Init would look up the translated text as a key.
+        sys_main_exp_add = LanguageCfg.Text(sys_main_exp_add);
 
-    /// <summary>
-    /// Scale drops by 0.25 per second and the label hides at 0.9 or below. Starting from 1, that
-    /// takes about 0.4 s.
-    /// </summary>
-    public void Update(float deltaTime)
-    {
-        if (!m_needUpdate)
+        transform = t;
+        m_scene = scene;
+
+        m_elixirUp = transform.Find("Player/Elixir/Up");
+        m_elixirMid = transform.Find("Player/Elixir/Mid");
+        m_elixirLow = transform.Find("Player/Elixir/Low");
+        m_playerModeRoot = transform.Find("Player/Body");
+
+        m_aniLevelUp = XYZAnimationManager.Get("Package/Prefabs/LevelUp");
+        // Needs m_playerModeRoot and the elixir transforms, so it must come after the Find calls
+        // above.
+        SetPlayerMode(Player.Current.Mode);
+
+        m_practiceView = UnityEx.SafeAddComponent<PracticeView>(t.gameObject);
+        if (m_practiceView != null)
         {
-            return;
+            m_practiceView.Init(this);
         }
-        for (int i = 0; i < m_textList.Length; ++i)
+
+        m_meridianView = UnityEx.SafeAddComponent<MeridianView>(t.gameObject);
+        if (m_meridianView != null)
         {
-            Text dv = m_textList[i];
-            if (!dv.gameObject.activeSelf) continue;
+            m_meridianView.Init(MeridianCore.Instance.GetAllMeridianInfo());
+        }
+        // Runs after m_meridianView is created, because the handlers are bound to that instance.
+        m_onViewEvents();
+      
+        m_QiField = transform.Find("QiField");
+        m_flyExpView = FlyExpView.Instance;
 
-            Vector3 pos = dv.transform.localScale;
-            pos.x -= (Time.deltaTime * 0.25f);
-            pos.y -= (Time.deltaTime * 0.25f);
-
-            if (pos.x <= 0.9f || pos.y <= 0.9f)
+        // Each active child of QiField is read as an axis-aligned rectangle centred on its local
+        // position, with localScale as its size. For example, position (4, 2) with scale (6, 2)
+        // gives a rectangle from (1, 1) to (7, 3).
+        int cc = m_QiField.childCount;
+        List<Rect> rects = new List<Rect>();
+        for (int i = 0; i < cc; i++)
+        {
+            Transform childT = m_QiField.GetChild(i);
+            if (childT != null && childT.gameObject.activeSelf)
             {
-                m_needUpdate = false;
-                dv.gameObject.SetActive(false);
+                Vector3 size = childT.localScale;
+                Vector3 pos = childT.localPosition;
+                Rect r = new Rect(pos.x - size.x / 2, pos.y - size.y / 2, size.x, size.y);
+                rects.Add(r);
             }
-            else
-            {
-                dv.transform.localScale = pos;
-            }
-        }
-    }
-}
 
-public class SkillButton : UpdateBehaviour
-{
-    /// <summary>
-    /// Returns false without touching the button when there is no child named "Root". Callers that
-    /// use m_root afterwards need that child to exist.
-    /// </summary>
-    bool OnInit()
-    {
-        m_root = this.transform.Find("Root");
-        if (m_root == null)
-        {
-            return false;
+            m_qiFieldRect = rects.ToArray();
         }
 
-        Button btn = m_root.GetComponent<Button>();
-        if (btn != null)
-        {
-            // SetInfo calls this every time, so old listeners are removed first to keep a click
-            // from firing the callback more than once.
-            btn.onClick.RemoveAllListeners();
-            btn.onClick.AddListener(m_clickAction);
-        }
+        m_aniLevelUp.AutoPlay = false;
+        m_aniLevelUp.AfterEnd = AnimationEndState.Hide;
+        m_aniLevelUp.transform.SetParent(transform);
+        m_aniLevelUp.transform.localPosition = new Vector3(0, -6, -9);
+        m_aniLevelUp.transform.localScale = Vector3.one * 2;
+        m_bgm = transform.GetComponent<GameAudio>();
+
+        PlayerSkillCore.Instance.InitSkillPerform();
+        FlyDaoManager.Instance.Reset();
+
+        MessageCenter.Instance.AddListener("Window_Top", m_onWindowTop);
+        MessageCenter.Instance.AddListener("Window_Open", m_onWindowTop);
 
         return true;
     }
 
-    void m_clickAction()
+    /// <summary>
+    /// A null info leaves the current body in place. Otherwise the three elixir anchors take the x
+    /// and y of the model's matching points and keep their own z.
+    /// </summary>
+    public void SetPlayerMode(RoleModeView info)
     {
-        if (ClickCallback != null)
+        if (info == null)
+            return;
+        m_playerMode = info.Instantiate(m_playerModeRoot);
+
+        if (m_playerMode.ElixirUp != null)
         {
-            ClickCallback(m_info);
+            Vector3 pos = m_elixirUp.position;
+            pos.x = m_playerMode.ElixirUp.position.x;
+            pos.y = m_playerMode.ElixirUp.position.y;
+            m_elixirUp.position = pos;
+        }
+        if (m_playerMode.ElixirMid != null)
+        {
+            Vector3 pos = m_elixirMid.position;
+            pos.x = m_playerMode.ElixirMid.position.x;
+            pos.y = m_playerMode.ElixirMid.position.y;
+            m_elixirMid.position = pos;
+        }
+
+        if (m_playerMode.ElixirLow != null)
+        {
+            Vector3 pos = m_elixirLow.position;
+            pos.x = m_playerMode.ElixirLow.position.x;
+            pos.y = m_playerMode.ElixirLow.position.y;
+            m_elixirLow.position = pos;
         }
     }
 
-    public void Refresh()
+    private void m_onWindowTop(GameMessage msg)
     {
-        if (m_info == null)
-        {
-            return;
-        }
+        // The scene is shown or hidden along with the main window whenever another window comes to
+        // the top or opens.
+        m_scene.Show(m_ui.IsVisible);
+        return;
+    }
 
-        // Skills not learned yet hide the whole button; an idle one shows, and a click activates it.
-        if (m_info.State == SkillState.Lock)
+    public void Show(bool bshow)
+    {
+        transform.gameObject.SetActive(bshow);
+        if (bshow)
         {
-            m_root.gameObject.SetActive(false);
-            return;
-        }
-
-        Color cdColor = Color.white;
-
-        m_cdTime = 0;
-        if (m_info.State == SkillState.CD)
-        {
-            // Remaining time is end stamp minus now, in milliseconds, and is capped at the full
-            // duration. For example, CD 60000 with CDTS 15000 ms before now gives 45000, then 45
-            // s, and a fill of 1 - 45/60 = 0.25.
-            m_cdTime = m_info.CD + m_info.CDTS - DateTimeManager.Now;
-            if (m_cdTime > m_info.CD)
-            {
-                m_cdTime = m_info.CD;
-            }
-            m_cdTime /= 1000;
-            m_cdAll = m_info.CD / 1000;
-            cdColor = Color.red;
-        }
-        else if (m_info.State == SkillState.Active)
-        {
-            m_cdTime = m_info.ActiveTime + m_info.ActiveTS - DateTimeManager.Now;
-            if (m_cdTime > m_info.ActiveTime)
-            {
-                m_cdTime = m_info.ActiveTime;
-            }
-            m_cdTime /= 1000;
-            m_cdAll = m_info.ActiveTime / 1000;
-        }
-
-        // At zero or below, the timer text and the fill both hide or reset, and m_cdTime stays
-        // non-positive, so OnUpdate does nothing.
-        if (m_cdTime <= 0)
-        {
-            SetTime(0);
-            SetCD(0);
+            InitUI();
+            if (m_bgm != null) m_bgm.Play();
+            m_flyExpView.Camera = Camera.main;
+            FlyDaoManager.Instance.StandLine = new Vector3(25, -11, 0);
         }
         else
         {
-            SetTime(m_cdTime);
-            SetCD(1.0f - m_cdTime / m_cdAll);
-            // From here on, m_cdTime holds the absolute end time on the realtimeSinceStartup
-            // clock, not the remaining seconds.
-            m_cdTime += Time.realtimeSinceStartup; // 设置结束时间
+            if (m_ui != null)
+                m_ui.Close();
+            if (m_bgm != null) m_bgm.Stop();
+            m_flyExpView.Stop();
+            FlyDaoManager.Instance.Stop();
         }
-
-        SetIcon(m_info.Icon);
-        SetCDColor(cdColor);
-        m_root.gameObject.SetActive(true);
     }
 
-    /// <summary>
-    /// Skipped while m_cdTime is zero or below, which covers Idle, expired, and uninitialised
-    /// buttons.
-    /// </summary>
-    protected override void OnUpdate(float deltaTime)
+
+    public void OnPlayerSkillLevelUp(PlayerSkillInfo info)
     {
-        if (m_cdTime <= 0)
+    }
+
+    public void OnTap(Vector2 position, int critType, bool bAuto)
+    {
+        // The five tap ripple animations are reused in a ring, so at most five ripples show at
+        // once. The sixth tap reuses the first ripple's slot.
+        m_tapCount++;
+        long index = m_tapCount % m_tapAni.Length;
+        XYZAnimation tapAni = m_tapAni[index];
+        if (tapAni == null)
         {
-            return;
+            tapAni = XYZAnimationManager.Get("Package/Prefabs/ShuiBo");
+            tapAni.AfterEnd = AnimationEndState.Hide;
+            tapAni.AutoPlay = false;
+            tapAni.Loop = AnimationLoopType.No;
+            m_tapAni[index] = tapAni;
         }
 
-        if (m_cdTime <= Time.realtimeSinceStartup)
+        // Without a main camera the ripple is placed at the world origin. A z of -999 keeps it in
+        // front of the scene.
+        Vector3 pos = Camera.main != null ? Camera.main.ScreenToWorldPoint(position) : Vector3.zero;
+        pos.z = -999;
+        tapAni.transform.position = pos;
+        tapAni.Play();
+
+        m_practiceView.OnTap(bAuto);
+
+        // Automatic taps fly experience without sound, because playAudio is !bAuto.
+        FlyPracticeExp(critType, bAuto);
+    }
+
+    public void FlyPracticeExp(int critType, bool bAuto)
+    {
+        if (critType == (int)PracticeCritType.Blue3)
         {
-            float time = m_cdTime - Time.realtimeSinceStartup;
-            SetTime(time);
-            SetCD(1.0f - time / m_cdAll);
-            if (m_cdTime <= 0)
-            {
-                this.Refresh(); // 结束后刷新处理
-            }
+            FlyExp(CritExpColor3, !bAuto, null);
+        }
+        else if (critType == (int)PracticeCritType.Blue2)
+        {
+            FlyExp(CritExpColor2, !bAuto, null);
+        }
+        else if (critType == (int)PracticeCritType.Blue1)
+        {
+            FlyExp(CritExpColor1, !bAuto, null);
         }
         else
         {
-            this.Refresh(); // 结束后刷新处理
+            FlyExp(!bAuto, null);
         }
-    }
-
-    Transform m_root;
-    PlayerSkillInfo m_info;
-    public Action<PlayerSkillInfo> ClickCallback;
-    public PlayerSkillInfo Info { get { return m_info; } }
-
-    public void SetInfo(PlayerSkillInfo info)
-    {
-        m_info = info;
-        OnInit();
-        Refresh();
-    }
-
-    float m_cdTime = 0;
-    float m_cdAll = 0;
-    Image m_icon;
-    /// <summary>
-    /// The Image is looked up once and cached. A missing "Icon" child or a sprite that fails to
-    /// load leaves the current sprite as it is.
-    /// </summary>
-    public void SetIcon(string icon)
-    {
-        if (m_icon == null)
-        {
-            m_icon = m_root.GetChild<Image>("Icon");
-        }
-
-        if (m_icon == null)
-        {
-            return;
-        }
-
-        Sprite s = ResourceMgr.Load<Sprite>(icon);
-        if (s == null)
-        {
-            return;
-        }
-        m_icon.sprite = s;
-    }
-
-    public void SetIconColor(Color c)
-    {
-        if (m_icon == null)
-        {
-            m_icon = m_root.GetChild<Image>("Icon");
-        }
-
-        if (m_icon != null)
-        {
-            m_icon.color = c;
-        }
-
-    }
-
-    Image m_cd;
-    public void SetCD(float percent)
-    {
-        if (m_cd == null)
-        {
-            m_cd = m_root.GetChild<Image>("CD");
-        }
-
-        if (m_cd != null)
-        {
-            // Clamped because remaining time can briefly fall outside 0 to the full duration.
-            m_cd.fillAmount = Mathf.Clamp01(percent);
-        }
-    }
-
-    public void SetCDColor(Color c)
-    {
-        if (m_cd == null)
-        {
-            m_cd = m_root.GetChild<Image>("CD");
-        }
-
-        if (m_cd != null)
-        {
-            m_cd.color = c;
-        }
-    }
-
-    Image m_bg;
-    public void SetBGColor(Color c)
-    {
-        if (m_bg == null)
-        {
-            m_bg = m_root.GetChild<Image>("BG");
-        }
-
-        if (m_bg != null)
-        {
-            m_bg.color = c;
-        }
-    }
-
-    Text m_time;
-    Image m_timeBG;
-    public void SetTime(float time)
-    {
-        if (m_time == null)
-        {
-            m_time = m_root.GetChild<Text>("Text");
-        }
-
-        if (m_timeBG == null)
-        {
-            m_timeBG = m_root.GetChild<Image>("Text_BG");
-        }
-
-        // Zero or negative time hides both the text and its background instead of showing 00:00.
-        if (time <= 0)
-        {
-            if (m_time != null)
-            {
-                m_time.gameObject.SetActive(false);
-            }
-
-            if (m_timeBG != null)
-            {
-                m_timeBG.gameObject.SetActive(false);
-            }
-        }
-        else
-        {
-            if (m_time != null)
-            {
-                m_time.gameObject.SetActive(true);
-                int sec = (int)time / 60;
-                int min = ((int)(time + 0.4f)) % 60;
-                // Two-digit fields, for example "01:05".
-                m_time.text = string.Format("{0:D2}:{1:D2}", sec, min);
-            }
-
-            if (m_timeBG != null)
-            {
-                m_timeBG.gameObject.SetActive(true);
-            }
-        }
-    }
-}
-
-public class SkillButtonList : ToBehaviour
-{
-    XScrollView m_view;
-    protected override bool OnInit()
-    {
-        m_initWord();
-
-        m_view = UnityEx.SafeAddComponent<XScrollView>(this.gameObject);
-        if (m_view == null)
-        {
-            return false;
-        }
-
-        m_view.OnShow = m_showItem;
-
-        PlayerSkillCore.Instance.OnStateChange += m_skillStateChange;
-
-        return true;
-    }
-
-    void m_skillStateChange(PlayerSkillInfo skill)
-    {
-        Refresh();
-    }
-
-    static bool s_initedWord = false;
-    static string sys_skill_cd_clear = "sys_skill_cd_clear";
-    void m_initWord()
-    {
-        if (s_initedWord)
-        {
-            return;
-        }
-
-        s_initedWord = true;
-        sys_skill_cd_clear = Configs<LanguageConfigs, LanguageConfig>.Instance.Text(sys_skill_cd_clear);
     }
 
     /// <summary>
-    /// Scroll items get recycled. The click handler is attached only when the component is first
-    /// added, and later calls just swap in new info through SetInfo.
+    /// The scene stays paused until NewLevel resumes it, either when the level-up animation ends or
+    /// after a 0.4 second delay when the main window is hidden.
     /// </summary>
-    void m_showItem(XScrollItem item)
+    public void OnLevelEnd(LevelInfo levelInfo, LevelReward lr)
     {
-        SkillButton sk = item.UI.GetComponent<SkillButton>();
-        if (sk == null)
+        float  delay = 0.4f;
+        m_scene.Pause();
+
+        if (m_ui != null && m_ui.IsVisible)
         {
-            sk = item.UI.gameObject.AddComponent<SkillButton>();
-            sk.ClickCallback = delegate (PlayerSkillInfo skill)
+            m_aniLevelUp.OnEndCallback = () =>
             {
-                // The handler reads the state of the skill passed at click time, not the state
-                // when the button was built.
-                if (skill.State == SkillState.Idle)
-                {
-                    PlayerSkillCore.Instance.Active(skill.ID, sk.Refresh);
-                }
-                else if (skill.State == SkillState.CD)
-                {
-                    UIClearCD ui = WindowsRoot.Open<UIClearCD>();
-                    if (ui != null)
-                    {
-                        ui.SetInfo(skill.Name, PlayerSkillCore.Instance.ClearCDDan.ID,
-                            PlayerSkillCore.Instance.getClearCDDanCost(skill.ID),
-                            PlayerSkillCore.Instance.GetClearCDGoldCost(skill.ID));
-                        ui.OnDanClickAction = delegate ()
-                        {
-                            // The second argument picks the payment: 1 uses the clear-cooldown
-                            // item here, 0 uses gold below. On success, a tip shows and every
-                            // button refreshes.
-                            PlayerSkillCore.Instance.ClearCD(skill.ID, 1, delegate ()
-                            {
-                                UIFlyTips.ShowTips(string.Format(sys_skill_cd_clear, skill.Name), Color.green);
-                                this.Refresh();
-                            });
-                        };
-                        ui.OnGoldClickAction = delegate ()
-                        {
-                            PlayerSkillCore.Instance.ClearCD(skill.ID, 0, delegate ()
-                            {
-                                UIFlyTips.ShowTips(string.Format(sys_skill_cd_clear, skill.Name), Color.green);
-                                this.Refresh();
-                            });
-                        };
-                    }
-                }
+                // The level-up window opens only if the main window is still visible and not busy
+                // when the animation ends. The level is advanced either way.
+                if( m_ui != null && m_ui.IsVisible && !m_ui.IsBusy)
+                    WindowsRoot.Open<UILevelUp>(levelInfo, lr);
+
+                if (m_ui != null)
+                    m_ui.OnLevelEnd(levelInfo);
+
+                NewLevel();
             };
+            m_aniLevelUp.AutoPlayAudio = true;
+            m_aniLevelUp.Play();
         }
+        else
+        {
+            // The timer id is kept so that Clear or ResetPracticeView can cancel a pending level
+            // change.
+            m_timer_OnLevelEnd = XTimer.DelayCall(() =>
+            {
+                m_practiceView.ProcessFinish(0, null);
 
-        PlayerSkillInfo si = item.Data as PlayerSkillInfo;
-        sk.SetInfo(si);
+                if (m_ui != null)
+                    m_ui.OnLevelEnd(levelInfo);
+
+                NewLevel();
+            }, delay);
+        }
     }
 
-    public void AddSkill(PlayerSkillInfo skillInfo)
+    public LevelInfo NewLevel()
     {
-        // Null entries and the main skill never get a button.
-        if (skillInfo == null || skillInfo.IsMainSkill)
+        // Resume application
+        m_scene.Resume();
+        return m_scene.NewLevel();
+    }
+
+    public void OnLevelProcessEnd(LevelInfo info)
+    {
+        // Pause application
+        m_scene.Pause();
+        if (m_ui != null)
+            m_ui.OnProcesslEnd(info);
+
+        // Resume and NewProcess wait for the 0.4 second finish effect, so the next process does
+        // not start under it.
+        m_practiceView.ProcessFinish(0.4f, () =>
         {
-            // 自动攻击的技能跳过
+            m_scene.Resume();
+            m_scene.NewProcess();
+        });
+    }
+
+    public void OnLevelProcess(LevelInfo levelInfo)
+    {
+        // Pause application
+        m_scene.Pause();
+        m_practiceView.ProcessStart(levelInfo, 0.2f, () =>
+        {
+            m_scene.Resume();
+            if (m_ui != null)
+                m_ui.OnUpdateLevelInfo(levelInfo);
+        });
+    }
+
+    public void OnLevelFaild(LevelInfo info)
+    {
+        m_timer_OnLevelFaild = XTimer.DelayCall(() =>
+        {
+            m_scene.NewProcess();
+        }, 0.5f);
+    }
+
+    public void OnLevelCancel(LevelInfo info)
+    {
+        if (m_ui != null)
+            m_ui.OnUpdateLevelInfo(info);
+    }
+
+    public void OnNewLevel(LevelInfo info)
+    {
+        // Pause application
+        m_scene.Pause();
+        m_practiceView.ProcessStart(info, 0.2f, () =>
+        {
+            m_scene.Resume();
+            if (m_ui != null)
+                m_ui.OnNewLevel(info);
+        });
+    }
+
+    public void OnAddExp(LevelInfo info, XNumber exp)
+    {
+        if (m_ui != null)
+            m_ui.OnUpdateLevelExp(info, exp);
+    }
+
+    public void OnThunder(ThunderInfo info, MeridianInfo m, long goodid, long reward)
+    {
+        m_practiceView.PlayThunderAni(info, m, goodid, () =>
+        {
+            if (m_ui != null) m_ui.OnThunder(info, m, goodid, reward);
+        });
+    }
+
+    private void InitUI()
+    {
+        m_ui = WindowsRoot.Open<UIMain>(this);
+        m_updateDao();
+        OnLevelProcess(GetLevelInfo());
+        m_ui.OnUpdatePracticeInfo(GetPracticeInfo());
+    }
+
+    private void m_updateDao()
+    {
+        if (m_ui != null)
+            m_ui.OnUpdateDaoInfo();
+    }
+
+    public void OnUpdate(float deltaTime)
+    {
+        LevelInfo levelInfo = GetLevelInfo();
+
+        // Only boss levels with a positive limit show a countdown. For example, a limit of 30 with
+        // 12 used gives 18 seconds and a percent of 0.6.
+        if (levelInfo.IsBoss)
+        {
+            if (levelInfo.LimitTime > 0)
+            {
+                float time = levelInfo.LimitTime - levelInfo.UsedTime;
+                m_ui.TimePercent = time / levelInfo.LimitTime;
+                m_ui.LevelTime = time;
+            }
+        }
+    }
+
+    private Color normalExpColor = new Color(0f, 1, 1);
+    public void FlyExp(System.Action callback)
+    {
+        FlyExp(normalExpColor, true, callback);
+    }
+    public void FlyExp(Color c, System.Action callback)
+    {
+        FlyExp(c, true, callback);
+    }
+
+    public void FlyExp(bool playAudio, System.Action callback)
+    {
+        FlyExp(normalExpColor, playAudio, callback);
+    }
+
+    public void FlyExp(Color c, bool playAudio, System.Action callback)
+    {
+        // Sparks start on a circle of radius flyExpR around the middle elixir, stepping 75 degrees
+        // per call. The first call is at 0 degrees, the second at 75, and the fifth at 300.
+        Vector3 pos = new Vector3(0, 5, 0);
+        if (m_elixirMid != null)
+        {
+            pos = m_elixirMid.position;
+        }
+        Vector3 start = pos;
+
+        float rad = flyExpIndex * 75 * Mathf.Deg2Rad;
+        float x = Mathf.Cos(rad) * flyExpR;
+        float y = Mathf.Sin(rad) * flyExpR;
+        // A z of -9 draws the spark in front of its anchor.
+        Vector3 offset = new Vector3(start.x + x, start.y + y, start.z - 9);
+        FlyExp(offset, c, playAudio, callback);
+        flyExpIndex++;
+    }
+
+    private float flyExpR = 20;
+    private long flyExpIndex = 0;
+    public void FlyExp(Vector3 start, Color color, bool playAudio, System.Action callback)
+    {
+        // Without a fly view the callback still runs at once, so callers that wait on it are not
+        // left hanging.
+        if (m_flyExpView == null)
+        {
+            if (callback != null) callback();
             return;
         }
 
-        m_view.Add(skillInfo);
-    }
-
-    /// <summary>
-    /// Called whenever any skill changes state, so every visible button recomputes its timer from
-    /// server time.
-    /// </summary>
-    public void Refresh()
-    {
-        SkillButton[] ibtn = GetComponentsInChildren<SkillButton>();
-        for (int i = 0; i < ibtn.Length; ++i)
+        Vector3 end = new Vector3(0, 5, 0);
+        if (m_elixirMid != null)
         {
-            ibtn[i].Refresh();
+            end = m_elixirMid.position;
+        }
+
+        if (m_QiField != null)
+        {
+            // The end point sits 9 units in front of the qi field on z.
+            end.z = m_QiField.position.z - 9;
+        }
+        FlyExpView.AniInfo ani = m_flyExpView.Fly(0.5f, start, end, playAudio, callback);
+
+        if (ani != null)
+        {
+            ani.SetColor(color);
         }
     }
 
-    public void ReLoad()
+    public void OnLevelRetry()
     {
-        // Clearing first keeps repeated reloads from duplicating buttons.
-        m_view.Clear();
-        PlayerSkillInfo[] skInfo = PlayerSkillCore.Instance.GetAllSkillInfo();
-        for (int i = 0; i < skInfo.Length; ++i)
+    }
+
+    public void OnUpdatePracticeInfo(PracticeInfo info)
+    {
+        if (m_ui != null)
+            m_ui.OnUpdatePracticeInfo(info);
+    }
+
+    public void OnPracticeRun(PracticeInfo info)
+    {
+        if (m_ui != null)
+            m_ui.OnPracticeRun(info);
+    }
+
+    public void LevelRetry()
+    {
+        m_scene.LevelRetry();
+
+    }
+
+    public LevelInfo GetLevelInfo()
+    {
+        return Scene.LevelInfo;
+    }
+
+    public PracticeInfo GetPracticeInfo()
+    {
+        return Scene.PracticeInfo;
+    }
+
+    public Vector3 RandomQiPosition()
+    {
+        // Subtracting 0.001 keeps the index below Length when Random.value is 1. Requires at least
+        // one active QiField child, or the lookup fails.
+        int index = (int)((UnityEngine.Random.value - 0.001f) * m_qiFieldRect.Length);
+        Rect rect = m_qiFieldRect[index];
+        Vector3 scale = m_QiField.localScale;
+        // Picks a point inside the chosen rectangle, scaled by QiField's localScale. The z takes
+        // the scale's z value, not a position.
+        return new Vector3(UnityEngine.Random.Range(rect.xMin, rect.xMax) * scale.x, UnityEngine.Random.Range(rect.yMin, rect.yMax) * scale.y, scale.z);
+    }
+
+    /// <summary>
+    /// 0 is the low elixir, 1 the middle and 2 the upper. Any other value, or a missing anchor,
+    /// returns the zero vector.
+    /// </summary>
+    public Vector3 GetElixirPos(int pos)
+    {
+        if (pos == 0 && m_elixirLow != null)
         {
-            AddSkill(skInfo[i]);
+            return m_elixirLow.position;
+        }
+        if (pos == 1 && m_elixirMid != null)
+        {
+            return m_elixirMid.position;
+        }
+        if (pos == 2 && m_elixirUp != null)
+        {
+            return m_elixirUp.position;
+        }
+        return Vector3.zero;
+    }
+
+    public void Pause()
+    {
+        m_scene.Pause();
+    }
+
+    public void Resume()
+    {
+        m_scene.Resume();
+    }
+
+    public void ResetPracticeView()
+    {
+        if(m_timer_OnLevelEnd > 0)
+        {
+            XTimer.CancelCall(m_timer_OnLevelEnd);
+            m_timer_OnLevelEnd = 0;
+        }
+
+        if (m_timer_OnLevelFaild > 0)
+        {
+            XTimer.CancelCall(m_timer_OnLevelFaild);
+            m_timer_OnLevelFaild = 0;
+        }
+
+        m_practiceView.Reset();
+    }
+
+    /// <summary>
+    /// Clears all icons and timers, then subscribes again and resumes. The practice view starts
+    /// over with the given level.
+    /// </summary>
+    public void Samsara(LevelInfo levelInfo)
+    {
+        Clear();
+
+        m_onViewEvents();
+        Resume();
+
+        m_practiceView.ProcessStart(levelInfo, 0.2f, null);
+        if (m_ui != null)
+            m_ui.OnUpdateLevelInfo(levelInfo);
+    }
+
+    /// <summary>
+    /// Pending level-end and level-failed timers are cancelled first, so they cannot call NewLevel
+    /// or NewProcess on a view that has been reset.
+    /// </summary>
+    public void Clear()
+    {
+        if (m_timer_OnLevelEnd > 0)
+        {
+            XTimer.CancelCall(m_timer_OnLevelEnd);
+            m_timer_OnLevelEnd = 0;
+        }
+
+        if (m_timer_OnLevelFaild > 0)
+        {
+            XTimer.CancelCall(m_timer_OnLevelFaild);
+            m_timer_OnLevelFaild = 0;
+        }
+
+        PlayerSkillCore.Instance.InitSkillPerform();
+        m_meridianView.ClearAll();
+        m_practiceView.Reset();
+        FlyDaoManager.Instance.Reset();
+    }
+
+    private int m_timer_OnLevelEnd;
+    private int m_timer_OnLevelFaild;
+
+    public void LevelCancel()
+    {
+        m_scene.LevelCancel();
+    }
+
+    public void SetBaGuaByTap(int idx)
+    {
+        m_scene.SetBaGuaByTap(idx, (badd, inc) =>
+        {
+            if (badd == true && m_ui != null)
+            {
+                Vector3 pos = Vector3.zero;
+                if (m_playerMode.Mouth != null)
+                {
+                    pos = m_playerMode.Mouth.position;
+                }
+                // inc is a fraction shown as a whole percentage. For example, 0.25 is shown as 25.
+                m_ui.RoleBubble(pos, string.Format(sys_main_exp_add, (int)(inc * 100)));
+            }
+        });
+    }
+
+    public void ShowSpells(bool bshow, float practiceRate)
+    {
+        if (m_ui != null)
+        {
+            m_ui.ShowSpells(bshow, practiceRate);
         }
     }
 }
