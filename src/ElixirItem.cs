@@ -82,10 +82,10 @@ public class ElixirItem : ToBehaviour
 	void m_use()
 	{
 		string tips;
-		// Only a remaining count above zero counts as a success and triggers UseAction and a
-		// refresh.
-		XNumber remain = Player.Current.Warehouse.Use(m_info.Goods.ID, 1, out tips);
-		if (remain > 0)
+		// Use returns how many were used; only a use of at least one counts as a success and
+		// triggers UseAction and a refresh.
+		XNumber used = Player.Current.Warehouse.Use(m_info.Goods.ID, 1, out tips);
+		if (used > 0)
 		{
 			UIFlyTips.ShowTips(string.Format(tips_used_ok, m_info.Goods.Name));
 			if (UseAction != null)
