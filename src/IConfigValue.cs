@@ -123,8 +123,16 @@ public class ConfigValue : ValueCell
 		if(vs[0] == '"' && vs[vs.Length-1] == '"'){
 			return vs;
 		}
-		return '"' + vs.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r") + '"';
+		return QuoteStr(vs);
 		
+	}
+
+	/// <summary>
+	/// The text as a quoted Lua string, its backslashes, quotes and line breaks escaped.
+	/// </summary>
+	public static string QuoteStr(string v)
+	{
+		return '"' + v.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r") + '"';
 	}
 	
 	public static int LastVersion

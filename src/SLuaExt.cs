@@ -356,7 +356,7 @@ public static class SLuaExt
                 // An empty string value is quoted as well.
                 if (v.Length == 0 || v[0] != '"' || v[v.Length - 1] != '"')
                 {
-                    v = "\"" + vv.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r") + "\"";
+                    v = ConfigValue.QuoteStr(vv.ToString());
                 }
             }
             else
