@@ -152,8 +152,7 @@ public static class Archive
     {
         Player player = Player.Current;
         player.SaveMainSceneLevelInfo();
-        // Each part saves on its own, so one that fails costs only its own data (as the load steps
-        // of Game.m_startGame do).
+        // Each part saves on its own, so one that fails costs only its own data.
         Func<IArchive>[] all = {
             () => player, () => player.AttributeSet as IArchive, () => EquipManager.Instance, () => PlayerBodyCore.Instance,
             () => player.Warehouse, () => PlayerModeCore.Instance, () => BuffCore.Instance, () => WorldCore.Instance,

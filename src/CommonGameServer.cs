@@ -251,7 +251,7 @@ public class CommonGameServer  {
         // and version -1 read the same slot.
         if (name == SavedGameName.singleton || version <= 0)
             return name.ToString();
-        return string.Format("{0}_v", name);
+        return string.Format("{0}_v{1}", name, version);
     }
 
 

@@ -197,8 +197,8 @@ public class Game : MonoBehaviour {
         return true;
     }
     /// <summary>
-    /// Steps run in list order, one per frame. A step that throws is logged with its index and
-    /// skipped, so the later steps still run.
+    /// Steps run in list order, one per frame. A step that throws is logged with its index and the
+    /// load stops there: IsRunning stays false, so nothing saves over the data that failed to load.
     /// </summary>
     IEnumerator m_startGame( Action cb)
     {
@@ -311,6 +311,7 @@ public class Game : MonoBehaviour {
             }catch(Exception e)
             {
                 Debug.LogError(string.Format("m_startGame Err:{0}+{1}", i, e.ToString()));
+                yield break;
             }
             GameLoading.Instance.Percent += delta_t;
             yield return null;

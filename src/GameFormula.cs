@@ -64,7 +64,7 @@ public class GameFormula
 		level_dao_base = constCfg.Get<float>("level_dao_base", 5);
 		level_exp_level_off = constCfg.Get<float>("level_exp_level_off", 200);
 		level_exp_base1 = constCfg.Get<float>("level_exp_base1", 2);
-		level_exp_base2_off = constCfg.Get<float>("level_exp_base2_off", 2);
+		level_exp_base2_off = constCfg.Get<float>("level_exp_base2", 2);
 		level_exp_multiplier = constCfg.Get<float>("level_exp_multiplier", 20);
 	}
 

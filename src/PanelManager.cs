@@ -22,12 +22,12 @@ public class PanelManager : ToBehaviour
         m_listView = UnityEx.GetChild<XScrollView>(transform, "ScrollView");
         if (m_listView == null)
             return false;
+        this.m_canvas = this.gameObject.GetComponent<Canvas>();
         Hide();
         var closeButton = UnityEx.GetChild<Button>(transform, "Close");
         if (closeButton != null)
             closeButton.onClick.AddListener(() => { Hide(); });
 
-        this.m_canvas = this.gameObject.GetComponent<Canvas>();
         return true;
     }
 

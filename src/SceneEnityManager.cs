@@ -348,9 +348,9 @@ public class SceneEnityManager
     }
 
     /// <summary>
-    /// On first access this clears every child under _Entitys and rebuilds empty folders, each one
-    /// unit further back in z per type. Anything placed there in the scene before that access is
-    /// lost.
+    /// On first access this makes the missing _&lt;Type&gt;s folders under _Entitys, each one unit
+    /// further back in z per type. Folders placed there in the scene keep their entities for
+    /// _initStaticEntitys.
     /// </summary>
     public Transform EntityRoot
     {
@@ -362,11 +362,12 @@ public class SceneEnityManager
                 var canvas = UnityEx.SafeAddComponent<Canvas>(m_entityRoot.gameObject);
                 m_entityRoot = canvas.transform;
                 canvas.renderMode = RenderMode.WorldSpace;
-                UnityEx.RemoveChilds(m_entityRoot);
 
                 for (int i = 1; i < 7; ++i)
                 {
                     EntityType type = (EntityType)i;
+                    if (m_entityRoot.Find(string.Format("_{0}s", type.ToString())) != null)
+                        continue;
                     var _root = new GameObject();
                     _root.transform.SetParent(m_entityRoot);
                     _root.transform.localScale = Vector3.one;

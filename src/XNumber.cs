@@ -98,20 +98,20 @@ public partial struct XNumber
 
     /// <summary>
     /// Converts back to a double as Num * 10000^Exp. Exponents outside -75..75 are cut off before
-    /// Math.Pow, because 10000^76 is about 1e304 and a larger exponent would overflow or underflow
-    /// a double.
+    /// Math.Pow (to 0, or the largest double of Num's sign), because 10000^76 is about 1e304 and a
+    /// larger exponent would overflow or underflow a double.
     /// </summary>
     public double ToValue()
     {
         if (Exp < -75)
         {
             Debug.Log(string.Format("错误 XNumber is too small exp:{0}", Exp));
-            return double.MinValue;
+            return 0;
         }
         if (Exp > 75)
         {
             Debug.Log(string.Format("错误 XNumber is too large exp:{0}", Exp));
-            return double.MaxValue;
+            return Num < 0 ? double.MinValue : double.MaxValue;
         }
         return Num * Math.Pow(NUMBASE, Exp);
     }

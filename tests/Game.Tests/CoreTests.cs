@@ -67,6 +67,15 @@ public class CoreTests
         Assert.False(ValueConvert.Convert<int>("abc", out _));
     }
 
+    // Beyond a double's range an XNumber converts to 0 when tiny and keeps its sign when huge.
+    [Fact]
+    public void XNumberPastTheDoubleRangeKeepsItsSign()
+    {
+        Assert.Equal(0, new XNumber(1f, -80).ToValue());
+        Assert.Equal(double.MinValue, new XNumber(-1f, 80).ToValue());
+        Assert.Equal(double.MaxValue, new XNumber(1f, 80).ToValue());
+    }
+
     [Fact]
     public void GetChildFindsPathsAndGivesNullWhenAbsent()
     {

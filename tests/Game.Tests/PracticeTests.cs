@@ -48,6 +48,16 @@ public class PracticeTests
         Assert.Equal(m_num(s[s.Length - 2], "Dao/Num: "), m_num(s.Last(), "Dao/Num: "));
     }
 
+    // Past level_exp_level_off (200) a level's experience grows by game_const's level_exp_base2 (1.1).
+    [Fact]
+    public void LevelsPastTheOffsetGrowByTheSecondBase()
+    {
+        Singleton<Lua>.Instance.Init(null);
+        GameFormula.Init();
+        Assert.Equal(1.2, (double)(GameFormula.Level_BaseExp(200) / GameFormula.Level_BaseExp(199)), 3);
+        Assert.Equal(1.1, (double)(GameFormula.Level_BaseExp(202) / GameFormula.Level_BaseExp(201)), 3);
+    }
+
     // An hour away: UIOffLineExp offers the dao of the time away and the levels it passed; the
     // levels' gold is credited at once, the dao when its get button is clicked.
     [Fact]

@@ -53,6 +53,26 @@ public class SettingTests
     }
 
     /// <summary>
+    /// A cloud slot is kept a version (AppliactionUtils' version code): version 2 reads its own data after
+    /// version 3 has written.
+    /// </summary>
+    [Fact]
+    public void EachVersionKeepsItsOwnCloudSlot()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", HostRun.NewDataDir());
+        EasyMobile.GameServices.Init();
+        try
+        {
+            CommonGameServer.WriteSavedGameData(CommonGameServer.SavedGameName.userSaved, new byte[] { 2 }, "", 0, null, 2);
+            CommonGameServer.WriteSavedGameData(CommonGameServer.SavedGameName.userSaved, new byte[] { 3 }, "", 0, null, 3);
+            byte[] got = null;
+            CommonGameServer.ReadSavedGameData(CommonGameServer.SavedGameName.userSaved, (data, err) => got = data, 2);
+            Assert.Equal(new byte[] { 2 }, got);
+        }
+        finally { EasyMobile.GameServices.SignOut(); }
+    }
+
+    /// <summary>
     /// The time setting's daytime server (on this machine) answers a time five hours off: UIDateTimeError opens
     /// and neither the pause nor the quit writes a save. The host runs one frame a command until the server has
     /// answered it (the game reads the answer inside a frame), so the commands after that come when the check is

@@ -33,4 +33,15 @@ public class UITests
         Engine.Frame(0.25f);
         Assert.Equal(1, ended);
     }
+
+    // A function panel (PanelManager) with its list starts hidden: its Canvas is off after Init.
+    [Fact]
+    public void APanelStartsHidden()
+    {
+        var panel = new GameObject("Elixir");
+        Canvas canvas = panel.AddComponent<Canvas>();
+        new GameObject("ScrollView").AddComponent<XScrollView>().transform.SetParent(panel.transform, false);
+        Assert.True(panel.AddComponent<ElixirPanel>().Init());
+        Assert.False(canvas.enabled);
+    }
 }
